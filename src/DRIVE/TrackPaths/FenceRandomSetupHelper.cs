@@ -1,0 +1,35 @@
+using System.Collections.Generic;
+using GeNa.Core;
+using GeNa.Extensions;
+using GeNa.Utils;
+using Unity.VisualScripting;
+using UnityEngine;
+
+namespace DRIVE.TrackPaths
+{
+    /// <summary>
+    /// Runs in edit mode so the random fence extension is attached while a stage is being built in
+    /// the editor.
+    /// </summary>
+    [ExecuteInEditMode]
+    public class FenceRandomSetupHelper : MonoBehaviour
+    {
+        public FenceRandomExtensionSetup fenceExtensionSetup;
+        public Transform fenceContainer;
+
+        private void OnEnable()
+        {
+            if (!Application.isPlaying)
+            {
+                var obj = ScriptableObject.CreateInstance("FenceRandomExtension") as FenceRandomExtension;
+                obj.fenceSetup = fenceExtensionSetup;
+                obj.updateRealtime = true;
+                obj.fenceParent = fenceContainer.transform;
+                // Clearing the extension list first keeps exactly one fence extension on the
+                // spline after every enable.
+                gameObject.GetComponent<Spline>().Extensions = new List<ExtensionEntry>();
+                gameObject.GetComponent<Spline>().AddExtension(obj);
+            }
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace DRIVE.UI.Windows.Gameplay
+{
+    /// <summary>
+    /// Uses IngameNotification's behaviour unchanged.
+    /// </summary>
+    public class WrongWayNotification : IngameNotification
+    {
+
+    }
+}
