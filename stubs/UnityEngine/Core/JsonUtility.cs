@@ -1,0 +1,48 @@
+// Stand-in for Unity's UnityEngine.JsonUtility: JSON over Newtonsoft, following Unity's field
+// rules (public fields and [SerializeField] private ones; no properties).
+using System;
+using System.Linq;
+using System.Reflection;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
+
+namespace UnityEngine
+{
+    public static partial class JsonUtility
+    {
+        private static readonly JsonSerializerSettings settings = new JsonSerializerSettings
+        {
+            ContractResolver = new UnityFieldsResolver(),
+            ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
+            ObjectCreationHandling = ObjectCreationHandling.Replace,
+        };
+
+        public static string ToJson(object obj) => ToJson(obj, false);
+
+        public static string ToJson(object obj, bool prettyPrint)
+            => obj == null ? "" : JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, settings);
+
+        public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
+
+        public static object FromJson(string json, Type type)
+            => string.IsNullOrEmpty(json) ? null : JsonConvert.DeserializeObject(json, type, settings);
+
+        public static void FromJsonOverwrite(string json, object objectToOverwrite)
+            => JsonConvert.PopulateObject(json, objectToOverwrite, settings);
+
+        /// <summary>Unity's serialized fields, for Newtonsoft.</summary>
+        internal sealed class UnityFieldsResolver : DefaultContractResolver
+        {
+            protected override System.Collections.Generic.List<MemberInfo> GetSerializableMembers(Type objectType)
+                => StandIn.SerializedCopy.SerializedFields(objectType).Cast<MemberInfo>().ToList();
+
+            protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
+            {
+                var property = base.CreateProperty(member, memberSerialization);
+                property.Readable = true;
+                property.Writable = true;
+                return property;
+            }
+        }
+    }
+}

@@ -1,0 +1,89 @@
+// Stand-in for Unity's UnityEngine.Screen: one display with one display mode. Values set on it
+// are kept.
+using System;
+
+namespace UnityEngine
+{
+    public enum FullScreenMode
+    {
+        ExclusiveFullScreen = 0,
+        FullScreenWindow = 1,
+        MaximizedWindow = 2,
+        Windowed = 3,
+    }
+
+    [Serializable]
+    public partial struct RefreshRate
+    {
+        public uint numerator;
+        public uint denominator;
+        public double value => denominator == 0 ? 0 : (double)numerator / denominator;
+    }
+
+    public partial struct Resolution
+    {
+        public int width { get; set; }
+        public int height { get; set; }
+        public RefreshRate refreshRateRatio { get; set; }
+        public int refreshRate => (int)Math.Round(refreshRateRatio.value);
+        public override string ToString() => $"{width} x {height} @ {refreshRateRatio.value}Hz";
+    }
+
+    public static partial class Screen
+    {
+        private static readonly Resolution displayMode = new Resolution
+        {
+            width = 1920,
+            height = 1080,
+            refreshRateRatio = new RefreshRate { numerator = 60, denominator = 1 },
+        };
+
+        public static int width { get; private set; } = displayMode.width;
+        public static int height { get; private set; } = displayMode.height;
+        public static float dpi => 96f;
+        public static Resolution[] resolutions => new[] { displayMode };
+        public static Resolution currentResolution { get; private set; } = displayMode;
+        public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
+
+        public static bool fullScreen
+        {
+            get => fullScreenMode != FullScreenMode.Windowed;
+            set => fullScreenMode = value ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed;
+        }
+
+        public static void SetResolution(int width, int height, bool fullscreen)
+            => SetResolution(width, height, fullscreen ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed);
+
+        public static void SetResolution(int width, int height, FullScreenMode fullscreenMode)
+            => SetResolution(width, height, fullscreenMode, currentResolution.refreshRateRatio);
+
+        public static void SetResolution(int width, int height, FullScreenMode fullscreenMode, RefreshRate preferredRefreshRate)
+        {
+            Screen.width = width;
+            Screen.height = height;
+            fullScreenMode = fullscreenMode;
+            currentResolution = new Resolution { width = width, height = height, refreshRateRatio = preferredRefreshRate };
+        }
+
+        public static void SetResolution(int width, int height, FullScreenMode fullscreenMode, int preferredRefreshRate)
+            => SetResolution(width, height, fullscreenMode, new RefreshRate { numerator = (uint)preferredRefreshRate, denominator = 1 });
+    }
+
+    public static partial class SystemInfo
+    {
+        /// <summary>Stable for this machine and user, as Unity's is.</summary>
+        public static string deviceUniqueIdentifier
+        {
+            get
+            {
+                using var sha = System.Security.Cryptography.SHA1.Create();
+                var bytes = sha.ComputeHash(System.Text.Encoding.UTF8.GetBytes(Environment.MachineName + "/" + Environment.UserName));
+                return BitConverter.ToString(bytes).Replace("-", "").ToLowerInvariant();
+            }
+        }
+
+        public static string deviceName => Environment.MachineName;
+        public static string operatingSystem => Environment.OSVersion.ToString();
+        public static int processorCount => Environment.ProcessorCount;
+    }
+}

@@ -1,0 +1,23 @@
+using System.Collections.Generic;
+using DRIVE.Metagame.Events;
+using Xunit;
+
+namespace DRIVE.Tests.Core
+{
+    public class OrderedEventTests : EngineTest
+    {
+        [Fact]
+        public void ListenersRunInTheirOrder()
+        {
+            var calls = new List<string>();
+            var ev = new OrderedEvent("test");
+            ev.AddListener(() => calls.Add("late"), 5);
+            ev.AddListener(() => calls.Add("early"), 1);
+            ev.AddListener(() => calls.Add("middle"), 3);
+
+            ev.Invoke();
+
+            Assert.Equal(new[] { "early", "middle", "late" }, calls);
+        }
+    }
+}

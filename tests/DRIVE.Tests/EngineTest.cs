@@ -1,0 +1,35 @@
+using System;
+using System.IO;
+using DRIVE.Metagame.Core;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace DRIVE.Tests
+{
+    /// <summary>
+    /// Base of the tests that run on the engine's frame loop: each test class gets its own
+    /// persistentDataPath, and each test starts with one empty scene and an empty Insta.
+    /// </summary>
+    public abstract class EngineTest : IDisposable
+    {
+        private readonly string dataPath;
+
+        protected EngineTest()
+        {
+            dataPath = Path.Combine(Path.GetTempPath(), "drive-tests", GetType().Name);
+            if (Directory.Exists(dataPath)) Directory.Delete(dataPath, true);
+            Environment.SetEnvironmentVariable(Application.PersistentDataPathVariable, dataPath);
+            EngineLoop.Reset();
+            Insta.Reset();
+        }
+
+        public virtual void Dispose()
+        {
+            EngineLoop.Reset();
+            Insta.Reset();
+        }
+    }
+}
