@@ -59,10 +59,10 @@ public class ChangeNamePopup : ScreenSingleton<ChangeNamePopup, VoidC>
 
     private void Awake()
     {
-        Core.Insta.Init(this);
+        Insta.Init(this);
 
-        backButton.onClick.AddListener(() => eventBus.RaiseEvent(new GoBackEvent()));
-        confirmButton.onClick.AddListener(() => eventBus.RaiseEvent(new ConfirmEvent()));
+        backButton.onClick.AddListener(() => aox.RaiseEvent(new GoBackEvent()));
+        confirmButton.onClick.AddListener(() => aox.RaiseEvent(new ConfirmEvent()));
     }
 
     public async UniTask Flow()
@@ -79,7 +79,7 @@ public class ChangeNamePopup : ScreenSingleton<ChangeNamePopup, VoidC>
 
         AnimatePopup();
 
-        await eventBus.RunLoop(eventLoop);
+        await aox.RunLoop(eventLoop);
 
         Hide();
     }
@@ -98,7 +98,7 @@ public class ChangeNamePopup : ScreenSingleton<ChangeNamePopup, VoidC>
 
             if (inputValue.IsNullOrEmpty() || placeholderText.text.Equals(currentPlayfabDisplayName) || inputValue.Equals(currentPlayfabDisplayName))
             {
-                eventBus.EnqueueEvent(new GoBackEvent());
+                aox.EnqueueEvent(new GoBackEvent());
                 return;
             }
 

@@ -72,10 +72,10 @@ public class EndlessCodePopup : ScreenSingleton<EndlessCodePopup, VoidC>
 
     private void Awake()
     {
-        Core.Insta.Init(this);
+        Insta.Init(this);
 
-        backButton.onClick.AddListener(() => eventBus.RaiseEvent(new GoBackEvent()));
-        confirmButton.onClick.AddListener(() => eventBus.RaiseEvent(new ConfirmEvent()));
+        backButton.onClick.AddListener(() => aox.RaiseEvent(new GoBackEvent()));
+        confirmButton.onClick.AddListener(() => aox.RaiseEvent(new ConfirmEvent()));
 
         codeButton.onClick.AddListener(CopyCodeToClipboard);
     }
@@ -116,7 +116,7 @@ public class EndlessCodePopup : ScreenSingleton<EndlessCodePopup, VoidC>
 
         AnimatePopup();
 
-        await eventBus.RunLoop(eventLoop);
+        await aox.RunLoop(eventLoop);
 
         Hide();
     }
@@ -130,7 +130,7 @@ public class EndlessCodePopup : ScreenSingleton<EndlessCodePopup, VoidC>
             //copy or close
             if (GUIUtility.systemCopyBuffer.Equals(targetPromoCode))
             {
-                eventBus.RaiseEvent(new GoBackEvent());
+                aox.RaiseEvent(new GoBackEvent());
             }
             else
             {

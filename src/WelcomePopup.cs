@@ -57,9 +57,9 @@ public class WelcomePopup : ScreenSingleton<WelcomePopup, VoidC>
 
     private void Awake()
     {
-        Core.Insta.Init(this);
+        Insta.Init(this);
 
-        backButton.onClick.AddListener(() => eventBus.RaiseEvent(new ContinueEvent()));
+        backButton.onClick.AddListener(() => aox.RaiseEvent(new ContinueEvent()));
     }
 
     public async UniTask Flow(bool forced = false)
@@ -88,7 +88,7 @@ public class WelcomePopup : ScreenSingleton<WelcomePopup, VoidC>
 
             EventSystem.current.SetSelectedGameObject(languageSlider.gameObject);
 
-            await eventBus.RunLoop(eventLoop);
+            await aox.RunLoop(eventLoop);
 
             Hide();
 
@@ -102,7 +102,7 @@ public class WelcomePopup : ScreenSingleton<WelcomePopup, VoidC>
 
         eventLoop.AddHandler<ContinueEvent>(async e =>
         {
-            eventBus.CancelLoop(eventLoop);
+            aox.CancelLoop(eventLoop);
         });
     }
 

@@ -34,7 +34,7 @@ namespace DRIVE.UI.Popups
 
         private void InitializeButtons()
         {
-            cancelButton.onClick.AddListener(() => { EventBus.RaiseEvent(new GoBackEvent()); });
+            cancelButton.onClick.AddListener(() => { aox.RaiseEvent(new GoBackEvent()); });
         }
 
         public async UniTask Flow()
@@ -50,7 +50,7 @@ namespace DRIVE.UI.Popups
             UpdateAchievements();
             // Returns when the loop is cancelled, for example by the GoBackEvent that the cancel
             // button raises.
-            await EventBus.RunLoop(eventLoop);
+            await aox.RunLoop(eventLoop);
             Hide(true);
         }
 

@@ -43,7 +43,7 @@ namespace DRIVE.UI.Popups
         {
             cancelButton.onClick.AddListener(() =>
             {
-                EventLoop.RaiseEvent(new GoBackEvent());
+                aox.RaiseEvent(new GoBackEvent());
             });
         }
         
@@ -66,7 +66,7 @@ namespace DRIVE.UI.Popups
 
             // Initializes events
             InitializeHandlers(eventLoop);
-            await EventLoop.RunLoop(eventLoop);
+            await aox.RunLoop(eventLoop);
             
             // Hide the page
             Hide();
@@ -103,8 +103,8 @@ namespace DRIVE.UI.Popups
 
                     // The popup's loop is closed first. The class change event is then queued
                     // rather than raised, so it runs after the popup is gone.
-                    EventLoop.RaiseEvent(new GoBackEvent());
-                    EventLoop.EnqueueEvent(new GarageWindow.ChangeCarClassEvent());
+                    aox.RaiseEvent(new GoBackEvent());
+                    aox.EnqueueEvent(new GarageWindow.ChangeCarClassEvent());
 
                 });
                 
@@ -116,8 +116,8 @@ namespace DRIVE.UI.Popups
                     else
                         carPartDefinition.Purchase(purchase: true);
 
-                    EventLoop.RaiseEvent(new GoBackEvent());
-                    EventLoop.EnqueueEvent(new GarageWindow.ChangeCarClassEvent());
+                    aox.RaiseEvent(new GoBackEvent());
+                    aox.EnqueueEvent(new GarageWindow.ChangeCarClassEvent());
                 });
             }
         }

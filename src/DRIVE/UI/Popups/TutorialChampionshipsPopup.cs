@@ -106,7 +106,7 @@ namespace DRIVE.UI.Popups
             
             EventLoop eventLoop = new EventLoop("Tutorial Championships Popup", this);
             InitializeHandlers(eventLoop);
-            await EventLoop.RunLoop(eventLoop);
+            await aox.RunLoop(eventLoop);
             
             Hide();
         }
@@ -125,7 +125,7 @@ namespace DRIVE.UI.Popups
                 if (tutorialSteps.TrueForAll(t => t.IsCompleted))
                 {
                     Debug.LogError("all steps completed");
-                    EventLoop.CancelLatestLoop();
+                    aox.CancelLatestLoop();
                 }
                 else
                 {
@@ -149,7 +149,7 @@ namespace DRIVE.UI.Popups
                 tutorialStep.nextButton.Button.interactable = true;
                 tutorialStep.nextButton.Button.onClick.AddListener(() =>
                 {
-                    EventLoop.EnqueueEvent(new NextStep(tutorialStep));
+                    aox.EnqueueEvent(new NextStep(tutorialStep));
                 }); 
             }
         }

@@ -32,7 +32,7 @@ namespace DRIVE.UI.Popups
         {
             closeButton.onClick.AddListener(() =>
             {
-                EventLoop.RaiseEvent(new GoBackEvent());
+                aox.RaiseEvent(new GoBackEvent());
             });
         }
 
@@ -49,7 +49,7 @@ namespace DRIVE.UI.Popups
 
             EventLoop eventLoop = new EventLoop("Tutorial Choose Team Popup", this);
             InitializeHandlers(eventLoop);
-            await EventLoop.RunLoop(eventLoop);
+            await aox.RunLoop(eventLoop);
             
             // Hide the page
             Hide();

@@ -25,7 +25,7 @@ namespace DRIVE.UI.Windows
 			
 			EventLoop events = new EventLoop("Credits Window", this);
 			InitializeHandlers(events);
-			await Window.RunLoop(events);
+			await aox.RunLoop(events);
 
 			Hide(true);
 		}

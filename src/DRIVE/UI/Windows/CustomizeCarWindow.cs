@@ -62,11 +62,11 @@ namespace DRIVE.UI.Windows
 
         private void InitializeButtons()
         {
-            nextPartButton.onClick.AddListener(() => controller.RaiseEvent(new PreviewCarPartEvent(1)));
-            prevPartButton.onClick.AddListener(() => controller.RaiseEvent(new PreviewCarPartEvent(-1)));
+            nextPartButton.onClick.AddListener(() => aox.RaiseEvent(new PreviewCarPartEvent(1)));
+            prevPartButton.onClick.AddListener(() => aox.RaiseEvent(new PreviewCarPartEvent(-1)));
 
-            nextPartTypeButton.onClick.AddListener(() => controller.RaiseEvent(new ChangePartTypeEvent(1)));
-            prevPartTypeButton.onClick.AddListener(() => controller.RaiseEvent(new ChangePartTypeEvent(-1)));
+            nextPartTypeButton.onClick.AddListener(() => aox.RaiseEvent(new ChangePartTypeEvent(1)));
+            prevPartTypeButton.onClick.AddListener(() => aox.RaiseEvent(new ChangePartTypeEvent(-1)));
         }
 
         public async UniTask<bool> Flow()
@@ -84,7 +84,7 @@ namespace DRIVE.UI.Windows
             InitializeCarParts(CarSetupsManager.Get.carPartTypes[0]);
             InitializeHandlers(eventLoop);
             UpdateWindow();
-            await controller.RunLoop(eventLoop);
+            await aox.RunLoop(eventLoop);
 
 
             // On leaving, a previewed part that is not owned, not unlocked, above the car's class
@@ -158,7 +158,7 @@ namespace DRIVE.UI.Windows
             CarPartSelectorElement cpse = partsSelectors.First(p => currentCarPresetConfig.equippedParts.Contains(p.Part));
             // Queued rather than handled here, so selection runs as its own event after this
             // handler returns.
-            controller.EnqueueEvent(new SelectCarPartEvent(currentCarPresetConfig, cpse));
+            aox.EnqueueEvent(new SelectCarPartEvent(currentCarPresetConfig, cpse));
         }
         
         private async UniTask HandleOpenBuyPartPopup(OpenBuyPartPopupEvent e)
@@ -281,12 +281,12 @@ namespace DRIVE.UI.Windows
                     // out-of-money popup opens with the same price label.
                     if (EconomyManager.Get.Money >= selectedPart.price)
                     {
-                        BottomBar.southButton.Init(() => controller.RaiseEvent(new OpenBuyPartPopupEvent(currentCarPresetConfig, selectedPart)), $"${selectedPart.price}");
+                        BottomBar.southButton.Init(() => aox.RaiseEvent(new OpenBuyPartPopupEvent(currentCarPresetConfig, selectedPart)), $"${selectedPart.price}");
                         return;
                     }
 
                     // The popup receives localization keys, not translated text.
-                    BottomBar.southButton.Init(() => controller.RaiseEvent(new OpenGenericPopupEvent("popup.title.outOfMoney", "popup.description.outOfMoney")), $"${selectedPart.price}");
+                    BottomBar.southButton.Init(() => aox.RaiseEvent(new OpenGenericPopupEvent("popup.title.outOfMoney", "popup.description.outOfMoney")), $"${selectedPart.price}");
                     return;
                 }
 
@@ -296,7 +296,7 @@ namespace DRIVE.UI.Windows
                     return;
                 }
 
-                BottomBar.southButton.Init(() => controller.RaiseEvent(new SelectCarPartEvent(currentCarPresetConfig, currentPartSelector)), "button.equip", true);
+                BottomBar.southButton.Init(() => aox.RaiseEvent(new SelectCarPartEvent(currentCarPresetConfig, currentPartSelector)), "button.equip", true);
             }
             else
             {
@@ -309,7 +309,7 @@ namespace DRIVE.UI.Windows
                 // Format arguments are {0} part type, {1} the part's class, {2} the car's class.
                 string description = string.Format(lowClassDescriptionUnformatted, selectedPart.carPartType, lowClassRequiredPartTypeString, lowClassCurrentPartLevelString);
 
-                BottomBar.southButton.Init(() => controller.RaiseEvent(new OpenGenericPopupEvent(lowClassTitleString, description)), "button.high.class", true);
+                BottomBar.southButton.Init(() => aox.RaiseEvent(new OpenGenericPopupEvent(lowClassTitleString, description)), "button.high.class", true);
             }
         }
 

@@ -140,7 +140,7 @@ namespace DRIVE.UI.Windows
 		public void HideMeta()
 		{
 			CarPreviewRenderManager.Get.gameObject.SetActive(false);
-			this.Hide(instant: true);
+			this.Hide(playTransition: false);
 			UIManager.Get.HideAll();
 		}
 

@@ -71,38 +71,38 @@ namespace DRIVE.UI.Windows {
 
         private void InitializeButtons() {
             nextCarButton.onClick.AddListener(() => {
-                AppManager.RaiseEvent(new ChangeCarEvent(1));
+                aox.RaiseEvent(new ChangeCarEvent(1));
             });
 
             prevCarButton.onClick.AddListener(() => {
-                AppManager.RaiseEvent(new ChangeCarEvent(-1));
+                aox.RaiseEvent(new ChangeCarEvent(-1));
             });
 
             nextCarClassButton.onClick.AddListener(() => {
-                AppManager.RaiseEvent(new ChangeCarClassEvent(-1));
+                aox.RaiseEvent(new ChangeCarClassEvent(-1));
             });
             
             prevCarClassButton.onClick.AddListener(() => {
-                AppManager.RaiseEvent(new ChangeCarClassEvent(+1));
+                aox.RaiseEvent(new ChangeCarClassEvent(+1));
             });
 
             transmissionButton.onClick.AddListener(() => {
-                AppManager.RaiseEvent(new ChangeTransmissionEvent());
+                aox.RaiseEvent(new ChangeTransmissionEvent());
             });
             actionButton.onClick.AddListener(() => {
                 if ( !currentCarPresetConfig.Status.isUnlocked ) {
-                    AppManager.RaiseEvent(new OpenGenericPopupEvent("popup.title.newCarSoon", "popup.description.newCarSoon"));
+                    aox.RaiseEvent(new OpenGenericPopupEvent("popup.title.newCarSoon", "popup.description.newCarSoon"));
                     return;
                 }
 
                 if ( currentCarPresetConfig.Status.IsPurchasable )
                 {
-                    AppManager.RaiseEvent(new OpenBuyCarPopupEvent(currentCarPresetConfig));
+                    aox.RaiseEvent(new OpenBuyCarPopupEvent(currentCarPresetConfig));
                     return;
                 }
                 
                 if ( currentCarPresetConfig.Status.isPurchased ) {
-                    AppManager.RaiseEvent(new OpenCustomizeCarWindowEvent(currentCarPresetConfig));
+                    aox.RaiseEvent(new OpenCustomizeCarWindowEvent(currentCarPresetConfig));
                     return;
                 }
             });
@@ -124,7 +124,7 @@ namespace DRIVE.UI.Windows {
             InitializeHandlers(eventLoop);
             
             UpdateButtons();
-            await AppManager.RunLoop(eventLoop);
+            await aox.RunLoop(eventLoop);
 
             elements3DAnimator.Hide();
             
@@ -220,7 +220,7 @@ namespace DRIVE.UI.Windows {
 
                 // Enqueued rather than handled inline, so the selection change goes through the
                 // SelectCarEvent handler and its refresh sequence.
-                AppManager.EnqueueEvent(new SelectCarEvent(carSelectors[carPresetIndex].PresetConfig));
+                aox.EnqueueEvent(new SelectCarEvent(carSelectors[carPresetIndex].PresetConfig));
             });
             
             eventLoop.AddHandler<ChangeTransmissionEvent>(async e => {
@@ -408,7 +408,7 @@ namespace DRIVE.UI.Windows {
             if ( !currentCarPresetConfig.Status.isUnlocked ) {
                 actionButtonText.text = actionLocalizedString.GetString("button.locked");
                 BottomBar.southButton.Init(() => {
-                    AppManager.RaiseEvent(new OpenGenericPopupEvent("popup.title.newCarSoon", "popup.description.newCarSoon"));
+                    aox.RaiseEvent(new OpenGenericPopupEvent("popup.title.newCarSoon", "popup.description.newCarSoon"));
                 }, "button.locked", true);
                 return;
             }
@@ -420,11 +420,11 @@ namespace DRIVE.UI.Windows {
                     // so earnings made while on the screen count.
                     if (EconomyManager.Get.Money >= currentCarPresetConfig.GetPrice())
                     {
-                        AppManager.RaiseEvent(new OpenBuyCarPopupEvent(currentCarPresetConfig));
+                        aox.RaiseEvent(new OpenBuyCarPopupEvent(currentCarPresetConfig));
                     }
                     else
                     {
-                        AppManager.RaiseEvent(new OpenGenericPopupEvent("popup.title.outOfMoney", "popup.description.outOfMoney"));
+                        aox.RaiseEvent(new OpenGenericPopupEvent("popup.title.outOfMoney", "popup.description.outOfMoney"));
                     }
                 }, string.Format("${0}", currentCarPresetConfig.GetPrice()), false);
                 return;
@@ -435,7 +435,7 @@ namespace DRIVE.UI.Windows {
                 // actionButton listener opens customization for purchased cars.
                 actionButtonText.text = actionLocalizedString.GetString("button.customize");
                 BottomBar.southButton.Init(() => {
-                    AppManager.RaiseEvent(new PlayQuickRace());
+                    aox.RaiseEvent(new PlayQuickRace());
                 }, "button.drive", true);
                 return;
             }

@@ -99,22 +99,22 @@ using TMPro;
                 // Opens the garage on the first preset, so the presets list must hold at least one
                 // entry or the click throws.
                 var m = MonoBehaviourSingleton<CarPresetsManager>.Get.presets[0];
-                (this as IEventTarget).RaiseEvent(new OpenGarageWindowEvent(m));
+                aox.RaiseEvent(new OpenGarageWindowEvent(m));
             });
 
             careerButton.onClick.RemoveAllListeners();
             careerButton.onClick.AddListener(() => {
-                (this as IEventTarget).RaiseEvent(new OpenTeamChooseWindowEvent());
+                aox.RaiseEvent(new OpenTeamChooseWindowEvent());
             });
             
             settingsButton.onClick.RemoveAllListeners();
             settingsButton.onClick.AddListener(() => {
-                (this as IEventTarget).RaiseEvent(new OpenSettingsWindowEvent());
+                aox.RaiseEvent(new OpenSettingsWindowEvent());
             });
 
             discordButton.onClick.RemoveAllListeners();
             discordButton.onClick.AddListener(() => {
-                (this as IEventTarget).RaiseEvent(new OpenDiscordEvent());
+                aox.RaiseEvent(new OpenDiscordEvent());
             });
 
             wishlistButton.onClick.RemoveAllListeners();
@@ -130,7 +130,7 @@ using TMPro;
 
             creditsButton.onClick.RemoveAllListeners();
             creditsButton.onClick.AddListener(() => {
-                (this as IEventTarget).RaiseEvent(new OpenCreditsWindowEvent());
+                aox.RaiseEvent(new OpenCreditsWindowEvent());
             });
 
 
@@ -176,7 +176,7 @@ using TMPro;
             MonoBehaviourSingleton<CarPreviewRenderManager>.Get.SetActiveCar(false);
             
             // Blocks until the event loop ends; only then is the window hidden for good.
-            await RunLoop(eventLoop);
+            await aox.RunLoop(eventLoop);
             Hide(true);
         }
 

@@ -70,7 +70,7 @@ namespace DRIVE.UI.Windows
 					return;
 				}
 				BiomesManager.TrackConfig newTrack = BiomesManager.Get.SelectedBiome.GetTrack(1);
-				Event.RaiseEvent(new SelectTrackEvent(newTrack, false));
+				aox.RaiseEvent(new SelectTrackEvent(newTrack, false));
 			});
 			prevTrackButton.onClick.AddListener(() =>
 			{
@@ -79,10 +79,10 @@ namespace DRIVE.UI.Windows
 					return;
 				}
 				BiomesManager.TrackConfig newTrack = BiomesManager.Get.SelectedBiome.GetTrack(-1);
-				Event.RaiseEvent(new SelectTrackEvent(newTrack, false));
+				aox.RaiseEvent(new SelectTrackEvent(newTrack, false));
 			});
-			nextBiomeButton.onClick.AddListener(() => { Event.RaiseEvent(new SelectBiomeEvent(1)); });
-			prevBiomeButton.onClick.AddListener(() => { Event.RaiseEvent(new SelectBiomeEvent(-1)); });
+			nextBiomeButton.onClick.AddListener(() => { aox.RaiseEvent(new SelectBiomeEvent(1)); });
+			prevBiomeButton.onClick.AddListener(() => { aox.RaiseEvent(new SelectBiomeEvent(-1)); });
 		}
 
 		public async UniTask Flow()
@@ -104,7 +104,7 @@ namespace DRIVE.UI.Windows
 			InitializeHandlers(el);
 			InitializeDriveButton();
 
-			await Event.RunLoop(el);
+			await aox.RunLoop(el);
 			{
 				CarPreviewRenderManager.Get.SetActiveCar(false);
 				// On exit, a locked biome is swapped for the first unlocked one, so later screens
@@ -127,7 +127,7 @@ namespace DRIVE.UI.Windows
 				hidingAnimators = true;
 				map3DAnimator.Hide();
 				pins3DAnimator.Hide();
-				Hide(force: true);
+				Hide(playTransition: false);
 			}
 		}
 
@@ -246,11 +246,11 @@ namespace DRIVE.UI.Windows
 			{
 				// Both branches raise the same event. Only the label differs, and the lock check
 				// happens in the PlayQuickRace handler.
-				BottomBar.southButton.Init(() => { Event.RaiseEvent(new PlayQuickRace()); }, "button.locked", interactable: true);
+				BottomBar.southButton.Init(() => { aox.RaiseEvent(new PlayQuickRace()); }, "button.locked", interactable: true);
 			}
 			else
 			{
-				BottomBar.southButton.Init(() => { Event.RaiseEvent(new PlayQuickRace()); }, "button.drive", interactable: true);
+				BottomBar.southButton.Init(() => { aox.RaiseEvent(new PlayQuickRace()); }, "button.drive", interactable: true);
 			}
 		}
 

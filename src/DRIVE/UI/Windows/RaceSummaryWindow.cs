@@ -129,7 +129,7 @@ namespace DRIVE.UI.Windows
             await UniTask.Yield(PlayerLoopTiming.LastPostLateUpdate);
             InitializeSelectButton();
 
-            await controller.RunLoop(eventLoop);
+            await aox.RunLoop(eventLoop);
             
             CarPreviewRenderManager.Get.CustomUpdateLookAt(CarPreviewCameraPositionType.Front, true);
 
@@ -166,11 +166,11 @@ namespace DRIVE.UI.Windows
                     if (!this.isPlayingCareer)
                     {
                         UIManager.Get.CloseUntil<GarageWindow>();
-                        controller.CancelLoopStack(ScreenSingleton<GarageWindow, VoidC>.Get);
+                        aox.CancelLoopStack(ScreenSingleton<GarageWindow, VoidC>.Get);
                     }
                     else
                     {
-                        controller.CancelLatestLoop();
+                        aox.CancelLatestLoop();
                     }
                 }
                 else
@@ -179,7 +179,7 @@ namespace DRIVE.UI.Windows
                 }
 
                 if (isPlayingCareer)
-                    controller.CancelLatestLoop();
+                    aox.CancelLatestLoop();
             });
         }
 
@@ -211,7 +211,7 @@ namespace DRIVE.UI.Windows
 
         private void InitializeSelectButton()
         {
-            this.BottomBar.southButton.Init(() => { controller.RaiseEvent(new ShowFinalScreen()); }, "button.continue");
+            this.BottomBar.southButton.Init(() => { aox.RaiseEvent(new ShowFinalScreen()); }, "button.continue");
         }
 
         public override async void OnShow(bool playTransition)

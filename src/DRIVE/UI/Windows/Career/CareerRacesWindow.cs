@@ -404,7 +404,7 @@ namespace DRIVE.UI.Windows.Career {
             BottomBar.southButton.Init(() => {
                 if (leftPage.pageIndex == detailsPage.pageIndex || rightPage.pageIndex == detailsPage.pageIndex) {
                     if (!detailsPage.completed && detailsPage.available) {
-                        IEventBus.I.RaiseEvent(new ChooseRaceEvent(playableRacePageDetails));
+                        aox.RaiseEvent(new ChooseRaceEvent(playableRacePageDetails));
                     }
                 }
                 else {
@@ -585,7 +585,7 @@ namespace DRIVE.UI.Windows.Career {
                 numberOfPagesRequired = playablePageDetails.pageIndex - 1;
             }
             
-            IEventBus.I.RaiseEvent(new FlipToPageEvent(numberOfPagesRequired));
+            aox.RaiseEvent(new FlipToPageEvent(numberOfPagesRequired));
         }
 
         /// <summary>
@@ -605,7 +605,7 @@ namespace DRIVE.UI.Windows.Career {
             else {
                 numberOfPagesRequired = playablePageDetails.pageIndex - 1;
             }
-            IEventBus.I.EnqueueEvent(new FlipToPageEvent(numberOfPagesRequired));
+            aox.EnqueueEvent(new FlipToPageEvent(numberOfPagesRequired));
         }
     }
 }

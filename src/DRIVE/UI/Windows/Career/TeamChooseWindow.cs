@@ -61,11 +61,11 @@ namespace DRIVE.UI.Windows.Career
         {
             nextTeamButton.onClick.AddListener(delegate
             {
-                controller.RaiseEvent(new TeamChooseWindow.ChangeTeamEvent(1));
+                aox.RaiseEvent(new TeamChooseWindow.ChangeTeamEvent(1));
             });
             prevTeamButton.onClick.AddListener(delegate
             {
-                controller.RaiseEvent(new TeamChooseWindow.ChangeTeamEvent(-1));
+                aox.RaiseEvent(new TeamChooseWindow.ChangeTeamEvent(-1));
             });
         }
 
@@ -83,7 +83,7 @@ namespace DRIVE.UI.Windows.Career
             EventLoop eventLoop = new EventLoop("Team Choose Window", this);
             // The loop starts before the tutorial popup and its handlers are added afterwards, so
             // team events are only handled once the tutorial finishes.
-            UniTask loopTask = controller.RunLoop(eventLoop);
+            UniTask loopTask = aox.RunLoop(eventLoop);
             await ScreenSingleton<TutorialChooseTeamPopup, VoidC>.Get.Flow();
             InitializeHandlers(eventLoop);
             UpdateButtons();
@@ -124,7 +124,7 @@ namespace DRIVE.UI.Windows.Career
                     % teamSelectors.Count;
                 // Re-queued as a normal choose event, so stepping and clicking go through the same
                 // path.
-                controller.EnqueueEvent(new TeamChooseWindow.TeamChooseEvent(teamSelectors[num]));
+                aox.EnqueueEvent(new TeamChooseWindow.TeamChooseEvent(teamSelectors[num]));
             });
             eventLoop.AddHandler(async delegate(TeamChooseWindow.ShowCareerWindowEvent e)
             {
@@ -232,7 +232,7 @@ namespace DRIVE.UI.Windows.Career
                     BottomBar.southButton.Init(
                         delegate
                         {
-                            controller.RaiseEvent(new TeamChooseWindow.ShowCareerWindowEvent());
+                            aox.RaiseEvent(new TeamChooseWindow.ShowCareerWindowEvent());
                         },
                         "button.drive",
                         true);
@@ -241,7 +241,7 @@ namespace DRIVE.UI.Windows.Career
                     BottomBar.southButton.Init(
                         delegate
                         {
-                            controller.RaiseEvent(
+                            aox.RaiseEvent(
                                 new TeamChooseWindow.TeamChooseEvent(currentTeamSelectorElement));
                         },
                         "button.equip",
@@ -251,7 +251,7 @@ namespace DRIVE.UI.Windows.Career
                     BottomBar.southButton.Init(
                         delegate
                         {
-                            controller.RaiseEvent(
+                            aox.RaiseEvent(
                                 new OpenGenericPopupEvent(
                                     "popup.title.newTeamSoon",
                                     "popup.description.newTeamSoon"));

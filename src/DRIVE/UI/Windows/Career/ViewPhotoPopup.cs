@@ -49,7 +49,7 @@ namespace DRIVE.UI.Windows.Career
             Insta.Init(this);
             backButton.onClick.AddListener(delegate
             {
-                controller.RaiseEvent(new GoBackEvent());
+                aox.RaiseEvent(new GoBackEvent());
             });
         }
 
@@ -64,7 +64,7 @@ namespace DRIVE.UI.Windows.Career
             EventLoop eventLoop = new EventLoop("View Photo Popup", this);
             InitializeHandlers(eventLoop);
             AnimatePopup();
-            await controller.RunLoop(eventLoop);
+            await aox.RunLoop(eventLoop);
             Hide(true);
         }
 

@@ -89,7 +89,7 @@ namespace DRIVE.UI.Windows.Gameplay
 
                 if (MonoBehaviourSingleton<GameplayManager>.Get.RaceEnded) return;
 
-                MetaFlow.RaiseEvent(new OpenPauseMenuPopupEvent());
+                aox.RaiseEvent(new OpenPauseMenuPopupEvent());
             }, UpdateLoopType.Update, InputActionEventType.ButtonJustPressed, "Pause");
             
             pauseButton.onClick.AddListener(() =>
@@ -101,7 +101,7 @@ namespace DRIVE.UI.Windows.Gameplay
 
                 if (MonoBehaviourSingleton<GameplayManager>.Get.RaceEnded) return;
 
-                MetaFlow.RaiseEvent(new OpenPauseMenuPopupEvent());
+                aox.RaiseEvent(new OpenPauseMenuPopupEvent());
             });
         }
 
@@ -267,7 +267,7 @@ namespace DRIVE.UI.Windows.Gameplay
                 // The loop ends on retirement or in career; a forced finish outside career keeps
                 // it running after the summary.
                 if(!e.forced || isPlayingCareer)
-                    MetaFlow.CancelLatestLoop();
+                    aox.CancelLatestLoop();
 
                 // Set after the summary so Flow returns true only for a non-forced end.
                 isRetired = !e.forced;
@@ -292,7 +292,7 @@ namespace DRIVE.UI.Windows.Gameplay
                 }
             });
 
-            var loop = MetaFlow.RunLoop(eventLoop);
+            var loop = aox.RunLoop(eventLoop);
             await loop;
 
             return isRetired;
@@ -328,7 +328,7 @@ namespace DRIVE.UI.Windows.Gameplay
                 await PausePopup.Get.Flow();
                 // The pause popup can retire the player; in career that ends the race loop.
                 if(isRetired && isPlayingCareer)
-                    MetaFlow.CancelLatestLoop();
+                    aox.CancelLatestLoop();
             });
         }
 
