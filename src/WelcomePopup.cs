@@ -1,6 +1,6 @@
 using DG.Tweening;
 using Cysharp.Threading.Tasks;
-using DRIVE.PhotoMode.Utils.TextSlider;
+using DRIVE.PhotoMode.Utils;
 using DRIVE.UI.Buttons.Core;
 using DRIVE.UI.Navigation.Glyphs.Core;
 using DRIVE.UI.Navigation.Glyphs.Core.Enums;

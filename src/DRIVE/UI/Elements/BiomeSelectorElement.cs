@@ -58,7 +58,7 @@ namespace DRIVE.UI.Elements
 
                     // A selected biome that is still locked shows the selected and lock overlays
                     // together.
-                    if(currentBiomeConfig.status == BiomesManager.BiomeStatus.Locked)
+                    if(currentBiomeConfig.status == BiomesManager.StageStatus.Locked)
                     {
                         lockedContent.SetActive(true);
                     }

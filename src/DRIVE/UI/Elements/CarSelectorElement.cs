@@ -2,7 +2,7 @@ using DG.Tweening;
 using DRIVE.CarSetups.Presets;
 using DRIVE.Managers;
 using DRIVE.Metagame.Core;
-using DRIVE.UI.Windows.GarageWindow;
+using static DRIVE.UI.Windows.GarageWindow;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -4,8 +4,9 @@ using DRIVE.CarSetups.Dirt;
 using DRIVE.Managers;
 using DRIVE.Metagame.Core;
 using DRIVE.Metagame.Events;
+using DRIVE.UI.Core;
 using DRIVE.UI.Loading;
-using DRIVE.UI.Windows.GarageWindow;
+using DRIVE.UI.Windows;
 using DRIVE.Utils;
 using DRIVE.Utils.Extensions;
 using TMPro;
@@ -104,7 +105,7 @@ namespace DRIVE.UI.Popups
                     // The popup's loop is closed first. The class change event is then queued
                     // rather than raised, so it runs after the popup is gone.
                     aox.RaiseEvent(new GoBackEvent());
-                    aox.EnqueueEvent(new GarageWindow.ChangeCarClassEvent());
+                    aox.EnqueueEvent(new GarageWindow.ChangeCarClassEvent(0));
 
                 });
                 
@@ -117,7 +118,7 @@ namespace DRIVE.UI.Popups
                         carPartDefinition.Purchase(purchase: true);
 
                     aox.RaiseEvent(new GoBackEvent());
-                    aox.EnqueueEvent(new GarageWindow.ChangeCarClassEvent());
+                    aox.EnqueueEvent(new GarageWindow.ChangeCarClassEvent(0));
                 });
             }
         }

@@ -31,6 +31,7 @@ using DRIVE.SaveSystem.Core;
 using DRIVE.StoreSDKWrapper;
 using DRIVE.StoreSDKWrapper.Core;
 using DRIVE.TrackPaths.Configs;
+using DRIVE.UI.Core;
 using DRIVE.UI.Elements;
 using DRIVE.UI.Elements.Notifications;
 using DRIVE.UI.Elements.TasksPanel;

@@ -270,7 +270,7 @@ namespace DRIVE.UI.Windows {
             });
 
             eventLoop.AddHandler<OpenGenericPopupEvent>(async e => {
-                await GenericPopup.Get.Flow(e.title, e.description);
+                await GenericPopup.Get.Flow(e.title, e.description, null);
             });
         }
 

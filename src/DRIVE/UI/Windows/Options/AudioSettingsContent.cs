@@ -1,5 +1,5 @@
 using DRIVE.Managers;
-using DRIVE.PhotoMode.Utils.TextSlider;
+using static DRIVE.PhotoMode.Utils.TextSlider;
 using DRIVE.Utils;
 using DRIVE.Utils.Extensions;
 using UnityEngine;

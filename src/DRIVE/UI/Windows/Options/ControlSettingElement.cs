@@ -3,6 +3,7 @@ using DRIVE.UI.Navigation;
 using DRIVE.UI.Windows.Options.Remapping;
 using DRIVE.Utils.Extensions;
 using Rewired;
+using Controller = Rewired.Controller;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;

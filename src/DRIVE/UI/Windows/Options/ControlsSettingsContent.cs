@@ -1,5 +1,5 @@
 using DRIVE.Metagame.Core;
-using DRIVE.PhotoMode.Utils.TextSlider;
+using static DRIVE.PhotoMode.Utils.TextSlider;
 using DRIVE.UI.Navigation;
 using DRIVE.UI.Navigation.Glyphs.Controllers;
 using DRIVE.UI.Navigation.Glyphs.Core;

@@ -1,4 +1,4 @@
-using DRIVE.PhotoMode.Utils.TextSlider;
+using static DRIVE.PhotoMode.Utils.TextSlider;
 using DRIVE.Utils;
 using DRIVE.Utils.Extensions;
 using System.Collections.Generic;

@@ -1,6 +1,6 @@
 using DRIVE.Metagame.Core;
 using DRIVE.PhotoMode.Utils;
-using DRIVE.PhotoMode.Utils.TextSlider;
+using static DRIVE.PhotoMode.Utils.TextSlider;
 using DRIVE.Rally.Camera;
 using DRIVE.Rally.Input;
 using DRIVE.Rally.Managers;

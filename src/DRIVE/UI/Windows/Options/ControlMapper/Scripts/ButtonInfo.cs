@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using Rewired.UI.ControlMapper;
 
 namespace DRIVE.UI.Windows.Options.ControlMapper.Scripts
 {
