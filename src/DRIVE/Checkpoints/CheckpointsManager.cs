@@ -19,7 +19,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Localization;
 using UnityEngine.Rendering;
-using UnityEngine.Rendering.PostProcessing;
 using Random = UnityEngine.Random;
 
 namespace DRIVE.Checkpoints {

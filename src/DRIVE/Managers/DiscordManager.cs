@@ -12,7 +12,6 @@ using QFSW.QC;
 using UnityEngine;
 using UnityEngine.Networking;
 using DRIVE.Utils;
-using UnityEngine.Video;
 using Cysharp.Threading.Tasks;
 
 namespace DRIVE.Managers

@@ -14,7 +14,6 @@ using UnityEngine;
 using UnityEngine.Rendering;
 using UnityEngine.UI;
 
-using VHSPostProcessEffect;
 using DRIVE.InputSystem.Core;
 using Rewired;
 

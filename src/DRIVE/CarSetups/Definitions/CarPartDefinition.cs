@@ -14,7 +14,6 @@ using MoreMountains.Feedbacks;
 using NWH.WheelController;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
-using UnityEngine.Assertions;
 using IDFactory = DRIVE.Utils.IDFactory;
 
 namespace DRIVE.CarSetups.Definitions

@@ -1,7 +1,6 @@
 using Cysharp.Threading.Tasks;
 using DRIVE.UI.Windows.Career.Logbook.Pages.Controllers;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.UI;
 
 namespace DRIVE.UI.Windows.Career.Logbook.Pages
