@@ -1,4 +1,3 @@
-using BasicSpline;
 using UnityEngine;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using NWH.VehiclePhysics2;
 using NWH.WheelController3D;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using GeNa.Core;
-using GeNa.Extensions;
-using GeNa.Utils;
 using Unity.VisualScripting;
 using UnityEngine;
 

@@ -11,7 +11,6 @@ using DRIVE.PlayFab.Utils;
 using DRIVE.Rally.Car;
 using DRIVE.Utils;
 using MoreMountains.Feedbacks;
-using NWH.WheelController;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.Assertions;

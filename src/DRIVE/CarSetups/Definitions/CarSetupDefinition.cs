@@ -12,7 +12,6 @@ using DRIVE.Rally.Camera;
 using DRIVE.Rally.Car;
 using DRIVE.Utils;
 using DRIVE.Utils.Attributes;
-using NWH.WheelController;
 using Sirenix.OdinInspector;
 using Sirenix.Serialization;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using DRIVE.Rally.Sound;
-using RVP;
 using UnityEngine;
 
 namespace DRIVE.Rally.Car

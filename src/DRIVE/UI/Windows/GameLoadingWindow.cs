@@ -48,7 +48,6 @@ using DRIVE.UI.Windows.QuickRace;
 using DRIVE.UI.Windows.VinyleDesigner;
 using DRIVE.UI.Windows.VinyleDesigner.Core;
 using DRIVE.UI.Windows.VinyleDesigner.Wrappers;
-using NWH.VehiclePhysics;
 using Rewired;
 using UnityEngine;
 using UnityEngine.Localization;
