@@ -17,4 +17,11 @@ namespace UnityEngine
     {
         public Mesh sharedMesh { get; set; }
     }
+
+    /// <summary>The colliders that GameObject.CreatePrimitive adds.</summary>
+    public partial class BoxCollider : Collider { }
+
+    public partial class SphereCollider : Collider { }
+
+    public partial class CapsuleCollider : Collider { }
 }
