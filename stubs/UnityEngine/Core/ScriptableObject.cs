@@ -1,6 +1,7 @@
 // Stand-in for Unity's UnityEngine.ScriptableObject: a data asset. CreateInstance runs its
 // Awake and OnEnable messages, as Unity does.
 using System;
+using System.Linq;
 using UnityEngine.StandIn;
 
 namespace UnityEngine
@@ -9,6 +10,21 @@ namespace UnityEngine
     public partial class ScriptableObject : Object
     {
         public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
+
+        /// <summary>By class name, searched in the loaded assemblies; null (with an error) when no
+        /// ScriptableObject class has that name.</summary>
+        public static ScriptableObject CreateInstance(string className)
+        {
+            var type = AppDomain.CurrentDomain.GetAssemblies()
+                .SelectMany(a => a.GetTypes())
+                .FirstOrDefault(t => t.Name == className && typeof(ScriptableObject).IsAssignableFrom(t) && !t.IsAbstract);
+            if (type == null)
+            {
+                Debug.LogError($"Instance of {className} couldn't be created because there is no script with that name.");
+                return null;
+            }
+            return CreateInstance(type);
+        }
 
         public static ScriptableObject CreateInstance(Type type)
         {
