@@ -4,7 +4,6 @@ using DRIVE.PhotoMode.Utils;
 using DRIVE.UI.Buttons.Core;
 using DRIVE.UI.Navigation.Glyphs.Core;
 using DRIVE.UI.Navigation.Glyphs.Core.Enums;
-using DRIVE.UI.Navigation.Viewers;
 using DRIVE.UI.Windows.Options;
 using DRIVE.Utils.Extensions;
 using UnityEngine;
@@ -21,8 +20,6 @@ using DRIVE.Utils;
 using DRIVE.UI.Core;
 using DRIVE.Metagame.Core;
 using DRIVE.Metagame.Events;
-using DRIVE.UI.Windows.Results;
-using DRIVE.Metagame.Achievements;
 
 
 public class WelcomePopup : ScreenSingleton<WelcomePopup, VoidC>

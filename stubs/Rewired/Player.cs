@@ -175,6 +175,14 @@ namespace Rewired
                     }
                 }
 
+                /// <summary>The player's bindings of that action on that controller, map by map in
+                /// the player's order; those of disabled maps too unless skipDisabledMaps.</summary>
+                public IEnumerable<ActionElementMap> ElementMapsWithAction(Controller controller, int actionId, bool skipDisabledMaps)
+                {
+                    return player.maps.Where(m => m.controller == controller && (m.enabled || !skipDisabledMaps))
+                        .SelectMany(m => m.ElementMapsWithAction(actionId)).ToList();
+                }
+
                 /// <summary>Turns on or off every map of that category, of every controller.</summary>
                 public void SetMapsEnabled(bool state, string categoryName)
                 {

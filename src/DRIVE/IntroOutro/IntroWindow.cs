@@ -16,7 +16,6 @@ using DRIVE.Rally.Managers;
 using DRIVE.TrackPaths.Configs;
 using DRIVE.UI.Core;
 using DRIVE.UI.Navigation.Glyphs.Core;
-using DRIVE.UI.Utils.Attributes;
 using DRIVE.UI.Windows;
 using DRIVE.UI.Windows.Gameplay;
 using DRIVE.Utils;

@@ -3,21 +3,14 @@ using System.Linq;
 
 using DG.Tweening;
 
-using DRIVE.InputSystem;
-using DRIVE.Managers.Tips;
-using DRIVE.Misc;
 using DRIVE.UI.Core;
 using DRIVE.Utils;
-using QFSW.QC;
-using I2.Loc;
 using UnityEngine;
 using UnityEngine.Rendering;
 using UnityEngine.UI;
 
-using DRIVE.InputSystem.Core;
 using Rewired;
 
-using BayatGames.SaveGameFree.Examples;
 
 namespace DRIVE.Managers
 {

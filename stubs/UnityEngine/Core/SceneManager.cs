@@ -93,6 +93,9 @@ namespace UnityEngine.SceneManagement
 
         public static AsyncOperation UnloadSceneAsync(string sceneName) => UnloadSceneAsync(GetSceneByName(sceneName));
 
+        public static AsyncOperation UnloadSceneAsync(string sceneName, UnloadSceneOptions options)
+            => UnloadSceneAsync(GetSceneByName(sceneName), options);
+
         public static AsyncOperation UnloadSceneAsync(Scene scene, UnloadSceneOptions options = UnloadSceneOptions.None)
         {
             if (!scene.isLoaded) return null;

@@ -54,6 +54,9 @@ namespace UnityEngine
         public static void SetResolution(int width, int height, bool fullscreen)
             => SetResolution(width, height, fullscreen ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed);
 
+        public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate)
+            => SetResolution(width, height, fullscreen ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed, preferredRefreshRate);
+
         public static void SetResolution(int width, int height, FullScreenMode fullscreenMode)
             => SetResolution(width, height, fullscreenMode, currentResolution.refreshRateRatio);
 

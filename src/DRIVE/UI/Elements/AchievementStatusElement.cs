@@ -1,4 +1,3 @@
-using DRIVE.Localization;
 using DRIVE.Metagame.Core;
 using DRIVE.Metagame.Events;
 using DRIVE.Managers;

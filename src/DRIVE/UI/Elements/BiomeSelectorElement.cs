@@ -1,5 +1,4 @@
 using DG.Tweening;
-using DRIVE.Localization;
 using DRIVE.Metagame.Core;
 using DRIVE.Metagame.Events;
 using DRIVE.Managers;

@@ -25,7 +25,7 @@ namespace DRIVE.UI.Elements {
             carStatElements[0].UpdateElement("car.stat.drivetrain", drivetrainString);
 
             var carTorque = physics.carPhysicsSetup.torque;
-            var carRPM = physics.gearboxSetup.maxEngineRPM;
+            float carRPM = physics.gearboxSetup.maxEngineRPM;
 
             // Power is shown at a per-class fraction of max RPM; classes not listed use 0.6.
             switch (carPresetConfig.classType)

@@ -1,11 +1,9 @@
 using Cysharp.Threading.Tasks;
 using UnityEngine.Localization;
-using DRIVE.CarSetups.Dirt;
 using DRIVE.Managers;
 using DRIVE.Metagame.Core;
 using DRIVE.Metagame.Events;
 using DRIVE.UI.Core;
-using DRIVE.UI.Loading;
 using DRIVE.UI.Windows;
 using DRIVE.Utils;
 using DRIVE.Utils.Extensions;

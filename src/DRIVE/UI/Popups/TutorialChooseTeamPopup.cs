@@ -2,8 +2,6 @@ using Cysharp.Threading.Tasks;
 using DRIVE.Metagame.Core;
 using DRIVE.Metagame.Events;
 using DRIVE.UI.Core;
-using DRIVE.UI.Loading;
-using DRIVE.UI.Windows.TeamSelectionWindow;
 using DRIVE.Utils;
 using DRIVE.Utils.Extensions;
 using TMPro;

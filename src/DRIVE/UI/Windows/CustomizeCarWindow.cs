@@ -6,8 +6,6 @@ using DG.Tweening;
 using DRIVE.CarSetups.Core;
 using DRIVE.CarSetups.Definitions;
 using DRIVE.CarSetups.Presets;
-using DRIVE.CarSetups.StatSystem.Data;
-using DRIVE.CarSetups.StatSystem.Stats;
 using DRIVE.Managers;
 using DRIVE.Metagame.Core;
 using DRIVE.Metagame.Events;

@@ -13,8 +13,6 @@ using DRIVE.PlayFab.Core;
 using DRIVE.PlayFab.Services.Authentication;
 using DRIVE.PlayFab.Services.Leaderboards;
 using DRIVE.UI.Core;
-using DRIVE.UI.Navigation.Input;
-using DRIVE.UI.Utils;
 using DRIVE.UI.Windows.Career.Logbook.Leaderboards;
 using DRIVE.UI.Windows.FinalScreen;
 using DRIVE.UI.Windows.Gameplay;
@@ -25,7 +23,6 @@ using Sirenix.Utilities;
 using UnityEngine;
 using UnityEngine.Localization;
 using UnityEngine.SceneManagement;
-using UW.NavigationSystem;
 
 #endregion
 

@@ -9,20 +9,16 @@ using DRIVE.CarSetups.Presets;
 using DRIVE.Managers;
 using DRIVE.Metagame.Core;
 using DRIVE.Metagame.Events;
-using DRIVE.Metagame.Localization;
 using DRIVE.UI.Core;
 using DRIVE.UI.Elements;
 using DRIVE.UI.Popups;
 using DRIVE.UI.Windows.Career.Logbook.Elements;
-using DRIVE.UI.Windows.Chapters;
 using DRIVE.Utils;
 using DRIVE.Utils.Extensions;
-using DRIVE.Utils.Saving;
 using DRIVE.Utils.UI;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using Window = DRIVE.Metagame.Core.Window;
 
 namespace DRIVE.UI.Windows {
     /// <summary>

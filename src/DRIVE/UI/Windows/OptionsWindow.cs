@@ -10,6 +10,7 @@ using DRIVE.UI.Popups;
 using DRIVE.UI.Windows.Options;
 using DRIVE.Utils;
 using Rewired;
+using Controller = DRIVE.Metagame.Core.Controller;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;

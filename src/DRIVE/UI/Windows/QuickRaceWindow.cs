@@ -20,9 +20,7 @@ namespace DRIVE.UI.Windows
 	using UnityEngine.UI;
 	using Utils;
 	using Utils.UI;
-	using Debug = Utils.Debug;
 	using Random = UnityEngine.Random;
-	using Release = Utils.Release;
 
 	/// <summary>
 	/// Full-screen window driving the race-setup map: biome and track selection, leaderboard access

@@ -171,10 +171,10 @@ namespace DRIVE.UI.Windows.Career {
 
             // The code below runs once the loop ends. It relies on playableRacePageDetails having
             // been set by RefreshUI.
-            UniTask eventLoopTask = eventLoop.RunLoop();
+            UniTask eventLoopTask = aox.RunLoop(eventLoop);
             await eventLoopTask;
             
-            carKeysElement.Reset();
+            carKeysElement.Reset(true);
             carHolderElement.InitFromCarSetup(playableRacePageDetails.race.raceCarSetup, playableRacePageDetails.raceClass.classType);
             carKeysBackgroundElement.SetVisuals(playableRacePageDetails.race.raceCarSetup.iconColor, playableRacePageDetails.raceClass.classType);
             HomeWindow.Get.UpdateArtController();
@@ -190,7 +190,7 @@ namespace DRIVE.UI.Windows.Career {
             eventLoop.AddHandler<FlipToPageEvent>(async e => {
                 if (e.nextLeftPage < 0 || e.nextLeftPage >= pagesController.pageDetails.Count) return;
 
-                carKeysElement.Reset();
+                carKeysElement.Reset(true);
                 // The old pair is kept because the flip animation still draws one of the old
                 // pages. Both old pages are released only after the animation ends.
                 var oldPages = (leftPage, rightPage);
@@ -365,7 +365,7 @@ namespace DRIVE.UI.Windows.Career {
         void DisableButtons() {
             BottomBar.southButton.Disable();
             TopBar.eastButton.Disable();
-            carKeysElement.Reset();
+            carKeysElement.Reset(true);
             RewiredGlyphManager.Get.InputModule.submitButton = "Submit";
         }
 
@@ -467,7 +467,7 @@ namespace DRIVE.UI.Windows.Career {
         void InitClassSelectors() {
             List<RaceClassDefinition> raceClassesDefinitions = selectedTeamDefinition.raceClasses;
             for (int i = 0; i < raceClassesDefinitions.Count; i++) {
-                classSelectors[i].Init(raceClassesDefinitions[i], selectedTeamDefinition);
+                classSelectors[i].Init(raceClassesDefinitions[i], selectedTeamDefinition, false);
             }
 
             currentPageClass = classSelectors.FirstOrDefault(c => c.raceClassDefinition.id == CareerManager.Get.LatestSelectedRaceClass.id);

@@ -1,4 +1,3 @@
-using DRIVE.Savables;
 using DRIVE.UI.Windows.Career.Logbook.Leaderboards;
 using DRIVE.Utils;
 using Sirenix.Serialization;

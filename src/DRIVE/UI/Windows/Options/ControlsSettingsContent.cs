@@ -1,7 +1,6 @@
 using DRIVE.Metagame.Core;
 using static DRIVE.PhotoMode.Utils.TextSlider;
 using DRIVE.UI.Navigation;
-using DRIVE.UI.Navigation.Glyphs.Controllers;
 using DRIVE.UI.Navigation.Glyphs.Core;
 using DRIVE.UI.Windows.Options.Remapping;
 using System.Collections.Generic;

@@ -5,7 +5,6 @@ using DRIVE.Rally.Camera;
 using DRIVE.Rally.Input;
 using DRIVE.Rally.Managers;
 using DRIVE.UI.Navigation.Glyphs.Core;
-using DRIVE.UI.Navigation.Shortcuts;
 using DRIVE.UI.Windows.Gameplay;
 using DRIVE.Utils;
 using DRIVE.Utils.Extensions;

@@ -9,8 +9,6 @@ using DRIVE.UI.Windows.Career.Logbook.Pages.Controllers;
 using DRIVE.UI.Windows.Career.Logbook.Pages.Data;
 using DRIVE.UI.Windows.Career.Logbook.PagePooling;
 using DRIVE.Utils;
-using DRIVE.Localization;
-using DRIVE.Localization.Entries;
 using TMPro;
 using UnityEngine;
 

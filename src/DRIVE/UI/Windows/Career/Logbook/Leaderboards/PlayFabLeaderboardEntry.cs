@@ -1,7 +1,6 @@
 using System;
 using DRIVE.Managers;
 using DRIVE.PlayFab.Services.Leaderboards;
-using DRIVE.PlayFab.Services.PlayerData;
 using DRIVE.Utils;
 using DRIVE.Utils.Extensions;
 using UnityEngine;
