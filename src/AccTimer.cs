@@ -21,6 +21,7 @@ public class AccTimer : MonoBehaviour
     /// Call while the car is standing still. Restarting also stops a running quarter-mile
     /// measurement.
     /// </summary>
+    [ContextMenu("StartTimer")]
     public void StartTimer()
     {
         StopAllCoroutines();

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using DRIVE.Career;
 using NWH.WheelController3D;
 using UnityEngine;
 

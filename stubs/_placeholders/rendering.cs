@@ -7,9 +7,4 @@ namespace UnityEngine
     public partial class SphereCollider : Collider { }
     public partial class CapsuleCollider : Collider { }
     public partial class MeshCollider : Collider { }
-
-    public partial struct Ray
-    {
-        public Ray(Vector3 origin, Vector3 direction) { }
-    }
 }
