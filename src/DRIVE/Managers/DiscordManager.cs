@@ -8,7 +8,6 @@ using DRIVE.PlayFab.Core;
 using DRIVE.PlayFab.Services.Cache;
 using DRIVE.PlayFab.Services.Authentication;
 using DG.Tweening;
-using QFSW.QC;
 using UnityEngine;
 using UnityEngine.Networking;
 using DRIVE.Utils;

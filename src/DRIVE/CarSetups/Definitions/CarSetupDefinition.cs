@@ -11,7 +11,6 @@ using DRIVE.PlayFab.Services.Inventory;
 using DRIVE.Rally.Camera;
 using DRIVE.Rally.Car;
 using DRIVE.Utils;
-using DRIVE.Utils.Attributes;
 using Sirenix.OdinInspector;
 using Sirenix.Serialization;
 using UnityEngine;

@@ -3,7 +3,6 @@ using System.Linq;
 using DRIVE.UI.Windows.Career;
 using DRIVE.UI.Windows.Career.Definitions;
 using DRIVE.UI.Windows.Career.Logbook.Leaderboards;
-using DRIVE.UI.Windows.Career.Shop;
 
 namespace DRIVE.SaveSystem.Data
 {

@@ -7,7 +7,6 @@ using DRIVE.CarSetups.Core;
 using DRIVE.CarSetups.Definitions;
 using DRIVE.CarSetups.Presets;
 using DRIVE.Managers;
-using DRIVE.Metagame.PlayerCareer;
 using DRIVE.PlayFab.Core;
 using DRIVE.PlayFab.Services.Cache;
 using DRIVE.PlayFab.Services.Profile;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using DRIVE.CarSetups.Core;
-using DRIVE.Database;
 using UnityEngine;
 
 namespace DRIVE.UI.Windows.Career.Definitions
