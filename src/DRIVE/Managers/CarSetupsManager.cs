@@ -73,7 +73,7 @@ namespace DRIVE.Managers
             
             // Availability checks run concurrently, so carPartTypes fills in completion order;
             // unavailable types are skipped, and the bool results are discarded.
-            await UniTask.WhenAll(carPartTypeRefs.Select(async carPartTypeRef =>
+            await UniTask.WhenAll(carPartTypeRefs.Select(async UniTask<bool> (carPartTypeRef) =>
             {
                 var isAvailable = await carPartTypeRef.IsAvailable();
                 if (!isAvailable)
