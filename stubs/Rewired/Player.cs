@@ -21,6 +21,7 @@ namespace Rewired
 
         private readonly List<Registration> registrations = new List<Registration>();
         private readonly List<ControllerMap> maps = new List<ControllerMap>();
+        private readonly Dictionary<int, float> vibration = new Dictionary<int, float>();
 
         internal Player(int id)
         {
@@ -57,6 +58,13 @@ namespace Rewired
         public float GetAxisRaw(string actionName) => GetAxisRaw(ActionId(actionName));
 
         public float GetAxisRaw(int actionId) => Value(actionId, 0);
+
+        /// <summary>Sets a rumble motor of the player's joysticks (0..1). There are no joysticks
+        /// here, so the level is only held.</summary>
+        public void SetVibration(int motorIndex, float motorLevel)
+        {
+            vibration[motorIndex] = Mathf.Clamp01(motorLevel);
+        }
 
         /// <summary>Calls the callback at the start of each frame's Update in which the event
         /// happens to the action.</summary>

@@ -1,6 +1,5 @@
 using DRIVE.Copilot;
 using DRIVE.Rally.Managers;
-using DRIVE.Rally.VO;
 using DRIVE.Utils;
 using Unity.Collections;
 using UnityEngine;

@@ -5,7 +5,6 @@ using DRIVE.Managers;
 using DRIVE.Metagame.Core;
 using DRIVE.Metagame.Events;
 using DRIVE.Metagame.Events.Gameplay;
-using DRIVE.Rally.Config;
 using DRIVE.Rally.Managers;
 using DRIVE.StoreSDKWrapper;
 using DRIVE.TrackPaths.Configs;

@@ -117,7 +117,7 @@ namespace DRIVE.Checkpoints {
             CheckpointsManager.Get.StopTimer(false);
             CareerManager.Get.AddTrackFinalLineTime(CheckpointsManager.Get.CheckpointTimer);
             CheckpointsManager.Get.ResetCheckpointTimer();
-            GameplayManager.Get.MuteSfxAndVoiceOvers(true);
+            GameplayManager.Get.MuteSfxAndVoiceOvers(true, true);
             GameplayManager.Get.CurrentCarController.HandleWheelSounds(true);
 
             await Show();

@@ -9,8 +9,6 @@ using DRIVE.UI.Core;
 using DRIVE.Utils;
 using DRIVE.Metagame;
 using DRIVE.Rally.Managers;
-using DRIVE.StoreSDKWrapper.Configs;
-using DRIVE.UI.Windows.Profile;
 using DRIVE.UI.Navigation.Glyphs.Core;
 using UnityEngine.EventSystems;
 using System.IO;

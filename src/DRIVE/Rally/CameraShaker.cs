@@ -1,4 +1,5 @@
 using System.Collections;
+using DRIVE.Rally.Car;
 using DRIVE.Rally.Managers;
 using DRIVE.Utils;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using GeNa.Core;
-using Unity.VisualScripting;
 using UnityEngine;
 
 namespace DRIVE.TrackPaths

@@ -1,4 +1,3 @@
-using DRIVE.Rally.Sound;
 using UnityEngine;
 
 namespace DRIVE.Rally.Car

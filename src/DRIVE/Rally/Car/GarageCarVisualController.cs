@@ -1,13 +1,10 @@
 using Cysharp.Threading.Tasks;
 using DRIVE.CarSetups.Core;
-using DRIVE.CarSetups.CP;
-using DRIVE.CarSetups.PartsSystem;
 using DRIVE.CarSetups.Presets;
 using DRIVE.Car;
 using DRIVE.UI.Windows.Garage;
 using NWH.WheelController3D;
 using UnityEngine;
-using Utils = DRIVE.CarSetups.Utils.Utils;
 
 namespace DRIVE.Rally.Car
 {

@@ -6,7 +6,6 @@ using DRIVE.PlayFab.Services.Authentication;
 using DRIVE.PlayFab.Services.Cache;
 using DRIVE.PlayFab.Services.Replays;
 using DRIVE.Rally.Managers;
-using DRIVE.Rally.Utils;
 using DRIVE.Utils;
 using UltimateReplay.Storage;
 using UnityEngine;

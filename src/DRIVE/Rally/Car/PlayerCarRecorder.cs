@@ -1,14 +1,11 @@
 using System;
 using System.IO;
 using DRIVE.Managers;
-using DRIVE.NPCController;
-using DRIVE.NPCSystem;
 using DRIVE.PlayFab.Core;
 using DRIVE.PlayFab.Services.Authentication;
 using DRIVE.PlayFab.Services.Replays;
 using DRIVE.TrackPaths.Configs;
 using DRIVE.Utils;
-using DRIVE.WheelsClinder;
 using UltimateReplay;
 using UltimateReplay.Storage;
 using UnityEngine;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Cysharp.Threading.Tasks;
-using DRIVE.Channels;
 using DRIVE.CarSetups;
 using DRIVE.CarSetups.Definitions;
 using DRIVE.CarSetups.Presets;
@@ -15,7 +14,6 @@ using DRIVE.Pacenotes;
 using DRIVE.Rally.Camera;
 using DRIVE.Rally.Car;
 using DRIVE.Rally.Input;
-using DRIVE.Station;
 using DRIVE.TrackPaths;
 using DRIVE.TrackPaths.Configs;
 using DRIVE.UI.Core;
@@ -309,7 +307,7 @@ namespace DRIVE.Rally.Managers
                     wrongWayTime = Time.time;
                     
                     FindObjectOfType<CopilotController>()
-                        .PlayReaction(VoiceOverTypeEnum.WrongWay);
+                        .PlayReaction(VoiceOverTypeEnum.WrongWay, 15);
 
                     if (ScreenSingleton<GameplayWindow, VoidC>.Get.Visible)
                     {
@@ -343,7 +341,7 @@ namespace DRIVE.Rally.Managers
             {
                 timeAwayFromRoad += Time.deltaTime;
                 FindObjectOfType<CopilotController>()
-                    .PlayReaction(VoiceOverTypeEnum.OffRoad);
+                    .PlayReaction(VoiceOverTypeEnum.OffRoad, 15);
             }
             else
                 timeAwayFromRoad = 0;

@@ -37,7 +37,7 @@ namespace DRIVE.TrackPaths.Utils
                     if (i > 0 && i < nodes.Count - 1)
                     {
                         forward = TrackPathUtils
-                            .GetSample(ref spline, nodes[i].ID, nodes[i + 1].ID).Forward;
+                            .GetSample(ref spline, nodes[i].ID, nodes[i + 1].ID, 0f).Forward;
                     }
 
                     var cp = new TrackPathCheckpoint()
