@@ -3,9 +3,10 @@ using UnityEngine;
 
 /// <summary>
 /// GeNa spline extension that builds a fence along its spline under fenceParent: the setup's start
-/// piece, then its fence pieces in turn, one every `spacing` metres, then its end piece, each
-/// facing along the spline. FenceSetupHelper creates it by name while a stage is edited. With
-/// updateRealtime the fence is rebuilt as soon as the extension is attached to a spline.
+/// piece, then its fence pieces in their array order, one every `spacing` metres, then its end
+/// piece, each facing along the spline. FenceSetupHelper creates it by name while a stage is
+/// edited. With updateRealtime the fence is rebuilt as soon as the extension is attached to a
+/// spline.
 /// </summary>
 public class FenceExtension : GeNaSplineExtension
 {
@@ -41,6 +42,7 @@ public class FenceExtension : GeNaSplineExtension
         var pieces = fenceSetup.fencePrefabs ?? new GameObject[0];
         float spacing = Mathf.Max(fenceSetup.spacing, 0.01f);
         int last = Mathf.FloorToInt(spline.Length / spacing);
+        int next = 0;
 
         for (int i = 0; i <= last; i++)
         {
@@ -50,7 +52,7 @@ public class FenceExtension : GeNaSplineExtension
             else if (i == last && fenceSetup.fenceEndPrefab != null)
                 prefab = fenceSetup.fenceEndPrefab;
             else if (pieces.Length > 0)
-                prefab = pieces[i % pieces.Length];
+                prefab = pieces[next++ % pieces.Length];
             else
                 continue;
 
