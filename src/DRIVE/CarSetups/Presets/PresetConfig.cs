@@ -185,7 +185,7 @@ namespace DRIVE.CarSetups.Presets
 
         public void Remove()
         {
-            var presetKey = $"{carSetupDefinition.carName.ToLower()}.{classType}";
+            var presetKey = GetLocalSaveKey();
             PlayerPrefs.DeleteKey(presetKey);
         }
         public void Equip(CarPartDefinition carPartDefinition)
@@ -275,12 +275,20 @@ namespace DRIVE.CarSetups.Presets
                 saveData = carSetupDefinition.classConfigs[classType].InitialStatus;
             }
             
-            // A saved unlock state that differs from the definition's initial one throws the whole
-            // save away and resets it to the initial status.
-            if (saveData.isUnlocked != carSetupDefinition.classConfigs[classType].InitialStatus.isUnlocked)
+            // A save that is locked while the definition starts the class unlocked is thrown away
+            // and reset to the initial status; an unlock gained since is kept.
+            if (!saveData.isUnlocked && carSetupDefinition.classConfigs[classType].InitialStatus.isUnlocked)
             {
                 saveData = carSetupDefinition.classConfigs[classType].InitialStatus;
             }
+
+            // The saved part ids are matched against the runtime parts; ids with no match are
+            // dropped, and a reset status keeps the default parts.
+            if (saveData.equippedPartsIds != null)
+                equippedParts = saveData.equippedPartsIds
+                    .Select(partId => CarSetupsManager.Get.resources.RuntimeCarParts.FirstOrDefault(p => p.ID == partId))
+                    .Where(part => part != null)
+                    .ToList();
         }
     }
 }
