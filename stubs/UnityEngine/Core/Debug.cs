@@ -29,9 +29,15 @@ namespace UnityEngine
         public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
         public static void LogErrorFormat(Object context, string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
 
-        /// <summary>The exception's type and message, and where it was thrown.</summary>
+        /// <summary>The exception's type and message, and where it was thrown; the whole trace when
+        /// the environment variable UNITY_LOG_STACKTRACES is 1.</summary>
         public static void LogException(Exception exception)
         {
+            if (Environment.GetEnvironmentVariable("UNITY_LOG_STACKTRACES") == "1")
+            {
+                Write(LogType.Exception, exception.ToString(), exception.ToString());
+                return;
+            }
             var where = exception.StackTrace?.Split('\n').FirstOrDefault()?.Trim();
             Write(LogType.Exception, $"{exception.GetType().Name}: {exception.Message}" + (where != null ? $" ({where})" : ""),
                 exception.ToString());

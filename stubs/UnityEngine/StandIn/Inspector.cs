@@ -58,8 +58,9 @@ namespace UnityEngine.StandIn
             }
             if (typeof(Component).IsAssignableFrom(type))
             {
-                if (type.IsAbstract || owner == null) return null;
-                return Placeholder(owner, fieldName, type, depth);
+                var concrete = Concrete(type);
+                if (concrete == null || owner == null) return null;
+                return Placeholder(owner, fieldName, concrete, depth);
             }
             if (typeof(ScriptableObject).IsAssignableFrom(type))
             {
@@ -88,6 +89,24 @@ namespace UnityEngine.StandIn
                 return instance;
             }
             return null;
+        }
+
+        /// <summary>The type itself, or for an abstract one (such as TMP_Text) its first concrete
+        /// subclass in the same library, nearest first.</summary>
+        private static Type Concrete(Type type)
+        {
+            if (!type.IsAbstract) return type;
+            return type.Assembly.GetTypes()
+                .Where(t => !t.IsAbstract && !t.IsGenericTypeDefinition && type.IsAssignableFrom(t))
+                .OrderBy(t => Distance(t, type)).ThenBy(t => t.Name)
+                .FirstOrDefault();
+        }
+
+        private static int Distance(Type t, Type ancestor)
+        {
+            var d = 0;
+            for (; t != null && t != ancestor; t = t.BaseType) d++;
+            return d;
         }
 
         /// <summary>A child of the owner named after the field; it carries the component when one
