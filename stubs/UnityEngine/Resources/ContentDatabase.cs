@@ -29,6 +29,11 @@
 // The referenced asset is found by key through this same database; each asset is loaded once
 // and shared by every reference and every load.
 //
+// SCENE DATA: the repo holds no scenes, so what a scene saved for a component of a scene object
+// (a manager's list of regions, say) is content too: content/scenes/<scene name>/<component
+// class name>.json holds the serialized fields of every component of that class in that scene,
+// written as above. Inspector.FillHierarchy applies it before the inspector's blank values.
+//
 // WHAT A LOAD GIVES: a new instance of the asked type (or of "$type"), its fields filled in,
 // then, for a ScriptableObject, its Awake and OnEnable (as Unity runs them on a loaded asset).
 // A file asked for as GameObject (or as plain Object with no "$type") is a prefab: a blank
@@ -56,6 +61,7 @@ namespace UnityEngine.StandIn
         public const string ContentPathVariable = "DRIVE_CONTENT_PATH";
 
         private const string FolderName = "content";
+        private const string SceneFolder = "scenes";
 
         private static readonly LoopSession session = new LoopSession();
         private static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
@@ -271,6 +277,22 @@ namespace UnityEngine.StandIn
         {
             assetScene ??= new SceneRegistry.SceneData { name = "Assets", isLoaded = false, handle = -1 };
             return new GameObject(name, new Transform(), assetScene);
+        }
+
+        /// <summary>Fills a scene object's component with what its scene saved, when content holds
+        /// it (scenes/&lt;scene&gt;/&lt;component class&gt;).</summary>
+        internal static void FillSceneComponent(Component component)
+        {
+            var entry = Find($"{SceneFolder}/{component.gameObject.scene.name}/{component.GetType().Name}");
+            if (entry == null) return;
+            try
+            {
+                Fill(component, entry.Json);
+            }
+            catch (Exception e)
+            {
+                throw new InvalidOperationException($"Content file {entry.Key}: {e.Message}", e);
+            }
         }
 
         /// <summary>Fills the object's serialized fields from the JSON, the loader's "$" keys left out.</summary>

@@ -3,7 +3,8 @@
 // empty, [Serializable] classes new instances, and a reference to a component or GameObject a
 // blank placeholder: a child object named after the field, carrying that component (filled the
 // same way, a few levels deep). An asset field (a ScriptableObject, Sprite, Material, ...) gets
-// a blank asset of its type.
+// a blank asset of its type. Where content holds what a scene saved for a component (see
+// ContentDatabase: content/scenes/<scene>/<component class>.json), those fields come first.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -16,14 +17,19 @@ namespace UnityEngine.StandIn
     {
         private const int MaxDepth = 4;
 
-        /// <summary>Fills the serialized fields of every component on the object and its children.
-        /// Use it on an inactive hierarchy, so that Awake runs after the fields are in place, as it
-        /// does when Unity loads a scene.</summary>
+        /// <summary>Fills the serialized fields of every component on the object and its children:
+        /// what content holds for it in its scene, then an unedited inspector's values for the
+        /// rest. Use it on an inactive hierarchy, so that Awake runs after the fields are in place,
+        /// as it does when Unity loads a scene.</summary>
         public static void FillHierarchy(GameObject root)
         {
             foreach (var go in root.EnumerateChildren(true).ToList())
             {
-                foreach (var c in go.GetComponents<Component>()) Fill(c);
+                foreach (var c in go.GetComponents<Component>())
+                {
+                    ContentDatabase.FillSceneComponent(c);
+                    Fill(c);
+                }
             }
         }
 
