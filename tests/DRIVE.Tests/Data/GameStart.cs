@@ -1,0 +1,90 @@
+using System;
+using System.IO;
+using Cysharp.Threading.Tasks;
+using DRIVE.Managers;
+using DRIVE.Metagame;
+using DRIVE.Metagame.Core;
+using DRIVE.Start;
+using UnityEngine;
+using UnityEngine.StandIn;
+
+namespace DRIVE.Tests.Data
+{
+    /// <summary>
+    /// Starts the game as the player does (the start's boot scene) over the test's
+    /// persistentDataPath, with a content folder: the repo's content/ or a test's own.
+    /// </summary>
+    internal static class GameStart
+    {
+        /// <summary>The repo's content/ folder, found upwards from the test assembly.</summary>
+        public static string RepoContent => RepoFolder("content");
+
+        /// <summary>A folder of test data under tests/DRIVE.Tests/Data/.</summary>
+        public static string TestContent(string name) => Path.Combine(RepoFolder("tests"), "DRIVE.Tests", "Data", name);
+
+        private static string RepoFolder(string name)
+        {
+            for (var dir = new DirectoryInfo(Path.GetDirectoryName(typeof(GameStart).Assembly.Location)); dir != null; dir = dir.Parent)
+            {
+                if (Directory.Exists(Path.Combine(dir.FullName, "src")) && Directory.Exists(Path.Combine(dir.FullName, name)))
+                {
+                    return Path.Combine(dir.FullName, name);
+                }
+            }
+            throw new DirectoryNotFoundException($"No {name}/ folder above the test assembly.");
+        }
+
+        /// <summary>Loads the boot scene and runs frames until MetaFlow has initialized the
+        /// managers; a later call is the game's next start over the same saves.</summary>
+        public static void Run(string content = null)
+        {
+            Environment.SetEnvironmentVariable(ContentDatabase.ContentPathVariable, content ?? RepoContent);
+            Insta.Reset();
+            Boot.LoadBootScene();
+            // A flag left true by an earlier start turns false when this start's initialization
+            // begins.
+            EngineLoop.RunUntil(() => !MetaFlow.ManagersInitialized, 60);
+            if (!EngineLoop.RunUntil(() => MetaFlow.ManagersInitialized, 600))
+            {
+                throw new TimeoutException("MetaFlow did not finish initializing the managers.");
+            }
+        }
+
+        /// <summary>Quits the game as the player does: OnApplicationQuit runs everywhere.</summary>
+        public static void Quit()
+        {
+            Application.Quit();
+            EngineLoop.Frame();
+        }
+
+        /// <summary>The boot scene's first managers, each on its own object as the scene holds
+        /// it, and their Inits up to the presets', in MetaFlow.InitializeManagers' order.</summary>
+        public static void InitPresets(string content)
+        {
+            Environment.SetEnvironmentVariable(ContentDatabase.ContentPathVariable, content);
+            SceneManager<AddressableManager>();
+            SceneManager<CarSetupsManager>();
+            SceneManager<CarPresetsManager>();
+            var finished = false;
+            EngineLoop.Run(() => InitPresets(() => finished = true).Forget());
+            if (!EngineLoop.RunUntil(() => finished, 600)) throw new TimeoutException("The presets did not load.");
+        }
+
+        private static async UniTask InitPresets(Action finished)
+        {
+            await AddressableManager.Get.Init();
+            await CarSetupsManager.Get.resources.Init();
+            await CarPresetsManager.Get.Init();
+            finished();
+        }
+
+        private static void SceneManager<T>() where T : MonoBehaviour
+        {
+            var go = new GameObject(typeof(T).Name);
+            go.SetActive(false);
+            go.AddComponent<T>();
+            Inspector.FillHierarchy(go);
+            go.SetActive(true);
+        }
+    }
+}
