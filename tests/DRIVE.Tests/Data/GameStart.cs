@@ -62,9 +62,9 @@ namespace DRIVE.Tests.Data
         public static void InitPresets(string content)
         {
             Environment.SetEnvironmentVariable(ContentDatabase.ContentPathVariable, content);
-            SceneManager<AddressableManager>();
-            SceneManager<CarSetupsManager>();
-            SceneManager<CarPresetsManager>();
+            SceneObject<AddressableManager>();
+            SceneObject<CarSetupsManager>();
+            SceneObject<CarPresetsManager>();
             var finished = false;
             EngineLoop.Run(() => InitPresets(() => finished = true).Forget());
             if (!EngineLoop.RunUntil(() => finished, 600)) throw new TimeoutException("The presets did not load.");
@@ -78,7 +78,7 @@ namespace DRIVE.Tests.Data
             finished();
         }
 
-        private static void SceneManager<T>() where T : MonoBehaviour
+        private static void SceneObject<T>() where T : MonoBehaviour
         {
             var go = new GameObject(typeof(T).Name);
             go.SetActive(false);
