@@ -11,7 +11,8 @@ namespace DRIVE.Tests
 {
     /// <summary>
     /// Base of the tests that run on the engine's frame loop: each test class gets its own
-    /// persistentDataPath, and each test starts with one empty scene and an empty Insta.
+    /// persistentDataPath, and each test starts with one empty scene, an empty Insta and the
+    /// repo's content.
     /// </summary>
     public abstract class EngineTest : IDisposable
     {
@@ -22,6 +23,8 @@ namespace DRIVE.Tests
             dataPath = Path.Combine(Path.GetTempPath(), "drive-tests", GetType().Name);
             if (Directory.Exists(dataPath)) Directory.Delete(dataPath, true);
             Environment.SetEnvironmentVariable(Application.PersistentDataPathVariable, dataPath);
+            // The repo's content/ unless the test points elsewhere.
+            Environment.SetEnvironmentVariable(ContentDatabase.ContentPathVariable, null);
             EngineLoop.Reset();
             Insta.Reset();
         }
