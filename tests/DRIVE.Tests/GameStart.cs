@@ -8,7 +8,7 @@ using DRIVE.Start;
 using UnityEngine;
 using UnityEngine.StandIn;
 
-namespace DRIVE.Tests.Data
+namespace DRIVE.Tests
 {
     /// <summary>
     /// Starts the game as the player does (the start's boot scene) over the test's
@@ -48,6 +48,14 @@ namespace DRIVE.Tests.Data
             {
                 throw new TimeoutException("MetaFlow did not finish initializing the managers.");
             }
+        }
+
+        /// <summary>Presses the button at the object path, as the start's press command does, and
+        /// runs a few frames.</summary>
+        public static void Press(string path)
+        {
+            if (!Boot.Press(path, out var reason)) throw new InvalidOperationException($"Cannot press {path}: {reason}");
+            EngineLoop.RunFrames(5);
         }
 
         /// <summary>Quits the game as the player does: OnApplicationQuit runs everywhere.</summary>
