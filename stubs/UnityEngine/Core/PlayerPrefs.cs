@@ -34,6 +34,9 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>A new start of the player reads the file again.</summary>
+        internal static void Reload() => loadedPath = null;
+
         public static void SetInt(string key, int value) => Set(key, new JValue(value));
         public static void SetFloat(string key, float value) => Set(key, new JValue((double)value));
         public static void SetString(string key, string value) => Set(key, new JValue(value ?? ""));

@@ -55,6 +55,7 @@ namespace UnityEngine.StandIn
             pendingDestroys.Clear();
             context.Clear();
             Time.Reset();
+            PlayerPrefs.Reload();
             Random.InitState(0);
             fixedAccumulator = 0f;
             quitRequested = false;
