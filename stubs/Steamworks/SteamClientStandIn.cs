@@ -5,8 +5,10 @@
 // StartLoggedIn after the reset).
 //
 // Auth tickets are plain: the bytes are the UTF-8 text "<steamId>:<personaName>" of the user.
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text;
 using UnityEngine.StandIn;
 
 namespace Steamworks.StandIn
@@ -64,6 +66,22 @@ namespace Steamworks.StandIn
 
         /// <summary>The achievements StoreStats has sent.</summary>
         public static IReadOnlyCollection<string> StoredAchievements => Current.storedAchievements.ToList();
+
+        /// <summary>
+        /// What Steam's web API answers a game server for a session ticket: the id (as text) and
+        /// name of the user it was issued to, while the client runs and the ticket is not
+        /// cancelled; nulls for any other ticket.
+        /// </summary>
+        internal static (string SteamId, string PersonaName) AuthenticateTicket(byte[] ticket)
+        {
+            var c = Current;
+            var issued = Encoding.UTF8.GetBytes(c.steamId + ":" + c.personaName);
+            if (!c.running || c.activeTickets.Count == 0 || ticket == null || !issued.AsSpan().SequenceEqual(ticket))
+            {
+                return (null, null);
+            }
+            return (c.steamId.ToString(), c.personaName);
+        }
 
         /// <summary>A steady number from the name (FNV-1a), so one name keeps one id.</summary>
         private static ulong NameNumber(string name)

@@ -32,7 +32,9 @@ namespace DRIVE.Managers
         {
             base.OnInitializeInstance();
 
-            InitializeServices();
+            // The singleton's OnEnable clears what Awake set, so the next Get initializes this
+            // instance again: the services start and log in once.
+            if (authService == null) InitializeServices();
         }
 
         private async void InitializeServices()

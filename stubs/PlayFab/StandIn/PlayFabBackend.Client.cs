@@ -6,6 +6,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using PlayFab.ClientModels;
+using Steamworks.StandIn;
+using UnityEngine.StandIn;
 
 namespace PlayFab.StandIn
 {
@@ -211,7 +213,9 @@ namespace PlayFab.StandIn
             {
                 throw Fail(PlayFabErrorCode.InvalidSteamTicket, "Steam API AuthenticateUserTicket error: Invalid ticket");
             }
-            var steam = SteamTicketResolver != null ? SteamTicketResolver(ticket) : (ticket.ToLowerInvariant(), null);
+            var steam = SteamTicketResolver != null
+                ? SteamTicketResolver(ticket)
+                : SteamClientStandIn.AuthenticateTicket(Convert.FromHexString(ticket));
             if (string.IsNullOrEmpty(steam.SteamId))
             {
                 throw Fail(PlayFabErrorCode.InvalidSteamTicket, "Steam API AuthenticateUserTicket error: Invalid ticket");
@@ -228,10 +232,12 @@ namespace PlayFab.StandIn
                 ClientSessionTicket = $"{account.PlayFabId}-{account.EntityId}-{NewHexId()}",
                 EntityToken = NewHexId() + NewHexId() + NewHexId(),
             };
-            ForgetAllCredentialsOfClient();
             sessionsByTicket[context.ClientSessionTicket] = account;
             sessionsByEntityToken[context.EntityToken] = account;
-            PlayFabSettings.staticPlayer.CopyFrom(context);
+            // The client holds the new session once the answer reaches it (this runs just before
+            // the result callback), as the SDK keeps the session of the response; until then it
+            // holds the one it had. Earlier sessions stay valid on the server.
+            EngineLoop.NextFrame(() => PlayFabSettings.staticPlayer.CopyFrom(context));
 
             return new LoginResult
             {

@@ -64,8 +64,9 @@ namespace PlayFab.StandIn
 
         /// <summary>
         /// Turns a Steam session ticket (hex, as the game sends it) into the Steam user it stands
-        /// for, as Steam's web API does for the real service. Unset, the ticket itself is the
-        /// Steam id (the same ticket gives the same account) and there is no Steam name.
+        /// for, as Steam's web API does for the real service. Unset, Steam's stand-in answers
+        /// (Steamworks.StandIn.SteamClientStandIn): the user and name of a live ticket of its
+        /// client; any other ticket is refused. A resolver that gives no Steam id refuses it.
         /// </summary>
         public static Func<string, (string SteamId, string SteamName)> SteamTicketResolver { get; set; }
 

@@ -171,6 +171,8 @@ namespace UnityEngine.StandIn
             {
                 Application.RaiseQuitting();
                 Lifecycle.RunApplicationMessage(m => m.OnApplicationQuit);
+                // Then the player unloads the scenes: OnDisable and OnDestroy everywhere.
+                foreach (var root in SceneRegistry.AllRoots()) Object.DestroyImmediate(root);
                 HasQuit = true;
             }
         }

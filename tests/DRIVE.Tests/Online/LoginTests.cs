@@ -1,0 +1,100 @@
+using DRIVE.Managers;
+using DRIVE.PlayFab.Core;
+using DRIVE.PlayFab.Services.Authentication;
+using DRIVE.PlayFab.Services.Cache;
+using DRIVE.PlayFab.Services.Profile;
+using PlayFab.StandIn;
+using Steamworks.StandIn;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace DRIVE.Tests.Online
+{
+    /// <summary>Login through Steam, the profile and the display name.</summary>
+    public class LoginTests : OnlineTest
+    {
+        private static ProfileService Profile => PFService.Get<ProfileService>();
+
+        [Fact]
+        public void TheFirstLoginMakesTheAccountNamedAfterTheSteamUser()
+        {
+            Start("Driver");
+            LogIn();
+            EngineLoop.RunFrames(5);
+
+            var account = Assert.Single(PlayFabBackend.Accounts);
+            Assert.Equal(SteamClientStandIn.SteamId.ToString(), account.SteamId);
+            Assert.Equal("Driver", account.DisplayName);
+            Assert.Equal(account.PlayFabId, Profile.ProfileID);
+            Assert.Equal(account.EntityId, Profile.EntityID);
+            Assert.Equal("Driver", Profile.DisplayName);
+            Assert.Equal("Driver", Profile.PlayFabDisplayName);
+            Assert.Equal(account.CharacterIdOf("s"), PFService.Get<CacheService>().Stats.Get("s"));
+        }
+
+        [Fact]
+        public void ARenameIsWhatTheNextLoginReads()
+        {
+            Start();
+            LogIn();
+            EngineLoop.RunFrames(5);
+
+            Assert.Equal((true, null), Await(() => Profile.UpdateDisplayName("Gravel Ace")));
+
+            Start();
+            LogIn();
+            Assert.Equal("Gravel Ace", Profile.PlayFabDisplayName);
+            Assert.Equal("Gravel Ace", Assert.Single(PlayFabBackend.Accounts).DisplayName);
+        }
+
+        /// <summary>A new account whose Steam name another player holds gets a default name; a
+        /// rename to a name another player holds fails and keeps the name.</summary>
+        [Fact]
+        public void ATakenNameIsRefused()
+        {
+            PlayFabBackend.CreateAccount(displayName: "Driver");
+            PlayFabBackend.CreateAccount(displayName: "Gravel Ace");
+            Start("Driver");
+            LogIn();
+            EngineLoop.RunFrames(5);
+            var name = Profile.PlayFabDisplayName;
+            Assert.Matches("^Player[0-9]{11}$", name);
+
+            var (renamed, message) = Await(() => Profile.UpdateDisplayName("Gravel Ace"));
+
+            Assert.False(renamed);
+            Assert.Equal("Name not available", message);
+            Assert.Equal(name, Profile.PlayFabDisplayName);
+        }
+
+        /// <summary>Steam refuses the ticket: no account, the game stays offline and money is kept
+        /// on the device only.</summary>
+        [Fact]
+        public void ARefusedLoginLeavesTheGameOffline()
+        {
+            PlayFabBackend.SteamTicketResolver = _ => (null, null);
+            Start();
+            Assert.NotNull(PlayFabManager.Get);
+            EngineLoop.RunFrames(30);
+
+            Assert.True(PlayFabManager.Get.IsInitialized);
+            Assert.False(PFService.Get<AuthService>().IsLoggedIn);
+            Assert.Empty(PlayFabBackend.Accounts);
+            EconomyManager.Get.AddMoney(300);
+            EngineLoop.RunFrames(5);
+            Assert.Equal(300, EconomyManager.Get.Money);
+        }
+
+        [Fact]
+        public void QuittingLogsOut()
+        {
+            Start();
+            LogIn();
+
+            GameStart.Quit();
+
+            Assert.False(PFService.Get<AuthService>().IsLoggedIn);
+            Assert.Equal("", Profile.ProfileID);
+        }
+    }
+}

@@ -1,0 +1,63 @@
+using System;
+using System.Collections;
+using System.Reflection;
+using Cysharp.Threading.Tasks;
+using DRIVE.Managers;
+using DRIVE.PlayFab.Core;
+using DRIVE.PlayFab.Services.Authentication;
+using DRIVE.PlayFab.Services.Cache;
+using PlayFab;
+using PlayFab.StandIn;
+using Steamworks.StandIn;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace DRIVE.Tests.Online
+{
+    /// <summary>
+    /// Tests of the game's server and the stores: each test starts with an empty server; a start
+    /// is the game's next run as a new process (its server services are made afresh) over the
+    /// class's saves, launched by a Steam client with the user logged in.
+    /// </summary>
+    public abstract class OnlineTest : EngineTest
+    {
+        protected OnlineTest()
+        {
+            PlayFabBackend.Reset();
+        }
+
+        /// <summary>Boots the game, launched through Steam by this user.</summary>
+        protected static void Start(string steamUser = "Driver")
+        {
+            ((IDictionary)typeof(PFService).GetField("Services", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+            PlayFabClientAPI.ForgetAllCredentials();
+            GameStart.Run();
+            SteamClientStandIn.StartLoggedIn(steamUser);
+        }
+
+        /// <summary>Starts the server's manager as the game's first call to it does, and runs
+        /// until the login has answered and the player's characters are known.</summary>
+        protected static void LogIn()
+        {
+            Assert.NotNull(PlayFabManager.Get);
+            Assert.True(EngineLoop.RunUntil(() => PFService.Get<AuthService>().IsLoggedIn
+                                                  && PFService.Get<CacheService>().Stats.Get("d") != null, 300));
+        }
+
+        /// <summary>Runs the call on the loop until its task ends, and gives its result.</summary>
+        protected static T Await<T>(Func<UniTask<T>> call)
+        {
+            var done = false;
+            T result = default;
+            EngineLoop.Run(() => Run().Forget());
+            Assert.True(EngineLoop.RunUntil(() => done, 600), "The call did not end.");
+            return result;
+
+            async UniTaskVoid Run()
+            {
+                result = await call();
+                done = true;
+            }
+        }
+    }
+}
