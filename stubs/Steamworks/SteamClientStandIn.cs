@@ -61,6 +61,9 @@ namespace Steamworks.StandIn
         /// <summary>The logged-in user's SteamID (0 when no client runs).</summary>
         public static ulong SteamId => Current.steamId;
 
+        /// <summary>The auth session tickets issued and not cancelled.</summary>
+        public static int ActiveTicketCount => Current.activeTickets.Count;
+
         /// <summary>The stats StoreStats has sent.</summary>
         public static IReadOnlyDictionary<string, int> StoredStats => new Dictionary<string, int>(Current.storedStats);
 

@@ -6,7 +6,9 @@ using DRIVE.PlayFab.Core;
 using DRIVE.PlayFab.Services.Leaderboards;
 using DRIVE.UI.Windows;
 using DRIVE.UI.Windows.Career;
+using DRIVE.UI.Windows.FinalScreen;
 using PlayFab.StandIn;
+using TMPro;
 using DRIVE.Start;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -72,8 +74,10 @@ namespace DRIVE.Tests.Online
         public void TheQuickRaceLeaderboardShowsTheClassRecords()
         {
             var rival = PlayFabBackend.CreateAccount(displayName: "Rival");
+            var ace = PlayFabBackend.CreateAccount(displayName: "Ace");
             Start();
             PlayFabBackend.PostScore(rival.PlayFabId, "d", StatId, TrackId, 61000);
+            PlayFabBackend.PostScore(ace.PlayFabId, "d", StatId, TrackId, 59000);
             Assert.True(EngineLoop.RunUntil(() => WelcomePopup.Get.Visible));
             GameStart.Press("WelcomePopup/backButton");
             GameStart.Press("HomeWindow/garageButton");
@@ -85,7 +89,8 @@ namespace DRIVE.Tests.Online
             GameStart.Press("QuickRaceWindow/trackElement/leaderboardButton");
 
             Assert.True(LeaderboardPopup.Get.Visible);
-            Assert.Equal(1, Boot.Find("LeaderboardPopup/entriesContainer").transform.childCount);
+            var rows = Boot.Find("LeaderboardPopup/entriesContainer").GetComponentsInChildren<FinalScreenRecordElement>();
+            Assert.Equal(new[] { "Ace", "Rival" }, rows.Select(r => r.transform.Find("driverNameText").GetComponent<TMP_Text>().text));
         }
     }
 }

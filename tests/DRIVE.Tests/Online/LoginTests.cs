@@ -30,6 +30,7 @@ namespace DRIVE.Tests.Online
             Assert.Equal("Driver", Profile.DisplayName);
             Assert.Equal("Driver", Profile.PlayFabDisplayName);
             Assert.Equal(account.CharacterIdOf("s"), PFService.Get<CacheService>().Stats.Get("s"));
+            Assert.Equal(0, SteamClientStandIn.ActiveTicketCount);
         }
 
         [Fact]
@@ -67,8 +68,8 @@ namespace DRIVE.Tests.Online
             Assert.Equal(name, Profile.PlayFabDisplayName);
         }
 
-        /// <summary>Steam refuses the ticket: no account, the game stays offline and money is kept
-        /// on the device only.</summary>
+        /// <summary>Steam refuses the ticket: no account, the ticket is cancelled, and the game
+        /// stays offline with money kept on the device.</summary>
         [Fact]
         public void ARefusedLoginLeavesTheGameOffline()
         {
@@ -80,6 +81,7 @@ namespace DRIVE.Tests.Online
             Assert.True(PlayFabManager.Get.IsInitialized);
             Assert.False(PFService.Get<AuthService>().IsLoggedIn);
             Assert.Empty(PlayFabBackend.Accounts);
+            Assert.Equal(0, SteamClientStandIn.ActiveTicketCount);
             EconomyManager.Get.AddMoney(300);
             EngineLoop.RunFrames(5);
             Assert.Equal(300, EconomyManager.Get.Money);

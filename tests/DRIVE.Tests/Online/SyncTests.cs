@@ -25,16 +25,13 @@ namespace DRIVE.Tests.Online
         }
 
         [Fact]
-        public void ACarAndAPartBoughtOnlineAreUnlockedOnAnotherMachine()
+        public void APartBoughtOnlineIsUnlockedOnAnotherMachine()
         {
             Start();
             LogIn();
-            EconomyManager.Get.AddMoney(1100);
-            var car = CarPresetsManager.Get.presets.Single(p => p.classType == ClassType.A);
+            EconomyManager.Get.AddMoney(100);
             var part = CarSetupsManager.Get.resources.RuntimeCarParts.Single(p => p.classType == ClassType.A);
-            EngineLoop.Run(() => BuyCarPopup.Get.Flow(car).Forget());
-            GameStart.Press("BuyCarPopup/buyCarButton");
-            EngineLoop.Run(() => BuyPartPopup.Get.Flow(part, car).Forget());
+            EngineLoop.Run(() => BuyPartPopup.Get.Flow(part, CarPresetsManager.Get.SelectedPreset).Forget());
             GameStart.Press("BuyPartPopup/buyPartButton");
             // Parts go to the server in batches; leaving the game's window sends what is waiting.
             EngineLoop.SetFocus(false);
@@ -42,10 +39,30 @@ namespace DRIVE.Tests.Online
 
             StartOnAnotherMachine();
 
-            car = CarPresetsManager.Get.presets.Single(p => p.classType == ClassType.A);
             part = CarSetupsManager.Get.resources.RuntimeCarParts.Single(p => p.classType == ClassType.A);
-            Assert.True(EngineLoop.RunUntil(() => car.Status.isPurchased && part.IsPurchased, 60));
-            Assert.True(part.IsUnlocked);
+            Assert.True(EngineLoop.RunUntil(() => part.IsPurchased && part.IsUnlocked, 60));
+            Assert.False(CarPresetsManager.Get.presets.Single(p => p.classType == ClassType.A).Status.isPurchased);
+        }
+
+        /// <summary>A bought car is sent at once; parts wait for a full batch or for the game to
+        /// lose focus.</summary>
+        [Fact]
+        public void ACarIsSentAtOnceAndPartsWaitForTheirBatch()
+        {
+            Start();
+            LogIn();
+            EconomyManager.Get.AddMoney(1000);
+            var car = CarPresetsManager.Get.presets.Single(p => p.classType == ClassType.A);
+            EngineLoop.Run(() => BuyCarPopup.Get.Flow(car).Forget());
+
+            GameStart.Press("BuyCarPopup/buyCarButton");
+
+            var inventory = PlayFabBackend.Accounts.Single().Inventory;
+            Assert.Equal(new[] { car.GetRemoteSaveKey() }, inventory.Select(i => i.ItemId));
+            EngineLoop.SetFocus(false);
+            EngineLoop.RunFrames(5);
+            Assert.Equal(new[] { "car-setup", "car-part" }, inventory.Select(i => i.ItemClass));
+            Assert.Equal(car.equippedParts[0].GetRemoteSaveKey(), inventory[1].ItemId);
         }
 
         [Fact]
