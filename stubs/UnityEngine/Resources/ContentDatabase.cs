@@ -33,6 +33,9 @@
 // (a manager's list of regions, say) is content too: content/scenes/<scene name>/<component
 // class name>.json holds the serialized fields of every component of that class in that scene,
 // written as above. Inspector.FillHierarchy applies it before the inspector's blank values.
+// There a field (or a list entry) may also point at an object of the scene, a child of the
+// component's object, by name: { "$child": "power" } gives that child (made when missing, its
+// fields filled as the inspector fills a placeholder) or the component it carries.
 //
 // WHAT A LOAD GIVES: a new instance of the asked type (or of "$type"), its fields filled in,
 // then, for a ScriptableObject, its Awake and OnEnable (as Unity runs them on a loaded asset).
@@ -285,6 +288,8 @@ namespace UnityEngine.StandIn
         {
             var entry = Find($"{SceneFolder}/{component.gameObject.scene.name}/{component.GetType().Name}");
             if (entry == null) return;
+            var context = Serializer.Context;
+            Serializer.Context = new System.Runtime.Serialization.StreamingContext(context.State, component);
             try
             {
                 Fill(component, entry.Json);
@@ -292,6 +297,10 @@ namespace UnityEngine.StandIn
             catch (Exception e)
             {
                 throw new InvalidOperationException($"Content file {entry.Key}: {e.Message}", e);
+            }
+            finally
+            {
+                Serializer.Context = context;
             }
         }
 
@@ -359,7 +368,8 @@ namespace UnityEngine.StandIn
             }
         }
 
-        /// <summary>A field of a UnityEngine.Object type: {"$asset": "key"} or null.</summary>
+        /// <summary>A field of a UnityEngine.Object type: {"$asset": "key"} or null; in scene data
+        /// also {"$child": "name"}, a child of the scene object being filled.</summary>
         private sealed class ObjectReferenceConverter : JsonConverter
         {
             public override bool CanConvert(Type objectType) => typeof(Object).IsAssignableFrom(objectType);
@@ -374,6 +384,10 @@ namespace UnityEngine.StandIn
                 {
                     var key = (string)o["$asset"];
                     return key == null ? null : LoadOrPlaceholder(key, objectType);
+                }
+                if (token is JObject c && c["$child"] != null && s.Context.Context is Component owner)
+                {
+                    return Inspector.SceneChild(owner, (string)c["$child"], objectType);
                 }
                 throw new JsonSerializationException($"A reference to a {objectType.Name} is written {{\"$asset\": \"key\"}} or null (at {reader.Path}).");
             }

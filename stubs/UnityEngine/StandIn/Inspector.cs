@@ -115,6 +115,14 @@ namespace UnityEngine.StandIn
             return d;
         }
 
+        /// <summary>The owner's child of that name, or the component of that type it carries (made
+        /// and filled as a placeholder when missing): an object that scene data points at.</summary>
+        internal static Object SceneChild(Component owner, string name, Type type)
+        {
+            if (type == typeof(GameObject)) return PlaceholderObject(owner, name);
+            return (Object)Placeholder(owner, name, Concrete(type), 0);
+        }
+
         /// <summary>A child of the owner named after the field; it carries the component when one
         /// is asked for.</summary>
         private static GameObject PlaceholderObject(Component owner, string fieldName)
@@ -132,7 +140,11 @@ namespace UnityEngine.StandIn
             var go = PlaceholderObject(owner, fieldName);
             if (componentType == null) return go;
             var component = go.GetComponent(componentType) ?? go.AddComponent(componentType);
-            if (component != null && !(component is Transform)) Fill(component, depth + 1);
+            if (component != null && !(component is Transform))
+            {
+                ContentDatabase.FillSceneComponent(component);
+                Fill(component, depth + 1);
+            }
             return component;
         }
     }

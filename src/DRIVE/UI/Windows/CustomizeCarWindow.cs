@@ -283,8 +283,8 @@ namespace DRIVE.UI.Windows
                         return;
                     }
 
-                    // The popup receives localization keys, not translated text.
-                    BottomBar.southButton.Init(() => aox.RaiseEvent(new OpenGenericPopupEvent("popup.title.outOfMoney", "popup.description.outOfMoney")), $"${selectedPart.price}");
+                    // The popup shows its text as given, so it receives translated text.
+                    BottomBar.southButton.Init(() => aox.RaiseEvent(new OpenGenericPopupEvent(actionLocalizedString.GetString("popup.title.outOfMoney"), actionLocalizedString.GetString("popup.description.outOfMoney"))), $"${selectedPart.price}");
                     return;
                 }
 

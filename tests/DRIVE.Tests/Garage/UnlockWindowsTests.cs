@@ -1,0 +1,64 @@
+using System.Linq;
+using Cysharp.Threading.Tasks;
+using DRIVE.CarSetups.Core;
+using DRIVE.Managers;
+using DRIVE.Start;
+using DRIVE.UI.Elements;
+using DRIVE.UI.Windows;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace DRIVE.Tests.Garage
+{
+    /// <summary>The car and part unlock windows, as a career reward opens them.</summary>
+    public class UnlockWindowsTests : EngineTest
+    {
+        public UnlockWindowsTests()
+        {
+            GarageStart.Run();
+        }
+
+        /// <summary>The names of the car's pieces the window's preview holds.</summary>
+        private static string[] Shown(string window) => Boot.Find($"{window}/carPreviewHolder/container")
+            .GetComponentsInChildren<Transform>(true).Skip(1).Select(t => t.name).ToArray();
+
+        [Fact]
+        public void TheCarUnlockWindowShowsTheCarUntilContinued()
+        {
+            var car = CarSetupsManager.Get.resources.RuntimeCarSetups[0];
+            var flow = default(UniTask);
+
+            EngineLoop.Run(() => flow = CarUnlockWindow.Get.Flow(car, ClassType.A));
+            EngineLoop.RunFrames(5);
+
+            Assert.True(CarUnlockWindow.Get.Visible);
+            Assert.Contains("Rally01-Common-body(Clone)", Shown("CarUnlockWindow"));
+            Assert.Contains("Rally01-Bonnet-02(Clone)", Shown("CarUnlockWindow"));
+            GameStart.Press("CarUnlockWindow/continueButton");
+            Assert.False(CarUnlockWindow.Get.Visible);
+            Assert.Equal(UniTaskStatus.Succeeded, flow.Status);
+        }
+
+        [Fact]
+        public void ThePartUnlockWindowShowsThePartOnItsClassUntilContinued()
+        {
+            // The scene's part cameras are cameras.
+            foreach (var camera in CarPartUnlockWindow.Get.GetComponentsInChildren<CarUnlockCamera>(true))
+            {
+                camera.gameObject.AddComponent<Camera>();
+            }
+            var part = CarSetupsManager.Get.resources.RuntimeCarParts.Single(p => p.classType == ClassType.A);
+            var flow = default(UniTask);
+
+            EngineLoop.Run(() => flow = CarPartUnlockWindow.Get.Flow(part));
+            EngineLoop.RunFrames(30);
+
+            Assert.True(CarPartUnlockWindow.Get.Visible);
+            Assert.Contains("Rally01-Bonnet-02(Clone)", Shown("CarPartUnlockWindow"));
+            GameStart.Press("CarPartUnlockWindow/continueButton");
+            Assert.False(CarPartUnlockWindow.Get.Visible);
+            Assert.Equal(UniTaskStatus.Succeeded, flow.Status);
+        }
+    }
+}
