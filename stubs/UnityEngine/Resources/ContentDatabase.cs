@@ -33,6 +33,11 @@
 // (a manager's list of regions, say) is content too: content/scenes/<scene name>/<component
 // class name>.json holds the serialized fields of every component of that class in that scene,
 // written as above. Inspector.FillHierarchy applies it before the inspector's blank values.
+// There a reference to another object of the scene is written as a child of the object being
+// filled: {"$child": "name", …} finds or makes the child object of that name carrying the
+// field's component (or the GameObject itself); the other keys fill that component's fields the
+// same way, and the inspector's blank values fill the rest. "$components": [{"$type": "Class",
+// …}, …] are the other components that the scene object carries beside this one, filled alike.
 //
 // WHAT A LOAD GIVES: a new instance of the asked type (or of "$type"), its fields filled in,
 // then, for a ScriptableObject, its Awake and OnEnable (as Unity runs them on a loaded asset).
@@ -287,12 +292,52 @@ namespace UnityEngine.StandIn
             if (entry == null) return;
             try
             {
-                Fill(component, entry.Json);
+                FillSceneObject(component, entry.Json);
+                foreach (var other in entry.Json["$components"]?.Children<JObject>() ?? Enumerable.Empty<JObject>())
+                {
+                    var type = FindType((string)other["$type"])
+                               ?? throw new InvalidOperationException($"no class named '{other["$type"]}'.");
+                    var added = component.GetComponent(type) ?? component.gameObject.AddComponent(type);
+                    FillSceneObject(added, other);
+                    Inspector.Fill(added);
+                }
             }
             catch (Exception e)
             {
                 throw new InvalidOperationException($"Content file {entry.Key}: {e.Message}", e);
             }
+        }
+
+        /// <summary>The scene component being filled: "$child" references are its children.</summary>
+        [ThreadStatic]
+        private static Component sceneOwner;
+
+        private static void FillSceneObject(Component component, JObject json)
+        {
+            var outer = sceneOwner;
+            sceneOwner = component;
+            try
+            {
+                Fill(component, json);
+            }
+            finally
+            {
+                sceneOwner = outer;
+            }
+        }
+
+        /// <summary>A "$child" reference: the owner's child of that name (made when missing) with
+        /// the asked component, its fields filled from the JSON and then by the inspector.</summary>
+        private static Object SceneChild(Component owner, JObject json, Type type)
+        {
+            var go = Inspector.PlaceholderObject(owner, (string)json["$child"]);
+            if (type == typeof(GameObject)) return go;
+            var componentType = Inspector.Concrete(type);
+            var component = go.GetComponent(componentType) ?? go.AddComponent(componentType);
+            if (component is Transform) return component;
+            FillSceneObject(component, json);
+            Inspector.Fill(component);
+            return component;
         }
 
         /// <summary>Fills the object's serialized fields from the JSON, the loader's "$" keys left out.</summary>
@@ -375,7 +420,11 @@ namespace UnityEngine.StandIn
                     var key = (string)o["$asset"];
                     return key == null ? null : LoadOrPlaceholder(key, objectType);
                 }
-                throw new JsonSerializationException($"A reference to a {objectType.Name} is written {{\"$asset\": \"key\"}} or null (at {reader.Path}).");
+                if (token is JObject c && c["$child"] != null && sceneOwner != null)
+                {
+                    return SceneChild(sceneOwner, c, objectType);
+                }
+                throw new JsonSerializationException($"A reference to a {objectType.Name} is written {{\"$asset\": \"key\"}}, in scene data {{\"$child\": \"name\"}}, or null (at {reader.Path}).");
             }
 
             public override void WriteJson(JsonWriter writer, object value, JsonSerializer s) => throw new NotSupportedException();

@@ -3,6 +3,7 @@ using DRIVE.Metagame.Core;
 using DRIVE.UI.Windows.Career.Definitions;
 using DRIVE.Utils;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace DRIVE.UI.Windows.Career.Logbook
 {
@@ -13,6 +14,9 @@ namespace DRIVE.UI.Windows.Career.Logbook
 
         [HideInInspector]
         public RaceClassDefinition raceClassDefinition;
+
+        [SerializeField]
+        private Button button;
 
         [SerializeField]
         private float hidePositionY;
@@ -33,6 +37,7 @@ namespace DRIVE.UI.Windows.Career.Logbook
         private void Awake()
         {
             Insta.Init(this);
+            button.onClick.AddListener(() => controller.RaiseEvent(new CareerRacesWindow.ChooseRaceClassEvent(this)));
         }
 
         /// <summary>

@@ -25,9 +25,8 @@ namespace DRIVE.UI.Windows.Career.Logbook.Leaderboards
             carName = leaderboardEntryData.carName;
             teamName = leaderboardEntryData.teamName;
             playerName = leaderboardEntryData.playerName;
-            // totalTime is set from the first record only, and because it is then positive
-            // GetScore will not sum the other times.
-            totalTime = leaderboardEntryData.time;
+            // The rally's total is the sum of its tracks' times.
+            totalTime = checkpointTimes.Sum();
         }
     }
 }

@@ -49,16 +49,15 @@ namespace DRIVE.UI.Windows.Career.Logbook.Pages.Data
 		    
 		    var localTimeResult = 0f;
 		    
-		    // Rank is the entry's index in the stored list plus one. This matches the leaderboard
-		    // only if the stored entries are already sorted by time. Tracks with no player record
-		    // add nothing to the list or the total.
+		    // Rank is the entry's place by time, as on the track's page. Tracks with no player
+		    // record add nothing to the list or the total.
 		    foreach (var raceData in race.saveData.racesData.Values)
 		    { 
 			    var entryData = raceData.leaderboardEntries.FirstOrDefault(e => e.isPlayerRecord);
 			    if (entryData != null)
 			    {
 				    localTimeResult += entryData.time;
-				    var rank = raceData.leaderboardEntries.IndexOf(entryData) + 1;
+				    var rank = raceData.leaderboardEntries.OrderBy(e => e.time).ToList().IndexOf(entryData) + 1;
 				    trackPositions.Add(rank);
 			    }
 		    }
