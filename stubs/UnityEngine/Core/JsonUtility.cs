@@ -36,6 +36,20 @@ namespace UnityEngine
             protected override System.Collections.Generic.List<MemberInfo> GetSerializableMembers(Type objectType)
                 => StandIn.SerializedCopy.SerializedFields(objectType).Cast<MemberInfo>().ToList();
 
+            /// <summary>A class without a parameterless constructor is made without running one, as
+            /// Unity's serializer makes it; its fields are then read.</summary>
+            protected override JsonObjectContract CreateObjectContract(Type objectType)
+            {
+                var contract = base.CreateObjectContract(objectType);
+                if (!objectType.IsValueType && !objectType.IsAbstract && contract.DefaultCreator == null)
+                {
+                    contract.DefaultCreator = () => StandIn.SerializedCopy.CreateInstance(objectType);
+                    contract.CreatorParameters.Clear();
+                    contract.OverrideCreator = null;
+                }
+                return contract;
+            }
+
             protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
             {
                 var property = base.CreateProperty(member, memberSerialization);

@@ -1,0 +1,116 @@
+using System.Linq;
+using DRIVE.Managers;
+using DRIVE.Start;
+using DRIVE.UI.Popups;
+using DRIVE.UI.Windows;
+using DRIVE.UI.Windows.Career;
+using DRIVE.UI.Windows.Career.Definitions;
+using DRIVE.UI.Windows.Career.Logbook;
+using DRIVE.UI.Windows.Career.Logbook.Pages;
+using DRIVE.UI.Windows.Career.Logbook.Pages.Data;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace DRIVE.Tests.Career
+{
+    /// <summary>The logbook of the content's team: class D (race 1, a car reward) and class A (race
+    /// 2, a part reward), one track each.</summary>
+    public class LogbookTests : EngineTest
+    {
+        public LogbookTests()
+        {
+            GameStart.Run();
+            Assert.True(EngineLoop.RunUntil(() => WelcomePopup.Get.Visible));
+            GameStart.Press("WelcomePopup/backButton");
+            Assert.True(EngineLoop.RunUntil(() => HomeWindow.Get.Visible));
+            GameStart.Press("HomeWindow/careerButton");
+            GameStart.Press("TutorialChooseTeamPopup/closeButton");
+        }
+
+        private static TeamDefinition Team => CareerManager.Get.RuntimeTeams[0];
+
+        private static LogbookPagesController Pages => Boot.Find("CareerRacesWindow/pagesController").GetComponent<LogbookPagesController>();
+
+        private static void OpenLogbook()
+        {
+            GameStart.Press("BottomBar/southButton/button");
+            if (TutorialChampionshipsPopup.Get.Visible)
+            {
+                GameStart.Press("step1NextButton/button");
+                GameStart.Press("step2NextButton/button");
+            }
+            Assert.True(EngineLoop.RunUntil(() => CareerRacesWindow.Get.Visible && CareerRacesWindow.Get.GetLeftPage() != null));
+        }
+
+        /// <summary>The page turn ends on its animation's event, which the test plays.</summary>
+        private static void EndPageTurn()
+        {
+            EngineLoop.RunFrames(2);
+            Boot.Find("CareerRacesWindow/dynamicPageRenderer").GetComponent<LogbookDynamicPageRenderer>().UpdatePageContent();
+            EngineLoop.RunFrames(5);
+        }
+
+        private static (int, int) Spread => (CareerRacesWindow.Get.GetLeftPage().pageIndex, CareerRacesWindow.Get.GetRightPage().pageIndex);
+
+        [Fact]
+        public void TheChampionshipsTutorialGoesThroughItsStepsOnce()
+        {
+            GameStart.Press("BottomBar/southButton/button");
+            Assert.True(TutorialChampionshipsPopup.Get.Visible);
+            Assert.False(CareerRacesWindow.Get.GetLeftPage() != null);
+
+            GameStart.Press("step1NextButton/button");
+            Assert.False(Boot.Find("TutorialChampionshipsPopup/step1").activeSelf);
+            Assert.True(TutorialChampionshipsPopup.Get.Visible);
+            GameStart.Press("step2NextButton/button");
+
+            Assert.False(TutorialChampionshipsPopup.Get.Visible);
+            Assert.True(CareerRacesWindow.Get.Visible);
+            GameStart.Press("TopBar/eastButton/button");
+            Assert.True(TeamChooseWindow.Get.Visible);
+            GameStart.Press("BottomBar/southButton/button");
+            Assert.False(TutorialChampionshipsPopup.Get.Visible);
+            Assert.True(CareerRacesWindow.Get.Visible);
+        }
+
+        [Fact]
+        public void PagesAreBuiltForEachTrackWithRaceAndClassSummariesAndOpenOnTheFirstUncompletedTrack()
+        {
+            var race1 = Team.raceClasses[0].races[0];
+            race1.UpdateTrackStatus(race1.raceTracks[0].trackPathDefinition, RaceDefinition.RaceTrackStatus.Completed);
+
+            OpenLogbook();
+
+            Assert.Equal(new[] { typeof(RacePageDetails), typeof(RacePageSummaryDetails), typeof(ClassSummaryPageDetails),
+                    typeof(RacePageDetails), typeof(RacePageSummaryDetails), typeof(ClassSummaryPageDetails) },
+                Pages.pageDetails.Select(p => p.GetType()));
+            Assert.Equal(new[] { "Race01", "Race01", "Race01", "Race02", "Race02", "Race02" }, Pages.pageDetails.Select(p => p.race.name));
+            Assert.Equal((2, 3), Spread);
+            Assert.True(Boot.Find("RightPage-3/trackDriveController").activeInHierarchy);
+        }
+
+        [Fact]
+        public void FlippingAndTheClassTabsMoveThroughTheSpreads()
+        {
+            OpenLogbook();
+            Assert.Equal((0, 1), Spread);
+
+            GameStart.Press("RightPage-1/nextButton");
+            EndPageTurn();
+            Assert.Equal((2, 3), Spread);
+            GameStart.Press("LeftPage-2/prevButton");
+            EndPageTurn();
+            Assert.Equal((0, 1), Spread);
+
+            GameStart.Press("CareerRacesWindow/classA/button");
+            EndPageTurn();
+            Assert.Equal((2, 3), Spread);
+            Assert.Equal("team01-a", PlayerPrefs.GetString("selectedRaceClass"));
+            GameStart.Press("CareerRacesWindow/classD/button");
+            EndPageTurn();
+            Assert.Equal((0, 1), Spread);
+            Assert.Equal("team01-d", PlayerPrefs.GetString("selectedRaceClass"));
+        }
+    }
+}
