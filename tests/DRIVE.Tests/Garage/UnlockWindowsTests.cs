@@ -16,7 +16,7 @@ namespace DRIVE.Tests.Garage
     {
         public UnlockWindowsTests()
         {
-            GarageStart.Run();
+            GarageStart.Run(GarageStart.TwoCars);
         }
 
         /// <summary>The names of the car's pieces the window's preview holds.</summary>
@@ -26,15 +26,15 @@ namespace DRIVE.Tests.Garage
         [Fact]
         public void TheCarUnlockWindowShowsTheCarUntilContinued()
         {
-            var car = CarSetupsManager.Get.resources.RuntimeCarSetups[0];
+            var car = CarSetupsManager.Get.resources.RuntimeCarSetups.Single(c => c.carName == "Rally02");
             var flow = default(UniTask);
 
             EngineLoop.Run(() => flow = CarUnlockWindow.Get.Flow(car, ClassType.A));
             EngineLoop.RunFrames(5);
 
             Assert.True(CarUnlockWindow.Get.Visible);
-            Assert.Contains("Rally01-Common-body(Clone)", Shown("CarUnlockWindow"));
-            Assert.Contains("Rally01-Bonnet-02(Clone)", Shown("CarUnlockWindow"));
+            Assert.Contains("Rally02-Common-body(Clone)", Shown("CarUnlockWindow"));
+            Assert.Contains("Rally02-Bonnet-03(Clone)", Shown("CarUnlockWindow"));
             GameStart.Press("CarUnlockWindow/continueButton");
             Assert.False(CarUnlockWindow.Get.Visible);
             Assert.Equal(UniTaskStatus.Succeeded, flow.Status);
@@ -48,14 +48,16 @@ namespace DRIVE.Tests.Garage
             {
                 camera.gameObject.AddComponent<Camera>();
             }
-            var part = CarSetupsManager.Get.resources.RuntimeCarParts.Single(p => p.classType == ClassType.A);
+            // Not the part its class's car has on.
+            var part = CarSetupsManager.Get.resources.RuntimeCarParts.Single(p => p.name == "Rally02-Bonnet-02");
             var flow = default(UniTask);
 
             EngineLoop.Run(() => flow = CarPartUnlockWindow.Get.Flow(part));
             EngineLoop.RunFrames(30);
 
             Assert.True(CarPartUnlockWindow.Get.Visible);
-            Assert.Contains("Rally01-Bonnet-02(Clone)", Shown("CarPartUnlockWindow"));
+            Assert.Contains("Rally02-Bonnet-02(Clone)", Shown("CarPartUnlockWindow"));
+            Assert.DoesNotContain("Rally02-Bonnet-01(Clone)", Shown("CarPartUnlockWindow"));
             GameStart.Press("CarPartUnlockWindow/continueButton");
             Assert.False(CarPartUnlockWindow.Get.Visible);
             Assert.Equal(UniTaskStatus.Succeeded, flow.Status);
