@@ -20,7 +20,8 @@ namespace DRIVE.Tests
 
         protected EngineTest()
         {
-            dataPath = Path.Combine(Path.GetTempPath(), "drive-tests", GetType().Name);
+            // Per process, so that test runs of several checkouts at once keep apart.
+            dataPath = Path.Combine(Path.GetTempPath(), "drive-tests", Environment.ProcessId.ToString(), GetType().Name);
             if (Directory.Exists(dataPath)) Directory.Delete(dataPath, true);
             Environment.SetEnvironmentVariable(Application.PersistentDataPathVariable, dataPath);
             // The repo's content/ unless the test points elsewhere.
@@ -33,6 +34,7 @@ namespace DRIVE.Tests
         {
             EngineLoop.Reset();
             Insta.Reset();
+            if (Directory.Exists(dataPath)) Directory.Delete(dataPath, true);
         }
     }
 }
