@@ -20,6 +20,9 @@ namespace UnityEngine.Audio
             exposedValues[name] = value;
             return true;
         }
+
+        /// <summary>The value last set for the parameter; false when none has been set.</summary>
+        public bool GetFloat(string name, out float value) => exposedValues.TryGetValue(name, out value);
     }
 
     public partial class AudioMixerGroup : Object

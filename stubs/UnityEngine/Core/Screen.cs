@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.Screen: one display with one display mode. Values set on it
-// are kept.
+// are kept until the player starts again (EngineLoop.Reset), which starts on the display's mode.
 using System;
 
 namespace UnityEngine
@@ -70,6 +70,12 @@ namespace UnityEngine
 
         public static void SetResolution(int width, int height, FullScreenMode fullscreenMode, int preferredRefreshRate)
             => SetResolution(width, height, fullscreenMode, new RefreshRate { numerator = (uint)preferredRefreshRate, denominator = 1 });
+
+        /// <summary>A new start of the player: the display's mode, in a full-screen window.</summary>
+        internal static void Reset()
+        {
+            SetResolution(displayMode.width, displayMode.height, FullScreenMode.FullScreenWindow, displayMode.refreshRateRatio);
+        }
     }
 
     public static partial class SystemInfo

@@ -1,6 +1,7 @@
 // Stand-in for Unity's UnityEngine.QualitySettings: three quality levels ("Low", "Medium",
 // "High"), the highest current at start. As in Unity, the values set apply to the current level,
-// and switching level brings back that level's values.
+// and switching level brings back that level's values. A new start of the player
+// (EngineLoop.Reset) starts again on the highest level with every level's own values.
 using System.Linq;
 
 namespace UnityEngine
@@ -42,14 +43,22 @@ namespace UnityEngine
             public int shadowCascades = 4;
         }
 
-        private static readonly Level[] levels =
+        private static Level[] levels = NewLevels();
+
+        private static int currentLevel = levels.Length - 1;
+
+        private static Level[] NewLevels() => new[]
         {
             new Level { name = "Low" },
             new Level { name = "Medium" },
             new Level { name = "High" },
         };
 
-        private static int currentLevel = levels.Length - 1;
+        internal static void Reset()
+        {
+            levels = NewLevels();
+            currentLevel = levels.Length - 1;
+        }
 
         private QualitySettings()
         {

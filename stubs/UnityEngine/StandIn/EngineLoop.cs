@@ -55,6 +55,8 @@ namespace UnityEngine.StandIn
             pendingDestroys.Clear();
             context.Clear();
             Time.Reset();
+            Screen.Reset();
+            QualitySettings.Reset();
             PlayerPrefs.Reload();
             Random.InitState(0);
             fixedAccumulator = 0f;

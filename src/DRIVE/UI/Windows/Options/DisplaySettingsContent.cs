@@ -92,9 +92,8 @@ namespace DRIVE.UI.Windows.Options
             }
             currentRefreshRate = refreshRates[refreshRateIndex];
 
-            // The existing full screen mode is kept. Only the size and refresh rate come from
-            // settings.
-            Screen.SetResolution(currentResolution.x, currentResolution.y, Screen.fullScreenMode, currentRefreshRate);
+            // The full screen mode comes from settings too, saved as the engine enum's value.
+            Screen.SetResolution(currentResolution.x, currentResolution.y, (FullScreenMode)PlayerPrefs.GetInt("settings:fullscreenMode", (int)Screen.fullScreenMode), currentRefreshRate);
         }
 
         public override Selectable GetSelectableElement()

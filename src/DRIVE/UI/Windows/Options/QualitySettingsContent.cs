@@ -57,6 +57,10 @@ namespace DRIVE.UI.Windows.Options
 			int motionBlur = PlayerPrefs.GetInt("settings:motionBlur", 1);
 			motionBlurSlider.Init(motionBlur);
 			motionBlurSlider.slider.interactable = UnityEngine.QualitySettings.GetQualityLevel() > 0;
+
+			textureQualitySlider.Init(PlayerPrefs.GetInt("settings:textureQuality", 2));
+			textureResolutionSlider.Init(PlayerPrefs.GetInt("settings:textureResolution", 2));
+			shadowsSlider.Init(PlayerPrefs.GetInt("settings:shadows", 4));
 		}
 
 		public override void Init()
@@ -74,6 +78,10 @@ namespace DRIVE.UI.Windows.Options
 
 			int motionBlur = PlayerPrefs.GetInt("settings:motionBlur", 1);
 			UpdateMotionBlur(motionBlur == 1);
+
+			UpdateTextureQuality(PlayerPrefs.GetInt("settings:textureQuality", 2));
+			UpdateTextureResolution(PlayerPrefs.GetInt("settings:textureResolution", 2));
+			UpdateShadows(PlayerPrefs.GetInt("settings:shadows", 4));
 		}
 
 		public override Selectable GetSelectableElement()

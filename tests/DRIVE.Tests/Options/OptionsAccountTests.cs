@@ -1,0 +1,109 @@
+using DRIVE.Managers;
+using DRIVE.PlayFab.Core;
+using DRIVE.PlayFab.Services.Authentication;
+using DRIVE.PlayFab.Services.Profile;
+using DRIVE.Start;
+using DRIVE.UI.Popups;
+using DRIVE.UI.Windows;
+using PlayFab.StandIn;
+using TMPro;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace DRIVE.Tests.Options
+{
+    /// <summary>The game page's account buttons (rename, reset progress) and the redeem-code
+    /// popup.</summary>
+    public class OptionsAccountTests : EngineTest
+    {
+        private static string Text(string path) => Boot.Find(path).GetComponent<TMP_Text>().text;
+
+        /// <summary>The game's server signs the player in, as the boot scene's PlayFabManager
+        /// does.</summary>
+        private static void SignIn()
+        {
+            PlayFabBackend.Reset();
+            Assert.True(EngineLoop.RunUntil(() => PlayFabManager.Get.IsInitialized && PFService.Get<AuthService>().IsLoggedIn));
+        }
+
+        [Fact]
+        public void RenameSendsTheNewNameToTheProfile()
+        {
+            OptionsScene.OpenFromMainMenu("Steam Name");
+            SignIn();
+
+            GameStart.Press("changeNameButton/button");
+            Assert.True(ChangeNamePopup.Get.Visible);
+            Boot.Find("ChangeNamePopup/displayNameInputField").GetComponent<TMP_InputField>().text = "Rally Ace";
+            GameStart.Press("ChangeNamePopup/confirmButton");
+            EngineLoop.RunFrames(10);
+
+            Assert.Equal("Rally Ace", PlayFabBackend.CurrentAccount.DisplayName);
+            Assert.Equal("Rally Ace", PFService.Get<ProfileService>().PlayFabDisplayName);
+            Assert.Equal("popup.description.change.name.success", Text("ChangeNamePopup/outputMessageText"));
+
+            GameStart.Press("ChangeNamePopup/backButton");
+            Assert.False(ChangeNamePopup.Get.Visible);
+            Assert.Equal("Rally Ace", Text("displayNameText"));
+        }
+
+        [Fact]
+        public void RedeemCodeRequestFailsAndThePopupSaysSo()
+        {
+            OptionsScene.OpenFromMainMenu();
+            SignIn();
+
+            GameStart.Press("OptionsWindow/redeemButton");
+            EngineLoop.RunFrames(10);
+
+            Assert.True(EndlessCodePopup.Get.Visible);
+            Assert.True(Boot.Find("EndlessCodePopup/codeText").activeSelf);
+            Assert.False(Boot.Find("EndlessCodePopup/loginError").activeSelf);
+            Assert.Equal("Cannot resolve destination host", Text("EndlessCodePopup/codeText"));
+            Assert.False(PlayerPrefs.HasKey("endless-redeem-code-001"));
+        }
+
+        [Fact]
+        public void RenameToATakenNameSaysWhyAndAnEmptyNameClosesThePopup()
+        {
+            OptionsScene.OpenFromMainMenu("Steam Name");
+            SignIn();
+            PlayFabBackend.CreateAccount(displayName: "Taken Name");
+
+            GameStart.Press("changeNameButton/button");
+            var input = Boot.Find("ChangeNamePopup/displayNameInputField").GetComponent<TMP_InputField>();
+            input.text = "Taken Name";
+            GameStart.Press("ChangeNamePopup/confirmButton");
+            EngineLoop.RunFrames(10);
+
+            Assert.Equal("Steam Name", PlayFabBackend.CurrentAccount.DisplayName);
+            Assert.Equal("Name not available", Text("ChangeNamePopup/outputMessageText"));
+            Assert.True(ChangeNamePopup.Get.Visible);
+
+            input.text = "";
+            GameStart.Press("ChangeNamePopup/confirmButton");
+            Assert.False(ChangeNamePopup.Get.Visible);
+            Assert.Equal("Steam Name", PlayFabBackend.CurrentAccount.DisplayName);
+        }
+
+        [Fact]
+        public void ResetProgressClearsTheSettingsAndQuitsAfterItsDelay()
+        {
+            OptionsScene.OpenFromMainMenu();
+            PlayerPrefs.SetInt("settings:subtitles", 0);
+
+            GameStart.Press("resetProgressButton/button");
+            Assert.True(GenericPopup.Get.Visible);
+            GameStart.Press("GenericPopup/submitButton");
+
+            Assert.False(PlayerPrefs.HasKey("settings:subtitles"));
+            Assert.False(PlayerPrefs.HasKey("welcome.popup.shown"));
+            Assert.True(Boot.Find("OptionsWindow/restartPanel").activeSelf);
+            EngineLoop.RunSeconds(2.8f);
+            Assert.False(EngineLoop.HasQuit);
+            EngineLoop.RunSeconds(0.3f);
+            Assert.True(EngineLoop.HasQuit);
+        }
+    }
+}
