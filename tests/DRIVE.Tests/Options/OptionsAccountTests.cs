@@ -88,6 +88,18 @@ namespace DRIVE.Tests.Options
         }
 
         [Fact]
+        public void RedeemCodeBeforeTheServerHasSignedThePlayerInShowsTheLoginError()
+        {
+            OptionsScene.OpenFromMainMenu();
+
+            GameStart.Press("OptionsWindow/redeemButton");
+
+            Assert.True(EndlessCodePopup.Get.Visible);
+            Assert.True(Boot.Find("EndlessCodePopup/loginError").activeSelf);
+            Assert.False(Boot.Find("EndlessCodePopup/codeText").activeSelf);
+        }
+
+        [Fact]
         public void ResetProgressClearsTheSettingsAndQuitsAfterItsDelay()
         {
             OptionsScene.OpenFromMainMenu();

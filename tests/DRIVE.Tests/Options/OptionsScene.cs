@@ -1,13 +1,17 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Reflection;
 using DRIVE.Metagame;
 using DRIVE.Metagame.Core;
 using DRIVE.PhotoMode.Utils;
+using DRIVE.PlayFab.Core;
 using DRIVE.Start;
 using DRIVE.UI.Core;
 using DRIVE.UI.Windows;
 using DRIVE.UI.Windows.Options;
 using DRIVE.UI.Windows.Options.Remapping;
+using PlayFab;
 using Rewired;
 using Steamworks.StandIn;
 using UnityEngine;
@@ -44,6 +48,9 @@ namespace DRIVE.Tests.Options
         public static void Start(string steamUser = "Player One")
         {
             Environment.SetEnvironmentVariable(ContentDatabase.ContentPathVariable, GameStart.RepoContent);
+            // A new process: the game's server services are made afresh, the client signed out.
+            ((IDictionary)typeof(PFService).GetField("Services", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+            PlayFabClientAPI.ForgetAllCredentials();
             Insta.Reset();
             Boot.LoadBootScene();
             SteamClientStandIn.StartLoggedIn(steamUser);
@@ -92,7 +99,7 @@ namespace DRIVE.Tests.Options
                 Section(canvas, "quality", typeof(QualitySettingsContent)),
                 Section(canvas, "controls", typeof(ControlsSettingsContent)),
             };
-            typeof(OptionsWindow).GetField("sections", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+            typeof(OptionsWindow).GetField("sections", BindingFlags.Instance | BindingFlags.NonPublic)
                 .SetValue(window, sections);
 
             var game = (GameSettingsContent)sections[0].content;
@@ -183,8 +190,8 @@ namespace DRIVE.Tests.Options
 
         private static T Field<T>(object owner, string name)
         {
-            var field = owner.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic
-                                                       | System.Reflection.BindingFlags.Public);
+            var field = owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic
+                                                       | BindingFlags.Public);
             return (T)field.GetValue(owner);
         }
     }
