@@ -116,6 +116,9 @@ namespace DRIVE.Tests.Options
             Assert.False(EngineLoop.HasQuit);
             EngineLoop.RunSeconds(0.3f);
             Assert.True(EngineLoop.HasQuit);
+
+            OptionsScene.Start();
+            Assert.True(EngineLoop.RunUntil(() => WelcomePopup.Get.Visible));
         }
     }
 }

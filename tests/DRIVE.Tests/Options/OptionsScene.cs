@@ -30,8 +30,6 @@ namespace DRIVE.Tests.Options
     /// </summary>
     internal static class OptionsScene
     {
-        public static readonly string[] Sections = { "game", "audio", "display", "quality", "controls" };
-
         /// <summary>The actions the controls page lists for the keyboard, one row each.</summary>
         public static readonly (string action, AxisRange range)[] KeyboardRows =
         {
@@ -43,8 +41,9 @@ namespace DRIVE.Tests.Options
         };
 
         /// <summary>Starts the game (the boot scene with the options window's objects) as a
-        /// player whom Steam launched, and runs until the managers are initialized; again is the
-        /// next start over the same saves.</summary>
+        /// player whom Steam launched (the quality page's Steam Deck check reaches Steam at the
+        /// first frame), and runs until the managers are initialized; again is the next start
+        /// over the same saves.</summary>
         public static void Start(string steamUser = "Player One")
         {
             Environment.SetEnvironmentVariable(ContentDatabase.ContentPathVariable, GameStart.RepoContent);

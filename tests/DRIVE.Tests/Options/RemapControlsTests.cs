@@ -1,6 +1,5 @@
 using System.Linq;
 using DRIVE.Start;
-using DRIVE.UI.Navigation;
 using Rewired;
 using Rewired.StandIn;
 using TMPro;
@@ -42,9 +41,8 @@ namespace DRIVE.Tests.Options
         [Fact]
         public void RemappedKeyIsSavedKeptAtTheNextStartAndResetBringsBackTheDefaults()
         {
-            OptionsScene.Start();
-            if (EngineLoop.RunUntil(() => WelcomePopup.Get.Visible)) GameStart.Press("WelcomePopup/backButton");
-            OpenControls();
+            OptionsScene.OpenFromMainMenu();
+            GameStart.Press("OptionsWindow/canvasObject/controlsButton");
             Assert.Equal(new[] { "W", "S", "A", "D", "Space" }, Enumerable.Range(0, 5).Select(Row));
 
             Remap("W", KeyboardKeyCode.UpArrow);
