@@ -99,7 +99,7 @@ namespace UnityEngine.StandIn
 
         /// <summary>The type itself, or for an abstract one (such as TMP_Text) its first concrete
         /// subclass in the same library, nearest first.</summary>
-        private static Type Concrete(Type type)
+        internal static Type Concrete(Type type)
         {
             if (!type.IsAbstract) return type;
             return type.Assembly.GetTypes()
@@ -115,17 +115,9 @@ namespace UnityEngine.StandIn
             return d;
         }
 
-        /// <summary>The owner's child of that name, or the component of that type it carries (made
-        /// and filled as a placeholder when missing): an object that scene data points at.</summary>
-        internal static Object SceneChild(Component owner, string name, Type type)
-        {
-            if (type == typeof(GameObject)) return PlaceholderObject(owner, name);
-            return (Object)Placeholder(owner, name, Concrete(type), 0);
-        }
-
         /// <summary>A child of the owner named after the field; it carries the component when one
         /// is asked for.</summary>
-        private static GameObject PlaceholderObject(Component owner, string fieldName)
+        internal static GameObject PlaceholderObject(Component owner, string fieldName)
         {
             var existing = owner.transform.Find(fieldName);
             if (existing != null) return existing.gameObject;
