@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.IO;
 using System.Reflection;
 using Cysharp.Threading.Tasks;
 using DRIVE.Managers;
@@ -9,6 +10,7 @@ using DRIVE.PlayFab.Services.Cache;
 using PlayFab;
 using PlayFab.StandIn;
 using Steamworks.StandIn;
+using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
@@ -21,9 +23,22 @@ namespace DRIVE.Tests.Online
     /// </summary>
     public abstract class OnlineTest : EngineTest
     {
+        private readonly string dataPath;
+
+        /// <summary>The class's folder is this process's own, so that runs of the tests from
+        /// other checkouts at the same time do not write into it.</summary>
         protected OnlineTest()
         {
+            dataPath = Path.Combine(Path.GetTempPath(), "drive-tests", $"{GetType().Name}-{Environment.ProcessId}");
+            if (Directory.Exists(dataPath)) Directory.Delete(dataPath, true);
+            Environment.SetEnvironmentVariable(Application.PersistentDataPathVariable, dataPath);
             PlayFabBackend.Reset();
+        }
+
+        public override void Dispose()
+        {
+            base.Dispose();
+            if (Directory.Exists(dataPath)) Directory.Delete(dataPath, true);
         }
 
         /// <summary>Boots the game, launched through Steam by this user.</summary>
