@@ -4,6 +4,7 @@ using Cysharp.Threading.Tasks;
 using DRIVE.CarSetups.Core;
 using DRIVE.Managers;
 using DRIVE.UI.Popups;
+using DRIVE.UI.Windows.Career.Definitions;
 using PlayFab.StandIn;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -63,6 +64,22 @@ namespace DRIVE.Tests.Online
             EngineLoop.RunFrames(5);
             Assert.Equal(new[] { "car-setup", "car-part" }, inventory.Select(i => i.ItemClass));
             Assert.Equal(car.equippedParts[0].GetRemoteSaveKey(), inventory[1].ItemId);
+        }
+
+        [Fact]
+        public void CareerProgressSavedOnlineComesBackOnAnotherMachine()
+        {
+            Start();
+            LogIn();
+            var race = CareerManager.Get.LatestSelectedRace;
+            race.UpdateTrackStatus(race.raceTracks[0].trackPathDefinition, RaceDefinition.RaceTrackStatus.Completed);
+            CareerManager.Get.Save();
+            EngineLoop.RunFrames(5);
+
+            StartOnAnotherMachine();
+
+            race = CareerManager.Get.LatestSelectedRace;
+            Assert.True(EngineLoop.RunUntil(() => race.GetRallyTrackStatus(race.raceTracks[0].trackPathDefinition) == RaceDefinition.RaceTrackStatus.Completed, 60));
         }
 
         [Fact]
