@@ -68,8 +68,8 @@ namespace DRIVE.Tests.Online
         }
 
         /// <summary>From the menus: the quick race window's leaderboard button. The first press
-        /// starts the server's manager and its login (nothing at boot does); once logged in, a press
-        /// shows the records.</summary>
+        /// starts the server's manager and its login (nothing at boot does), and the main menu shows
+        /// the player's id; once logged in, a press shows the records.</summary>
         [Fact]
         public void TheQuickRaceLeaderboardShowsTheClassRecords()
         {
@@ -86,6 +86,7 @@ namespace DRIVE.Tests.Online
 
             GameStart.Press("QuickRaceWindow/trackElement/leaderboardButton");
             LogIn();
+            Assert.Equal(PlayFabBackend.Accounts.Last().PlayFabId, Boot.Find("HomeWindow/playFabPlayerId").GetComponent<TMP_Text>().text);
             GameStart.Press("QuickRaceWindow/trackElement/leaderboardButton");
 
             Assert.True(LeaderboardPopup.Get.Visible);
