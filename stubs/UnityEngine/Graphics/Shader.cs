@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.Shader: property ids, and the global shader values, which are
-// kept (nothing draws with them).
+// kept (nothing draws with them) until the player starts again.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -35,5 +35,27 @@ namespace UnityEngine
         public static void SetGlobalColor(string name, Color value) => globals[PropertyToID(name)] = value;
         public static void SetGlobalTexture(string name, Texture value) => globals[PropertyToID(name)] = value;
         public static void SetGlobalMatrix(string name, Matrix4x4 value) => globals[PropertyToID(name)] = value;
+
+        /// <summary>The value set last under the name; 0 when none is.</summary>
+        public static float GetGlobalFloat(string name) => globals.TryGetValue(PropertyToID(name), out var v) && v is float f ? f : 0f;
+
+        /// <summary>The value set last under the name, a colour as its four channels; zero when
+        /// none is.</summary>
+        public static Vector4 GetGlobalVector(string name)
+        {
+            if (!globals.TryGetValue(PropertyToID(name), out var v)) return Vector4.zero;
+            return v is Color c ? new Vector4(c.r, c.g, c.b, c.a) : v is Vector4 vector ? vector : Vector4.zero;
+        }
+
+        /// <summary>The value set last under the name, a vector as a colour; clear when none is.</summary>
+        public static Color GetGlobalColor(string name)
+        {
+            var v = GetGlobalVector(name);
+            return new Color(v.x, v.y, v.z, v.w);
+        }
+
+        public static Texture GetGlobalTexture(string name) => globals.TryGetValue(PropertyToID(name), out var v) ? v as Texture : null;
+
+        public static Matrix4x4 GetGlobalMatrix(string name) => globals.TryGetValue(PropertyToID(name), out var v) && v is Matrix4x4 m ? m : Matrix4x4.identity;
     }
 }

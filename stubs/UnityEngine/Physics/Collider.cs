@@ -1,5 +1,6 @@
 // Stand-in for Unity's UnityEngine.Collider and its kinds: hold the values set on them; nothing
-// collides, so no collision or trigger message is ever sent.
+// collides, so no collision message is sent, and trigger messages only when a test says so
+// (UnityEngine.StandIn.Contacts).
 namespace UnityEngine
 {
     public partial class Collider : Component

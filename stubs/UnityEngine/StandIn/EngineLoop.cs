@@ -57,6 +57,7 @@ namespace UnityEngine.StandIn
             Time.Reset();
             PlayerPrefs.Reload();
             Random.InitState(0);
+            Shader.globals.Clear();
             fixedAccumulator = 0f;
             quitRequested = false;
             HasQuit = false;
