@@ -55,7 +55,5 @@ namespace UnityEngine
         }
 
         public static Texture GetGlobalTexture(string name) => globals.TryGetValue(PropertyToID(name), out var v) ? v as Texture : null;
-
-        public static Matrix4x4 GetGlobalMatrix(string name) => globals.TryGetValue(PropertyToID(name), out var v) && v is Matrix4x4 m ? m : Matrix4x4.identity;
     }
 }

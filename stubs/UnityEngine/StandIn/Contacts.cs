@@ -16,12 +16,13 @@ namespace UnityEngine.StandIn
         /// <summary>The collider left the trigger.</summary>
         public static void TriggerExit(Collider trigger, Collider other) => Send("OnTriggerExit", trigger, other);
 
-        /// <summary>Nothing happens unless both colliders are enabled on active objects. The
-        /// message goes to every script of the collider's object and of its rigidbody's object,
-        /// disabled scripts included, as Unity does.</summary>
+        /// <summary>Nothing happens unless both colliders are enabled on active objects and one of
+        /// them moves with a rigidbody. The message goes to every script of the collider's object
+        /// and of its rigidbody's object, disabled scripts included, as Unity does.</summary>
         private static void Send(string message, Collider trigger, Collider other)
         {
             if (!Touching(trigger) || !Touching(other)) return;
+            if (trigger.attachedRigidbody == null && other.attachedRigidbody == null) return;
             Deliver(message, trigger, other);
             Deliver(message, other, trigger);
         }

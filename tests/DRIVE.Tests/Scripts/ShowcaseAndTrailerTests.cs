@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using NWH.WheelController3D;
 using Showcase;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -149,6 +150,44 @@ namespace DRIVE.Tests.Scripts
             EngineLoop.RunSeconds(8f);
             Assert.Equal(new[] { false, false, true }, Shown());
             Assert.True(Quaternion.Angle(Quaternion.Euler(0, 15 * 11.7f, 0), turntable.transform.rotation) < 1f);
+        }
+
+        [Fact]
+        public void TheShowcaseRigPutsItsWheelsUnderEachCarBodyInTurn()
+        {
+            // The driving rig with its four wheels and its own meshes, and two bodies to show.
+            var rig = Root("Rig");
+            var corners = new[] { ("Wheel FL", -1, 1), ("Wheel FR", 1, 1), ("Wheel RL", -1, -1), ("Wheel RR", 1, -1) };
+            var wheels = corners.Select(c => Child(rig, c.Item1, new Vector3(c.Item2, 0.3f, c.Item3), typeof(WheelController))
+                .GetComponent<WheelController>()).ToArray();
+            Child(rig, "Meshes", Vector3.zero);
+            var showcase = Child(rig, "Showcase", Vector3.zero, typeof(ShowcaseCarGameplay)).GetComponent<ShowcaseCarGameplay>();
+            showcase.wheels = new List<WheelController>();
+            showcase.carsList = new List<ShowcaseCar>();
+            showcase.carChangeDelay = 1f;
+            for (var i = 0; i < 2; i++)
+            {
+                var body = Child(rig, "Body" + i, Vector3.zero);
+                var size = new Vector3(0.8f + 0.1f * i, 0f, 1.3f + 0.2f * i);
+                var spots = corners.Select(c => Child(body, c.Item1, Vector3.Scale(size, new Vector3(c.Item2, 0, c.Item3))).transform).ToList();
+                showcase.carsList.Add(new ShowcaseCar { carObject = body, wheelObjects = spots });
+            }
+            rig.SetActive(true);
+            EngineLoop.Frame();
+
+            Assert.False(rig.transform.Find("Meshes").gameObject.activeSelf);
+            Assert.Equal(new Vector3(-0.8f, 0.3f, 1.3f), wheels[0].transform.localPosition);
+            Assert.Same(showcase.carsList[0].wheelObjects[3].gameObject, wheels[3].Visual);
+            Assert.False(showcase.carsList[1].carObject.activeSelf);
+
+            // The first body for five seconds and the change delay, then the next.
+            showcase.PlayIt();
+            EngineLoop.RunSeconds(6.1f);
+
+            Assert.False(showcase.carsList[0].carObject.activeSelf);
+            Assert.True(showcase.carsList[1].carObject.activeSelf);
+            Assert.True(Vector3.Distance(new Vector3(0.9f, 0.3f, -1.5f), wheels[3].transform.localPosition) < 1e-5f);
+            Assert.Same(showcase.carsList[1].wheelObjects[3].gameObject, wheels[3].Visual);
         }
     }
 }
