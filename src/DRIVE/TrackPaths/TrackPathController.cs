@@ -119,6 +119,12 @@ namespace DRIVE.TrackPaths {
         }
 
         private void SpawnRoadblock(GeNaNode currNode, List<GeNaNode> connections) {
+            // One roadblock 10 m into each side road, facing along it, so the route through the
+            // junction stays open.
+            foreach (var connection in connections) {
+                var direction = (connection.Position - currNode.Position).normalized;
+                Instantiate(roadblockPrefab, currNode.Position + direction * 10f, Quaternion.LookRotation(direction), otherObjectsContainer);
+            }
         }
 
         public Transform SpawnStartPoint(TrackPathDefinition trackPath) {
