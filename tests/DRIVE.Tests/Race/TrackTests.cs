@@ -50,7 +50,7 @@ namespace DRIVE.Tests.Race
         public void AReversedTrackRunsTheOtherWayWithTheOtherHands()
         {
             var forward = race.Track();
-            var reversed = race.Track(11, 10, 9, 8, 7, 6, 5, 4, 3, 2, 1);
+            var reversed = race.NewTrack(11, 10, 9, 8, 7, 6, 5, 4, 3, 2, 1);
 
             Assert.Equal(new string(Hands(Calls(forward)).Reverse().Select(h => h == 'L' ? 'R' : 'L').ToArray()), Hands(Calls(reversed)));
             Assert.Equal(race.Road.Nodes[10].Position, reversed.nodes[0].position);

@@ -107,8 +107,7 @@ namespace DRIVE.TrackPaths.Utils
 
                 if (pacenote.Count > 0)
                 {
-                    // trackPath.pacenotes was emptied above, so this is always 0 here.
-                    int requiredLevel = trackPath.pacenotes.Count % 10;
+                    int requiredLevel = pacenotes.Count % 10;
                     if (requiredLevel % 2 != 0) requiredLevel = 10 - requiredLevel;
 
                     TrackPathPacenotes tpp = new TrackPathPacenotes()
