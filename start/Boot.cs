@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using DRIVE.IntroOutro;
 using DRIVE.Managers;
 using DRIVE.Metagame;
 using DRIVE.PhotoMode;
@@ -77,9 +78,9 @@ namespace DRIVE.Start
         }
 
         /// <summary>The race scene's windows: they hold references to the race's objects (the
-        /// race screen runs itself standalone when its scene is opened alone), so they are not in
-        /// the boot scene.</summary>
-        private static readonly Type[] raceSceneWindows = { typeof(GameplayWindow), typeof(PhotoModeWindow) };
+        /// race screen runs itself standalone when its scene is opened alone; the intro shows its
+        /// canvas when it wakes, as the stage appears), so they are not in the boot scene.</summary>
+        private static readonly Type[] raceSceneWindows = { typeof(GameplayWindow), typeof(PhotoModeWindow), typeof(IntroWindow) };
 
         /// <summary>Every screen class of the game (the non-generic ScreenSingleton subclasses) but
         /// the race scene's.</summary>

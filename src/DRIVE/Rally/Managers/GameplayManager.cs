@@ -256,11 +256,12 @@ namespace DRIVE.Rally.Managers
         {
             CheckpointsManager.Get.StopTimer(forced);
             
-            // Input stops at once. A non-forced end waits 5 seconds before the checkpoint and
-            // pacenote managers end the race.
+            // Input stops at once. A non-forced end waits 5 seconds of real time (the finish
+            // camera leaves the game frozen) before the checkpoint and pacenote managers end the
+            // race.
             GameplayInputManager.Get.inputEnabled = false;
             GameplayInputManager.Get.introInputEnabled = false;
-            await UniTask.Delay(forced ? 0: 5000);
+            await UniTask.Delay(forced ? 0: 5000, true);
             
             CheckpointsManager.Get.EndRace();
             PacenotesManager.Get.EndRace();

@@ -232,13 +232,13 @@ namespace DRIVE.UI.Windows.Gameplay
                 MonoBehaviourSingleton<GameplayManager>.Get.OnStartRaceEvent();
             });
 
-            // The forced flag marks a normal finish here: only then do the co-driver reaction play
+            // A finish crossed on the road is not forced: only then do the co-driver reaction play
             // and the drive count rise.
             eventLoop.AddHandler<EndRaceEvent>(async e =>
             {
                 await MonoBehaviourSingleton<GameplayManager>.Get.OnEndRaceEvent(e.forced);
 
-                if (e.forced)
+                if (!e.forced)
                 {
                     if(SimpleAnalytics.Instance) SimpleAnalytics.Instance.AddDrive();
 
@@ -264,13 +264,13 @@ namespace DRIVE.UI.Windows.Gameplay
                 
                 await RaceSummaryWindow.Get.Flow(e.records, isPlayingCareer);
                 
-                // The loop ends on retirement or in career; a forced finish outside career keeps
-                // it running after the summary.
-                if(!e.forced || isPlayingCareer)
+                // The loop ends on a forced end or in career; a finish outside career keeps it
+                // running after the summary.
+                if(e.forced || isPlayingCareer)
                     aox.CancelLatestLoop();
 
-                // Set after the summary so Flow returns true only for a non-forced end.
-                isRetired = !e.forced;
+                // Set after the summary so Flow returns true only for a forced end.
+                isRetired = e.forced;
             });
 
             eventLoop.AddHandler<PhotoModeWindow.OpenPhotoModeEvent>(async e =>
