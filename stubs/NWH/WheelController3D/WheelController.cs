@@ -1,6 +1,6 @@
 // Stand-in for NWH Wheel Controller 3D (NWH.WheelController3D): the wheel holds the values set on
-// it (torques, steering, suspension and friction settings); nothing is simulated, so it never
-// touches the ground.
+// it (torques, steering, suspension and friction settings) and moves with the body it is on;
+// nothing is simulated, so it never touches the ground.
 using System;
 using UnityEngine;
 
@@ -30,11 +30,20 @@ namespace NWH.WheelController3D
         public float gripMultiplier { get; set; } = 1f;
         public float driftMultiplier { get; set; } = 1f;
 
-        /// <summary>The wheel's speed along the ground; it does not roll here, so 0.</summary>
-        public float speed => 0f;
+        /// <summary>The wheel's speed along the ground, forward positive: the velocity of the body
+        /// it is on (the rigidbody on its object or a parent), along the wheel's forward.</summary>
+        public float speed => Vector3.Dot(pointVelocity, transform.forward);
 
-        /// <summary>The velocity of the wheel's contact point; nothing moves it here.</summary>
-        public Vector3 pointVelocity => Vector3.zero;
+        /// <summary>The velocity of the wheel's contact point: the body's velocity (its spin is
+        /// not simulated here); zero without a body.</summary>
+        public Vector3 pointVelocity
+        {
+            get
+            {
+                var body = GetComponentInParent<Rigidbody>();
+                return body != null ? body.velocity : Vector3.zero;
+            }
+        }
 
         /// <summary>How far the visual sinks under load; nothing loads it here.</summary>
         public float visualSquatMagnitude => 0f;
