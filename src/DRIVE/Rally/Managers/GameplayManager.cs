@@ -181,6 +181,8 @@ namespace DRIVE.Rally.Managers
         
         public void OnResetCarEvent()
         {
+            // The off-road watch starts again from the first waypoint, where the car now is.
+            currentWaypoint = 0;
             CurrentCarController.ResetCar(trackPathController.SpawnPoint, false);
             CurrentCameraFollower.ResetCamera();
         }
