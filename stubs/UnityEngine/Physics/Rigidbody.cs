@@ -1,14 +1,35 @@
 // Stand-in for Unity's UnityEngine.Rigidbody and ArticulationBody: they hold the values set on
-// them; nothing is simulated, so forces, torques and explosions are accepted and change nothing,
-// and a body sleeps only when told to. The pose members move the transform.
+// them; nothing is simulated, so forces, torques and explosions are accepted and change nothing.
+// A body sleeps only when told to, and wakes as in Unity when pushed (a force, a velocity set) or
+// hit (see StandIn.Contacts). The pose members move the transform.
 namespace UnityEngine
 {
     public partial class Rigidbody : Component
     {
         private bool sleeping;
 
-        public Vector3 velocity { get; set; }
-        public Vector3 angularVelocity { get; set; }
+        private Vector3 linearVelocity;
+        private Vector3 spin;
+
+        public Vector3 velocity
+        {
+            get => linearVelocity;
+            set
+            {
+                linearVelocity = value;
+                WakeUp();
+            }
+        }
+
+        public Vector3 angularVelocity
+        {
+            get => spin;
+            set
+            {
+                spin = value;
+                WakeUp();
+            }
+        }
         public float mass { get; set; } = 1f;
         public Vector3 centerOfMass { get; set; }
         public float angularDrag { get; set; } = 0.05f;
@@ -36,11 +57,14 @@ namespace UnityEngine
 
         public bool IsSleeping() => sleeping;
 
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) { }
-        public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) { }
-        public void AddRelativeTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { }
-        public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force) { }
-        public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier = 0f, ForceMode mode = ForceMode.Force) { }
+        /// <summary>Wakes the body; also what a push or a hit does.</summary>
+        internal void WakeUp() => sleeping = false;
+
+        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) => WakeUp();
+        public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) => WakeUp();
+        public void AddRelativeTorque(Vector3 torque, ForceMode mode = ForceMode.Force) => WakeUp();
+        public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force) => WakeUp();
+        public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier = 0f, ForceMode mode = ForceMode.Force) => WakeUp();
     }
 
     /// <summary>An articulation's body: holds nothing that is simulated; forces are accepted.</summary>

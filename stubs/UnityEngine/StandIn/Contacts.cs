@@ -27,11 +27,16 @@ namespace UnityEngine.StandIn
         /// Two colliders hit each other, a moving into b at relativeVelocity, touching at the point
         /// with the normal pointing from b to a: each side's scripts get OnCollisionEnter with a
         /// Collision that names the other collider and its rigidbody, the velocity relative to that
-        /// side (negated for b) and the contact.
+        /// side (negated for b) and the contact. Sleeping bodies on either side wake.
         /// </summary>
         public static void Collide(Collider a, Collider b, Vector3 relativeVelocity, Vector3 point, Vector3 normal)
         {
             if (!CanMeet(a) || !CanMeet(b)) return;
+            // A hit wakes the bodies.
+            foreach (var body in new[] { a.attachedRigidbody, b.attachedRigidbody })
+            {
+                if (body != null) body.WakeUp();
+            }
             Send(a, "OnCollisionEnter", typeof(Collision), Hit(b, relativeVelocity, point, normal));
             Send(b, "OnCollisionEnter", typeof(Collision), Hit(a, -relativeVelocity, point, -normal));
         }
