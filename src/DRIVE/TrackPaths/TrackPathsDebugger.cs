@@ -144,6 +144,7 @@ namespace DRIVE.TrackPaths {
             }
 
             roadSpline.Smooth();
+            debugSpline = roadSpline;
             return roadSpline;
         }
     }

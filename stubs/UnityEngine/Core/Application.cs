@@ -31,7 +31,7 @@ namespace UnityEngine
         public static event Action quitting;
         public static event Action<bool> focusChanged;
 
-        public static bool isPlaying => true;
+        public static bool isPlaying => !EditorStandIn.EditMode;
         public static bool isEditor => false;
         public static bool isFocused { get; internal set; } = true;
         public static bool runInBackground { get; set; }

@@ -49,6 +49,7 @@ namespace UnityEngine.StandIn
             BindThread();
             SceneRegistry.Reset(firstSceneName);
             Lifecycle.Reset();
+            EditorStandIn.Reset();
             Coroutines.Reset();
             Invokes.Reset();
             foreach (var list in tickers.Values) list.Clear();

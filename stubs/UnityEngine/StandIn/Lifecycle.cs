@@ -63,6 +63,7 @@ namespace UnityEngine.StandIn
         /// <summary>Awake once, then OnEnable when enabled.</summary>
         private static void Activate(Component c, State state)
         {
+            if (!EditorStandIn.Runs(c)) return;
             if (!state.awoken)
             {
                 state.awoken = true;
@@ -178,7 +179,7 @@ namespace UnityEngine.StandIn
             foreach (var c in updatable.ToList())
             {
                 if (c.isDestroyed || !states.TryGetValue(c, out var state) || state.started) continue;
-                if (!c.gameObject.activeInHierarchy || !IsEnabled(c)) continue;
+                if (!c.gameObject.activeInHierarchy || !IsEnabled(c) || !EditorStandIn.Runs(c)) continue;
                 state.started = true;
                 Messages.Call(c, state.messages.Start);
             }
@@ -190,7 +191,7 @@ namespace UnityEngine.StandIn
             foreach (var c in updatable.ToList())
             {
                 if (c.isDestroyed || !states.TryGetValue(c, out var state) || !state.started) continue;
-                if (!c.gameObject.activeInHierarchy || !IsEnabled(c)) continue;
+                if (!c.gameObject.activeInHierarchy || !IsEnabled(c) || !EditorStandIn.Runs(c)) continue;
                 Messages.Call(c, message(state.messages));
             }
         }

@@ -14,6 +14,7 @@ namespace UnityEngine.StandIn
 
         public MethodInfo Awake, OnEnable, Start, Update, LateUpdate, FixedUpdate, OnDisable, OnDestroy;
         public MethodInfo OnApplicationQuit, OnApplicationFocus, OnApplicationPause;
+        public MethodInfo OnValidate, OnDrawGizmos;
 
         public bool HasFrameMessages => Start != null || Update != null || LateUpdate != null || FixedUpdate != null;
 
@@ -32,6 +33,8 @@ namespace UnityEngine.StandIn
             OnApplicationQuit = Find(type, "OnApplicationQuit");
             OnApplicationFocus = Find(type, "OnApplicationFocus", typeof(bool));
             OnApplicationPause = Find(type, "OnApplicationPause", typeof(bool));
+            OnValidate = Find(type, "OnValidate");
+            OnDrawGizmos = Find(type, "OnDrawGizmos");
         }
 
         /// <summary>The most derived declaration wins; the search stops at the engine's own

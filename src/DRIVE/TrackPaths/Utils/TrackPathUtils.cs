@@ -56,7 +56,7 @@ namespace DRIVE.TrackPaths.Utils
                 // The current node was just added, so from is always the current node's own ID.
                 uint from = currentPath[currentPath.Count - 1].ID;
                 // Skips stepping straight back to the node visited two steps earlier.
-                foreach (GeNaNode nextNode in GetConnections(ref spline, currentNode.ID, from).Where(nextNode => (currentPath.Count <= 2 || nextNode != currentPath[currentPath.Count - 2])))
+                foreach (GeNaNode nextNode in GetConnections(ref spline, currentNode.ID, from).Where(nextNode => (currentPath.Count < 2 || nextNode != currentPath[currentPath.Count - 2])))
                 {
                     var hasMoreROads = spline.GetConnectedCurves(nextNode).Count > 2;
                     // A node already on the path can be revisited only if more than two curves
