@@ -56,6 +56,8 @@ namespace UnityEngine.StandIn
             pendingDestroys.Clear();
             context.Clear();
             Time.Reset();
+            Screen.Reset();
+            QualitySettings.Reset();
             PlayerPrefs.Reload();
             Random.InitState(0);
             fixedAccumulator = 0f;
@@ -172,6 +174,8 @@ namespace UnityEngine.StandIn
             {
                 Application.RaiseQuitting();
                 Lifecycle.RunApplicationMessage(m => m.OnApplicationQuit);
+                // Then the player unloads the scenes: OnDisable and OnDestroy everywhere.
+                foreach (var root in SceneRegistry.AllRoots()) Object.DestroyImmediate(root);
                 HasQuit = true;
             }
         }
