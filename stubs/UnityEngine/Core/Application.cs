@@ -1,5 +1,6 @@
 // Stand-in for Unity's UnityEngine.Application: the player's paths and settings, OpenURL (which
-// prints the address) and Quit (which ends the frame loop after the frame).
+// prints the address) and Quit (which ends the frame loop after the frame). isPlaying is false
+// while the editor stand-in (EditorStandIn) edits a scene.
 using System;
 using System.IO;
 using UnityEngine.StandIn;

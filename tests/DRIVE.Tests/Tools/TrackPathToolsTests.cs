@@ -82,6 +82,7 @@ namespace DRIVE.Tests.Tools
         [Fact]
         public void FlippingASplineRunsItTheOtherWay()
         {
+            EditorStandIn.EnterEditMode();
             var road = new GameObject("Road").AddComponent<Spline>();
             var nodes = new[] { new Vector3(0, 0, 0), new Vector3(0, 5, 300), new Vector3(200, 0, 500), new Vector3(500, 0, 500) }
                 .Select(road.CreateNewNode).ToList();
