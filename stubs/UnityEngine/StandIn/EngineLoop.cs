@@ -60,6 +60,7 @@ namespace UnityEngine.StandIn
             QualitySettings.Reset();
             PlayerPrefs.Reload();
             Random.InitState(0);
+            Shader.globals.Clear();
             fixedAccumulator = 0f;
             quitRequested = false;
             HasQuit = false;
