@@ -1,70 +1,21 @@
-using GeNa.Core;
 using UnityEngine;
 
 /// <summary>
-/// GeNa spline extension that builds a fence along its spline under fenceParent from the setup's
-/// fence pieces, each picked at random, one every `spacing` metres, each facing along the spline.
-/// FenceRandomSetupHelper creates it by name while a stage is edited. With updateRealtime the
-/// fence is rebuilt as soon as the extension is attached to a spline.
+/// Fence of the setup's pieces, each place drawn at random from the whole array.
+/// FenceRandomSetupHelper creates it by name.
 /// </summary>
-public class FenceRandomExtension : GeNaSplineExtension
+public class FenceRandomExtension : FenceSplineExtension
 {
     public FenceRandomExtensionSetup fenceSetup;
-    public bool updateRealtime;
-    public Transform fenceParent;
 
-    public override void OnAttach(Spline spline)
+    protected override ScriptableObject Setup => fenceSetup;
+    protected override float Spacing => fenceSetup.spacing;
+    protected override bool SnapToGround => fenceSetup.snapToGround;
+    protected override LayerMask GroundMask => fenceSetup.groundMask;
+
+    protected override GameObject PieceAt(int index, int last)
     {
-        if (updateRealtime)
-        {
-            BuildFence(spline);
-        }
-    }
-
-    /// <summary>
-    /// Replaces whatever fenceParent holds with a new fence. A 10 m spline with spacing 2 gets six
-    /// pieces, at 0, 2, 4, 6, 8 and 10 m, each drawn from the whole array.
-    /// </summary>
-    private void BuildFence(Spline spline)
-    {
-        if (fenceSetup == null || fenceParent == null || spline == null)
-        {
-            return;
-        }
-
-        for (int i = fenceParent.childCount - 1; i >= 0; i--)
-        {
-            DestroyImmediate(fenceParent.GetChild(i).gameObject);
-        }
-
         var pieces = fenceSetup.fencePrefabs;
-        if (pieces == null || pieces.Length == 0)
-        {
-            return;
-        }
-
-        float spacing = Mathf.Max(fenceSetup.spacing, 0.01f);
-        int last = Mathf.FloorToInt(spline.Length / spacing);
-
-        for (int i = 0; i <= last; i++)
-        {
-            var prefab = pieces[Random.Range(0, pieces.Length)];
-            var sample = spline.GetSampleAtDistance(i * spacing);
-            if (sample == null || prefab == null)
-            {
-                continue;
-            }
-
-            var position = sample.Location;
-            // Snapping casts down from 10 m above the spline onto the ground layers; where nothing
-            // is hit the piece stays on the spline.
-            if (fenceSetup.snapToGround &&
-                Physics.Raycast(position + Vector3.up * 10f, Vector3.down, out RaycastHit hit, 20f, fenceSetup.groundMask))
-            {
-                position = hit.point;
-            }
-
-            Instantiate(prefab, position, Quaternion.LookRotation(sample.Forward), fenceParent);
-        }
+        return pieces == null || pieces.Length == 0 ? null : pieces[Random.Range(0, pieces.Length)];
     }
 }
