@@ -1,5 +1,6 @@
 // Stand-in for Unity's UnityEngine.Application: the player's paths and settings, OpenURL (which
-// prints the address) and Quit (which ends the frame loop after the frame).
+// prints the address) and Quit (which ends the frame loop after the frame). isPlaying is false
+// while the editor stand-in (EditorStandIn) edits a scene.
 using System;
 using System.IO;
 using UnityEngine.StandIn;
@@ -31,7 +32,7 @@ namespace UnityEngine
         public static event Action quitting;
         public static event Action<bool> focusChanged;
 
-        public static bool isPlaying => true;
+        public static bool isPlaying => !EditorStandIn.EditMode;
         public static bool isEditor => false;
         public static bool isFocused { get; internal set; } = true;
         public static bool runInBackground { get; set; }

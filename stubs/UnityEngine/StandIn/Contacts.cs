@@ -1,6 +1,6 @@
 // Part of the Unity stand-in: the tests' entry for contacts. Bodies are not simulated here, so
-// nothing ever meets; a test says that two colliders met, and this sends the trigger or collision
-// messages that the physics engine sends then, to the scripts on both sides.
+// nothing ever meets; a test says that two colliders met or parted, and this sends the trigger or
+// collision messages that the physics engine sends then, to the scripts on both sides.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,13 +14,22 @@ namespace UnityEngine.StandIn
         /// One collider entered the other, a trigger: each side's scripts get OnTriggerEnter with the
         /// other side's collider. A side is its collider's object and, when the collider moves with
         /// a rigidbody on another object, that object too. As in the engine, a disabled collider or
-        /// one on an inactive object meets nothing; disabled scripts still get the message.
+        /// one on an inactive object meets nothing, nothing meets unless one side moves with a
+        /// rigidbody, and disabled scripts still get the message.
         /// </summary>
-        public static void Trigger(Collider a, Collider b)
+        public static void TriggerEnter(Collider a, Collider b)
         {
-            if (!CanMeet(a) || !CanMeet(b)) return;
+            if (!CanMeet(a, b)) return;
             Send(a, "OnTriggerEnter", typeof(Collider), b);
             Send(b, "OnTriggerEnter", typeof(Collider), a);
+        }
+
+        /// <summary>The collider left the trigger: OnTriggerExit, as TriggerEnter.</summary>
+        public static void TriggerExit(Collider a, Collider b)
+        {
+            if (!CanMeet(a, b)) return;
+            Send(a, "OnTriggerExit", typeof(Collider), b);
+            Send(b, "OnTriggerExit", typeof(Collider), a);
         }
 
         /// <summary>
@@ -31,7 +40,7 @@ namespace UnityEngine.StandIn
         /// </summary>
         public static void Collide(Collider a, Collider b, Vector3 relativeVelocity, Vector3 point, Vector3 normal)
         {
-            if (!CanMeet(a) || !CanMeet(b)) return;
+            if (!CanMeet(a, b)) return;
             // A hit wakes the bodies.
             foreach (var body in new[] { a.attachedRigidbody, b.attachedRigidbody })
             {
@@ -41,7 +50,10 @@ namespace UnityEngine.StandIn
             Send(b, "OnCollisionEnter", typeof(Collision), Hit(a, -relativeVelocity, point, -normal));
         }
 
-        private static bool CanMeet(Collider c) => c != null && c.enabled && c.gameObject.activeInHierarchy;
+        private static bool CanMeet(Collider a, Collider b)
+            => Active(a) && Active(b) && (a.attachedRigidbody != null || b.attachedRigidbody != null);
+
+        private static bool Active(Collider c) => c != null && c.enabled && c.gameObject.activeInHierarchy;
 
         private static Collision Hit(Collider other, Vector3 relativeVelocity, Vector3 point, Vector3 normal)
         {
