@@ -1,4 +1,5 @@
 using DRIVE.Rally.Car;
+using Logitech.StandIn;
 using DRIVE.Start;
 using NWH.WheelController3D;
 using Rewired.StandIn;
@@ -116,6 +117,26 @@ namespace DRIVE.Tests.Race
             EngineLoop.RunSeconds(0.1f);
             // Full at 5 m/s down to 1% from 15 m/s.
             Assert.Equal(full * Mathf.Lerp(1f, 0.01f, 0.7f), Front[0].brakeTorque, 0);
+        }
+
+        [Fact]
+        public void AConnectedWheelFeelsTheSpeedTheBrakesTheRevsAndTheHits()
+        {
+            var wheel = SteeringWheelStandIn.Connect();
+            InputSimulator.SetAxis("Brakes", 1f);
+            Speed(12f, 0.5f);
+
+            // The spring stiffens with speed (full at 30 m/s); braking shakes it (full from 15 m/s).
+            Assert.Equal((0, 30, 30), wheel.Spring);
+            Assert.Equal(16, wheel.SlipperyRoad);
+            Assert.Equal((4000f, 6000f), (wheel.Leds.Value.firstLed, wheel.Leds.Value.redLine));
+            InputSimulator.SetAxis("Brakes", 0f);
+            EngineLoop.RunSeconds(0.1f);
+            Assert.Null(wheel.SlipperyRoad);
+
+            var wall = new GameObject("Wall", typeof(BoxCollider));
+            Contacts.Collide(race.CarCollider, wall.GetComponent<Collider>(), race.Car.transform.forward * 10f, wall.transform.position, Vector3.back);
+            Assert.Equal(30, wheel.FrontalCollision);
         }
     }
 }

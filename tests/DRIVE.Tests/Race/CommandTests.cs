@@ -42,6 +42,11 @@ namespace DRIVE.Tests.Race
             var behind = Boot.Find("CameraRig/cameraBehind");
             var inside = Boot.Find("CameraRig/cameraInside");
             Assert.True(behind.activeSelf && !inside.activeSelf);
+            // From behind, the rig catches up with the car and turns the way it goes.
+            race.DriveAlong(0, 30);
+            EngineLoop.RunSeconds(2f);
+            Assert.True(Vector3.Distance(race.Car.FollowerObject.transform.position, race.Camera.transform.position) < 0.01f);
+            Assert.Equal(race.Car.transform.eulerAngles.y, race.Camera.transform.eulerAngles.y, 1);
 
             Press("Change Camera");
             Assert.True(inside.activeSelf && !behind.activeSelf);
