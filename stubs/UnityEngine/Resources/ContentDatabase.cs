@@ -37,7 +37,8 @@
 // filled: {"$child": "name", …} finds or makes the child object of that name carrying the
 // field's component (or the GameObject itself); the other keys fill that component's fields the
 // same way, and the inspector's blank values fill the rest. "$components": [{"$type": "Class",
-// …}, …] are the other components that the scene object carries beside this one, filled alike.
+// …}, …], at the top or in a "$child", are the other components that the object carries beside
+// the one filled, filled alike.
 //
 // WHAT A LOAD GIVES: a new instance of the asked type (or of "$type"), its fields filled in,
 // then, for a ScriptableObject, its Awake and OnEnable (as Unity runs them on a loaded asset).
@@ -293,14 +294,6 @@ namespace UnityEngine.StandIn
             try
             {
                 FillSceneObject(component, entry.Json);
-                foreach (var other in entry.Json["$components"]?.Children<JObject>() ?? Enumerable.Empty<JObject>())
-                {
-                    var type = FindType((string)other["$type"])
-                               ?? throw new InvalidOperationException($"no class named '{other["$type"]}'.");
-                    var added = component.GetComponent(type) ?? component.gameObject.AddComponent(type);
-                    FillSceneObject(added, other);
-                    Inspector.Fill(added);
-                }
             }
             catch (Exception e)
             {
@@ -323,6 +316,14 @@ namespace UnityEngine.StandIn
             finally
             {
                 sceneOwner = outer;
+            }
+            foreach (var other in json["$components"]?.Children<JObject>() ?? Enumerable.Empty<JObject>())
+            {
+                var type = FindType((string)other["$type"])
+                           ?? throw new InvalidOperationException($"no class named '{other["$type"]}'.");
+                var added = component.GetComponent(type) ?? component.gameObject.AddComponent(type);
+                FillSceneObject(added, other);
+                Inspector.Fill(added);
             }
         }
 

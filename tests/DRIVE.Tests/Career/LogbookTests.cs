@@ -20,38 +20,13 @@ namespace DRIVE.Tests.Career
     {
         public LogbookTests()
         {
-            GameStart.Run();
-            Assert.True(EngineLoop.RunUntil(() => WelcomePopup.Get.Visible));
-            GameStart.Press("WelcomePopup/backButton");
-            Assert.True(EngineLoop.RunUntil(() => HomeWindow.Get.Visible));
-            GameStart.Press("HomeWindow/careerButton");
-            GameStart.Press("TutorialChooseTeamPopup/closeButton");
+            CareerSteps.ToMainMenu();
+            CareerSteps.ToTeamChoice();
         }
 
         private static TeamDefinition Team => CareerManager.Get.RuntimeTeams[0];
 
         private static LogbookPagesController Pages => Boot.Find("CareerRacesWindow/pagesController").GetComponent<LogbookPagesController>();
-
-        private static void OpenLogbook()
-        {
-            GameStart.Press("BottomBar/southButton/button");
-            if (TutorialChampionshipsPopup.Get.Visible)
-            {
-                GameStart.Press("step1NextButton/button");
-                GameStart.Press("step2NextButton/button");
-            }
-            Assert.True(EngineLoop.RunUntil(() => CareerRacesWindow.Get.Visible && CareerRacesWindow.Get.GetLeftPage() != null));
-        }
-
-        /// <summary>The page turn ends on its animation's event, which the test plays.</summary>
-        private static void EndPageTurn()
-        {
-            EngineLoop.RunFrames(2);
-            Boot.Find("CareerRacesWindow/dynamicPageRenderer").GetComponent<LogbookDynamicPageRenderer>().UpdatePageContent();
-            EngineLoop.RunFrames(5);
-        }
-
-        private static (int, int) Spread => (CareerRacesWindow.Get.GetLeftPage().pageIndex, CareerRacesWindow.Get.GetRightPage().pageIndex);
 
         [Fact]
         public void TheChampionshipsTutorialGoesThroughItsStepsOnce()
@@ -80,36 +55,36 @@ namespace DRIVE.Tests.Career
             var race1 = Team.raceClasses[0].races[0];
             race1.UpdateTrackStatus(race1.raceTracks[0].trackPathDefinition, RaceDefinition.RaceTrackStatus.Completed);
 
-            OpenLogbook();
+            CareerSteps.ToLogbook();
 
             Assert.Equal(new[] { typeof(RacePageDetails), typeof(RacePageSummaryDetails), typeof(ClassSummaryPageDetails),
                     typeof(RacePageDetails), typeof(RacePageSummaryDetails), typeof(ClassSummaryPageDetails) },
                 Pages.pageDetails.Select(p => p.GetType()));
             Assert.Equal(new[] { "Race01", "Race01", "Race01", "Race02", "Race02", "Race02" }, Pages.pageDetails.Select(p => p.race.name));
-            Assert.Equal((2, 3), Spread);
+            Assert.Equal((2, 3), CareerSteps.Spread);
             Assert.True(Boot.Find("RightPage-3/trackDriveController").activeInHierarchy);
         }
 
         [Fact]
         public void FlippingAndTheClassTabsMoveThroughTheSpreads()
         {
-            OpenLogbook();
-            Assert.Equal((0, 1), Spread);
+            CareerSteps.ToLogbook();
+            Assert.Equal((0, 1), CareerSteps.Spread);
 
             GameStart.Press("RightPage-1/nextButton");
-            EndPageTurn();
-            Assert.Equal((2, 3), Spread);
+            CareerSteps.EndPageTurn();
+            Assert.Equal((2, 3), CareerSteps.Spread);
             GameStart.Press("LeftPage-2/prevButton");
-            EndPageTurn();
-            Assert.Equal((0, 1), Spread);
+            CareerSteps.EndPageTurn();
+            Assert.Equal((0, 1), CareerSteps.Spread);
 
             GameStart.Press("CareerRacesWindow/classA/button");
-            EndPageTurn();
-            Assert.Equal((2, 3), Spread);
+            CareerSteps.EndPageTurn();
+            Assert.Equal((2, 3), CareerSteps.Spread);
             Assert.Equal("team01-a", PlayerPrefs.GetString("selectedRaceClass"));
             GameStart.Press("CareerRacesWindow/classD/button");
-            EndPageTurn();
-            Assert.Equal((0, 1), Spread);
+            CareerSteps.EndPageTurn();
+            Assert.Equal((0, 1), CareerSteps.Spread);
             Assert.Equal("team01-d", PlayerPrefs.GetString("selectedRaceClass"));
         }
     }

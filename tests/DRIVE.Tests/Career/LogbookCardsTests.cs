@@ -1,0 +1,139 @@
+using System.Collections.Generic;
+using System.Linq;
+using DRIVE.CarSetups.Core;
+using DRIVE.Managers;
+using DRIVE.SaveSystem.Data;
+using DRIVE.Start;
+using DRIVE.UI.Windows;
+using DRIVE.UI.Windows.Career;
+using DRIVE.UI.Windows.Career.Definitions;
+using DRIVE.UI.Windows.Career.Logbook;
+using DRIVE.UI.Windows.Career.Logbook.Pages.Data;
+using DRIVE.UI.Windows.FinalScreen;
+using TMPro;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace DRIVE.Tests.Career
+{
+    /// <summary>The cards of the logbook's completed pages: rewards, leaderboards and photos.</summary>
+    public class LogbookCardsTests : EngineTest
+    {
+        public LogbookCardsTests()
+        {
+            // Unlocking a car and completing a championship count Steam stats, and the game quits
+            // outside Steam.
+            CareerSteps.ToMainMenu("Driver");
+        }
+
+        private static RaceDefinition Race(int classIndex) => CareerManager.Get.RuntimeTeams[0].raceClasses[classIndex].races[0];
+
+        /// <summary>Completes the race's track with a leaderboard as a race's summary stores it:
+        /// the player and two rivals, the player stored first.</summary>
+        private static void Complete(RaceDefinition race, float playerTime = 0)
+        {
+            var track = race.raceTracks[0].trackPathDefinition;
+            race.UpdateTrackStatus(track, RaceDefinition.RaceTrackStatus.Completed);
+            if (playerTime > 0)
+            {
+                race.saveData.racesData[track.name].leaderboardEntries = new List<LeaderboardEntryData>
+                {
+                    new LeaderboardEntryData { id = 9999, playerName = "Driver", time = playerTime, isPlayerRecord = true },
+                    new LeaderboardEntryData { id = 1, playerName = "Rival1", time = 61f },
+                    new LeaderboardEntryData { id = 2, playerName = "Rival2", time = 59f },
+                };
+            }
+        }
+
+        /// <summary>Opens the logbook and turns back to its first spread.</summary>
+        private static void OpenLogbookAtTheStart()
+        {
+            CareerSteps.ToTeamChoice();
+            CareerSteps.ToLogbook();
+            while (CareerSteps.Spread.Item1 > 0)
+            {
+                GameStart.Press($"LeftPage-{CareerSteps.Spread.Item1}/prevButton");
+                CareerSteps.EndPageTurn();
+            }
+        }
+
+        private static string[] Rows(string popup) => Boot.Find(popup + "/entriesContainer").GetComponentsInChildren<FinalScreenRecordElement>()
+            .Select(e => e.transform.Find("positionText").GetComponent<TMP_Text>().text + e.transform.Find("driverNameText").GetComponent<TMP_Text>().text)
+            .ToArray();
+
+        [Fact]
+        public void ACarRewardCardUnlocksTheCarAndShowsItsUnlockWindow()
+        {
+            Complete(Race(0));
+            OpenLogbookAtTheStart();
+            var preset = CarPresetsManager.Get.presets.Single(p => p.classType == ClassType.A);
+            Assert.False(preset.Status.isUnlocked);
+
+            GameStart.Press("LeftPage-0/trackCarRewardController/rewardButton");
+
+            Assert.True(CarUnlockWindow.Get.Visible);
+            Assert.True(preset.Status.isUnlocked);
+        }
+
+        [Fact]
+        public void TheTrackLeaderboardListsItsEntriesInRankOrder()
+        {
+            Complete(Race(0), 60f);
+            OpenLogbookAtTheStart();
+
+            GameStart.Press("LeftPage-0/trackLeaderboardController/leaderboardButton");
+
+            Assert.True(LeaderboardPopup.Get.Visible);
+            Assert.Equal(new[] { "1.Rival2", "2.Driver", "3.Rival1" }, Rows("LeaderboardPopup"));
+        }
+
+        [Fact]
+        public void APartRewardCardUnlocksThePartAndShowsItsUnlockWindow()
+        {
+            Complete(Race(0));
+            Complete(Race(1));
+            CareerSteps.ToTeamChoice();
+            CareerSteps.ToLogbook();
+            GameStart.Press("LeftPage-4/prevButton");
+            CareerSteps.EndPageTurn();
+            var part = Race(1).raceTracks[0].reward.carPartDefinition;
+            Assert.False(part.IsPurchased);
+
+            GameStart.Press("RightPage-3/trackCarPartRewardController/rewardButton");
+
+            Assert.True(CarPartUnlockWindow.Get.Visible);
+            Assert.True(part.IsPurchased);
+        }
+
+        [Fact]
+        public void TheRallyLeaderboardListsItsTotalsInRankOrderAndThePhotoOpens()
+        {
+            Complete(Race(0), 60f);
+            OpenLogbookAtTheStart();
+
+            GameStart.Press("RightPage-1/raceLeaderboardController/leaderboardButton");
+
+            Assert.True(LeaderboardPopup.Get.Visible);
+            Assert.Equal(new[] { "1.Rival2", "2.Driver", "3.Rival1" }, Rows("LeaderboardPopup"));
+            GameStart.Press("LeaderboardPopup/backButton");
+            Assert.False(LeaderboardPopup.Get.Visible);
+
+            GameStart.Press("RightPage-1/racePhotoController/viewPhotoButton");
+
+            Assert.True(ViewPhotoPopup.Get.Visible);
+        }
+
+        /// <summary>The race's summary page places the player on each track by time, as the
+        /// track's page does, whatever order the race stored the entries in.</summary>
+        [Fact]
+        public void TheSummaryPagePlacesThePlayerOnEachTrackAsTheTrackPageDoes()
+        {
+            Complete(Race(0), 60f);
+            OpenLogbookAtTheStart();
+            var pages = Boot.Find("CareerRacesWindow/pagesController").GetComponent<LogbookPagesController>().pageDetails;
+
+            Assert.Equal(2, ((RacePageDetails)pages[0]).position);
+            Assert.Equal(new[] { 2 }, ((RacePageSummaryDetails)pages[1]).trackPositions);
+        }
+    }
+}
