@@ -55,8 +55,11 @@ namespace UnityEngine.StandIn
             pendingDestroys.Clear();
             context.Clear();
             Time.Reset();
+            Screen.Reset();
+            QualitySettings.Reset();
             PlayerPrefs.Reload();
             Random.InitState(0);
+            Shader.globals.Clear();
             fixedAccumulator = 0f;
             quitRequested = false;
             HasQuit = false;
@@ -171,6 +174,8 @@ namespace UnityEngine.StandIn
             {
                 Application.RaiseQuitting();
                 Lifecycle.RunApplicationMessage(m => m.OnApplicationQuit);
+                // Then the player unloads the scenes: OnDisable and OnDestroy everywhere.
+                foreach (var root in SceneRegistry.AllRoots()) Object.DestroyImmediate(root);
                 HasQuit = true;
             }
         }

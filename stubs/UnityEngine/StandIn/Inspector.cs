@@ -132,7 +132,11 @@ namespace UnityEngine.StandIn
             var go = PlaceholderObject(owner, fieldName);
             if (componentType == null) return go;
             var component = go.GetComponent(componentType) ?? go.AddComponent(componentType);
-            if (component != null && !(component is Transform)) Fill(component, depth + 1);
+            if (component != null && !(component is Transform))
+            {
+                ContentDatabase.FillSceneComponent(component);
+                Fill(component, depth + 1);
+            }
             return component;
         }
     }
