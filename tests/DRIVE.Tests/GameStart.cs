@@ -5,7 +5,6 @@ using DRIVE.Managers;
 using DRIVE.Metagame;
 using DRIVE.Metagame.Core;
 using DRIVE.Start;
-using Steamworks.StandIn;
 using UnityEngine;
 using UnityEngine.StandIn;
 
@@ -36,14 +35,12 @@ namespace DRIVE.Tests
         }
 
         /// <summary>Loads the boot scene and runs frames until MetaFlow has initialized the
-        /// managers; a later call is the game's next start over the same saves. With a Steam user,
-        /// Steam runs and launched the game (the boot's reset ends an earlier Steam session).</summary>
-        public static void Run(string content = null, string steamUser = null)
+        /// managers; a later call is the game's next start over the same saves.</summary>
+        public static void Run(string content = null)
         {
             Environment.SetEnvironmentVariable(ContentDatabase.ContentPathVariable, content ?? RepoContent);
             Insta.Reset();
             Boot.LoadBootScene();
-            if (steamUser != null) SteamClientStandIn.StartLoggedIn(steamUser);
             // A flag left true by an earlier start turns false when this start's initialization
             // begins.
             EngineLoop.RunUntil(() => !MetaFlow.ManagersInitialized, 60);

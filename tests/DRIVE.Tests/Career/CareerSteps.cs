@@ -3,6 +3,7 @@ using DRIVE.UI.Popups;
 using DRIVE.UI.Windows;
 using DRIVE.UI.Windows.Career;
 using DRIVE.UI.Windows.Career.Logbook.Pages;
+using Steamworks.StandIn;
 using UnityEngine.StandIn;
 using Xunit;
 
@@ -11,10 +12,12 @@ namespace DRIVE.Tests.Career
     /// <summary>The player's way into the career, as the career tests take it.</summary>
     internal static class CareerSteps
     {
-        /// <summary>Starts the game and goes past the welcome popup to the main menu.</summary>
+        /// <summary>Starts the game, launched through Steam by the user when one is given, and goes
+        /// past the welcome popup to the main menu.</summary>
         public static void ToMainMenu(string steamUser = null)
         {
-            GameStart.Run(steamUser: steamUser);
+            GameStart.Run();
+            if (steamUser != null) SteamClientStandIn.StartLoggedIn(steamUser);
             Assert.True(EngineLoop.RunUntil(() => WelcomePopup.Get.Visible));
             GameStart.Press("WelcomePopup/backButton");
             Assert.True(EngineLoop.RunUntil(() => HomeWindow.Get.Visible));
