@@ -21,7 +21,6 @@ namespace DRIVE.Tests.Career
         public LogbookTests()
         {
             CareerSteps.ToMainMenu();
-            CareerSteps.ToTeamChoice();
         }
 
         private static TeamDefinition Team => CareerManager.Get.RuntimeTeams[0];
@@ -31,6 +30,7 @@ namespace DRIVE.Tests.Career
         [Fact]
         public void TheChampionshipsTutorialGoesThroughItsStepsOnce()
         {
+            CareerSteps.ToTeamChoice();
             GameStart.Press("BottomBar/southButton/button");
             Assert.True(TutorialChampionshipsPopup.Get.Visible);
             Assert.False(CareerRacesWindow.Get.GetLeftPage() != null);
@@ -54,6 +54,7 @@ namespace DRIVE.Tests.Career
         {
             var race1 = Team.raceClasses[0].races[0];
             race1.UpdateTrackStatus(race1.raceTracks[0].trackPathDefinition, RaceDefinition.RaceTrackStatus.Completed);
+            CareerSteps.ToTeamChoice();
 
             CareerSteps.ToLogbook();
 
@@ -68,6 +69,7 @@ namespace DRIVE.Tests.Career
         [Fact]
         public void FlippingAndTheClassTabsMoveThroughTheSpreads()
         {
+            CareerSteps.ToTeamChoice();
             CareerSteps.ToLogbook();
             Assert.Equal((0, 1), CareerSteps.Spread);
 
@@ -86,6 +88,21 @@ namespace DRIVE.Tests.Career
             CareerSteps.EndPageTurn();
             Assert.Equal((0, 1), CareerSteps.Spread);
             Assert.Equal("team01-d", PlayerPrefs.GetString("selectedRaceClass"));
+        }
+
+        /// <summary>A team of one class has three pages; an end page makes the last spread whole.</summary>
+        [Fact]
+        public void AnOddNumberOfPagesEndsOnAnEndPage()
+        {
+            var team = CareerSteps.AddTeam(1, BiomesManager.BiomeEnum.Holzberg, TeamDefinition.TeamStatus.NotCompleted);
+            team.raceClasses = Team.raceClasses.Take(1).ToList();
+            CareerManager.Get.SelectTeam(team);
+            CareerSteps.ToTeamChoice();
+
+            CareerSteps.ToLogbook();
+
+            Assert.Equal(new[] { typeof(RacePageDetails), typeof(RacePageSummaryDetails), typeof(ClassSummaryPageDetails), typeof(EndPageDetails) },
+                Pages.pageDetails.Select(p => p.GetType()));
         }
     }
 }

@@ -20,27 +20,11 @@ namespace DRIVE.Tests.Career
             Assert.True(EngineLoop.RunUntil(() => HomeWindow.Get.Visible));
         }
 
-        /// <summary>A team beside the content's one, sharing its cars, co-driver and classes.</summary>
-        private static TeamDefinition AddTeam(int index, BiomesManager.BiomeEnum biome, TeamDefinition.TeamStatus status)
-        {
-            var content = CareerManager.Get.RuntimeTeams[0];
-            var team = ScriptableObject.CreateInstance<TeamDefinition>();
-            team.name = team.teamName = "Team0" + (index + 1);
-            team.index = index;
-            team.biomeType = biome;
-            team.status = status;
-            team.teamCar = content.teamCar;
-            team.copilotConfig = content.copilotConfig;
-            team.raceClasses = content.raceClasses;
-            CareerManager.Get.RuntimeTeams.Add(team);
-            return team;
-        }
-
         [Fact]
         public void ChoosingATeamSelectsAndSavesItAndItsBiomeButALockedTeamIsNotChosen()
         {
-            var northern = AddTeam(1, BiomesManager.BiomeEnum.Revontuli, TeamDefinition.TeamStatus.NotCompleted);
-            AddTeam(2, BiomesManager.BiomeEnum.DryCrumbs, TeamDefinition.TeamStatus.Locked);
+            var northern = CareerSteps.AddTeam(1, BiomesManager.BiomeEnum.Revontuli, TeamDefinition.TeamStatus.NotCompleted);
+            CareerSteps.AddTeam(2, BiomesManager.BiomeEnum.DryCrumbs, TeamDefinition.TeamStatus.Locked);
             BiomesManager.Get.biomes.Add(new BiomesManager.BiomeConfig { biomeType = BiomesManager.BiomeEnum.Revontuli });
             GameStart.Press("HomeWindow/careerButton");
             GameStart.Press("TutorialChooseTeamPopup/closeButton");
