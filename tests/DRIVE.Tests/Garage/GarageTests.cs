@@ -23,7 +23,7 @@ namespace DRIVE.Tests.Garage
 
             Assert.Equal("rally01-d", Current);
             Assert.Same(CarPresetsManager.Get.SelectedPreset, GarageWindow.Get.currentCarPresetConfig);
-            Assert.Equal("RWD", GarageStart.Text("GarageWindow/carStatsPanel/drivetrain/statValueText"));
+            Assert.Equal("4WD", GarageStart.Text("GarageWindow/carStatsPanel/drivetrain/statValueText"));
             Assert.Equal("button.drive", GarageStart.Text("BottomBar/southButton/label"));
         }
 
