@@ -40,7 +40,9 @@
 // …}, …], at the top or in a "$child", are the other components that the object carries beside
 // the one filled, filled alike.
 //
-// WHAT A LOAD GIVES: a new instance of the asked type (or of "$type"), its fields filled in,
+// WHAT A LOAD GIVES: a new instance of the asked type (or of "$type"), its fields filled in
+// (strings, lists and [Serializable] classes that the file leaves out are "", empty and new, as
+// Unity's serializer gives them),
 // then, for a ScriptableObject, its Awake and OnEnable (as Unity runs them on a loaded asset).
 // A file asked for as GameObject (or as plain Object with no "$type") is a prefab: a blank
 // template GameObject named after the file, outside every scene (art is not written).
@@ -222,6 +224,7 @@ namespace UnityEngine.StandIn
             try
             {
                 Fill(asset, entry.Json);
+                Inspector.FillValues(asset);
             }
             catch (Exception e)
             {

@@ -48,6 +48,42 @@ namespace UnityEngine.StandIn
             }
         }
 
+        /// <summary>What Unity's serializer gives a loaded asset's values that its data leaves out:
+        /// "" for a string, an empty array or list, a new instance of a [Serializable] class, all
+        /// the way down; references to other objects stay as they are.</summary>
+        public static void FillValues(object target) => FillValues(target, 0);
+
+        private static void FillValues(object target, int depth)
+        {
+            if (target == null || depth > 10) return;
+            foreach (var f in SerializedCopy.SerializedFields(target.GetType()))
+            {
+                if (typeof(Object).IsAssignableFrom(f.FieldType)) continue;
+                if (f.DeclaringType.Assembly == typeof(Object).Assembly && !IsScriptField(f)) continue;
+                var value = f.GetValue(target);
+                if (value == null)
+                {
+                    value = Default(f.FieldType, f.Name, null, MaxDepth + 1);
+                    if (value == null) continue;
+                    f.SetValue(target, value);
+                }
+                if (value is IList list && !(value is string))
+                {
+                    foreach (var item in list)
+                    {
+                        if (item != null && !(item is Object) && IsSerializableClass(item.GetType())) FillValues(item, depth + 1);
+                    }
+                }
+                else if (IsSerializableClass(value.GetType()))
+                {
+                    FillValues(value, depth + 1);
+                }
+            }
+        }
+
+        private static bool IsSerializableClass(Type type)
+            => !type.IsValueType && !typeof(Object).IsAssignableFrom(type) && type.IsDefined(typeof(SerializableAttribute), false);
+
         /// <summary>Fields of the stand-ins' own engine parts keep their constructors' values;
         /// only the public and [SerializeField] fields of script classes are the inspector's.</summary>
         private static bool IsScriptField(FieldInfo f) => f.IsPublic || f.IsDefined(typeof(SerializeField), false);
