@@ -3,7 +3,6 @@ using Logitech.StandIn;
 using DRIVE.Start;
 using NWH.WheelController3D;
 using Rewired.StandIn;
-using SoldaTec;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;

@@ -1,7 +1,5 @@
 using System.Linq;
-using DRIVE.Copilot;
 using DRIVE.GeNaCustomDecorators;
-using DRIVE.Managers;
 using DRIVE.Start;
 using DRIVE.TrackPaths.Configs;
 using UnityEngine;
