@@ -34,7 +34,14 @@ namespace DRIVE.Tests
         {
             EngineLoop.Reset();
             Insta.Reset();
-            if (Directory.Exists(dataPath)) Directory.Delete(dataPath, true);
+            try
+            {
+                if (Directory.Exists(dataPath)) Directory.Delete(dataPath, true);
+            }
+            catch (IOException)
+            {
+                // A file the game is still writing; the folder is emptied at the next start.
+            }
         }
     }
 }
