@@ -1,0 +1,75 @@
+using DRIVE.Managers;
+using DRIVE.Start;
+using DRIVE.UI.Popups;
+using DRIVE.UI.Windows;
+using DRIVE.UI.Windows.Career;
+using DRIVE.UI.Windows.Career.Definitions;
+using DRIVE.UI.Windows.Career.Logbook.Pages;
+using Steamworks.StandIn;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace DRIVE.Tests.Career
+{
+    /// <summary>The player's way into the career, as the career tests take it.</summary>
+    internal static class CareerSteps
+    {
+        /// <summary>Starts the game, launched through Steam by the user when one is given, and goes
+        /// past the welcome popup to the main menu.</summary>
+        public static void ToMainMenu(string steamUser = null)
+        {
+            GameStart.Run();
+            if (steamUser != null) SteamClientStandIn.StartLoggedIn(steamUser);
+            Assert.True(EngineLoop.RunUntil(() => WelcomePopup.Get.Visible));
+            GameStart.Press("WelcomePopup/backButton");
+            Assert.True(EngineLoop.RunUntil(() => HomeWindow.Get.Visible));
+        }
+
+        /// <summary>From the main menu to the team choice, past its tutorial when it shows.</summary>
+        public static void ToTeamChoice()
+        {
+            GameStart.Press("HomeWindow/careerButton");
+            if (TutorialChooseTeamPopup.Get.Visible) GameStart.Press("TutorialChooseTeamPopup/closeButton");
+        }
+
+        /// <summary>From the team choice into the logbook, past its tutorial when it shows.</summary>
+        public static void ToLogbook()
+        {
+            GameStart.Press("BottomBar/southButton/button");
+            if (TutorialChampionshipsPopup.Get.Visible)
+            {
+                GameStart.Press("step1NextButton/button");
+                GameStart.Press("step2NextButton/button");
+            }
+            Assert.True(EngineLoop.RunUntil(() => CareerRacesWindow.Get.Visible && CareerRacesWindow.Get.GetLeftPage() != null));
+        }
+
+        /// <summary>The page turn ends on its animation's event, which the test plays (animations
+        /// do not run here).</summary>
+        public static void EndPageTurn()
+        {
+            EngineLoop.RunFrames(2);
+            Boot.Find("CareerRacesWindow/dynamicPageRenderer").GetComponent<LogbookDynamicPageRenderer>().UpdatePageContent();
+            EngineLoop.RunFrames(5);
+        }
+
+        public static (int, int) Spread => (CareerRacesWindow.Get.GetLeftPage().pageIndex, CareerRacesWindow.Get.GetRightPage().pageIndex);
+
+        /// <summary>A team beside the content's one, sharing its cars, co-driver and classes.</summary>
+        public static TeamDefinition AddTeam(int index, BiomesManager.BiomeEnum biome, TeamDefinition.TeamStatus status)
+        {
+            var content = CareerManager.Get.RuntimeTeams[0];
+            var team = ScriptableObject.CreateInstance<TeamDefinition>();
+            team.name = team.teamName = "Team0" + (index + 1);
+            team.index = index;
+            team.biomeType = biome;
+            team.status = status;
+            team.teamCar = content.teamCar;
+            team.copilotConfig = content.copilotConfig;
+            team.raceClasses = content.raceClasses;
+            CareerManager.Get.RuntimeTeams.Add(team);
+            return team;
+        }
+    }
+}
