@@ -1,0 +1,131 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using DRIVE.CarSetups.Core;
+using DRIVE.Managers;
+using DRIVE.PlayFab.Core;
+using DRIVE.PlayFab.Services.Authentication;
+using DRIVE.PlayFab.Services.Cache;
+using DRIVE.Start;
+using DRIVE.Tests.Race;
+using DRIVE.TrackPaths.Configs;
+using DRIVE.UI.Windows;
+using DRIVE.UI.Windows.Gameplay;
+using PlayFab;
+using PlayFab.StandIn;
+using Steamworks.StandIn;
+using TMPro;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace DRIVE.Tests.RaceScreens
+{
+    /// <summary>
+    /// The race's screens as the player reaches them: the game started over the repo's content
+    /// with the quick race's laid over it (RaceScreens/Content: two regions, each with its stage
+    /// scene, the second locked; a second track that can be driven reversed), launched by Steam,
+    /// with a fresh game server. When the stage loading loads a region's scene, the test makes
+    /// what that scene holds (RaceScene, with its intro's countdown) and authors the selected track
+    /// over its road, the rivals of class D taking 20 s for each of its legs.
+    /// </summary>
+    public abstract class RaceScreensTest : EngineTest
+    {
+        private static string content;
+
+        /// <summary>The stage the stage loading loaded, once it has.</summary>
+        internal RaceScene race;
+
+        protected RaceScreensTest()
+        {
+            // The game server's services are made afresh, as by a new process.
+            ((IDictionary)typeof(PFService).GetField("Services", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+            PlayFabClientAPI.ForgetAllCredentials();
+            PlayFabBackend.Reset();
+            GameStart.Run(content ??= LayOver(Path.Combine(GameStart.TestContent(".."), "RaceScreens", "Content")));
+            SteamClientStandIn.StartLoggedIn("Driver");
+            SceneManager.sceneLoaded += (scene, _) =>
+            {
+                if (scene.name != BiomesManager.Get.SelectedBiome.sceneName) return;
+                race = RaceScene.BuildIn(scene);
+                race.CountDown();
+                Rivals(race.Track(), 20f);
+            };
+        }
+
+        /// <summary>The track's rivals in class D: the same time for each leg, plus up to 1.9 s.</summary>
+        private static void Rivals(TrackPathDefinition track, float legSeconds)
+        {
+            List<TrackPathCheckpoint.CheckpointTime> Times() => new List<TrackPathCheckpoint.CheckpointTime>
+            {
+                new TrackPathCheckpoint.CheckpointTime { carClassType = ClassType.D, times = new List<float> { legSeconds } },
+            };
+            foreach (var checkpoint in track.checkpoints) checkpoint.checkpointTimes = Times();
+            track.finalLineTimes = Times();
+        }
+
+        /// <summary>Signs in to the game's server, as the game's first call to it does.</summary>
+        protected static void SignIn()
+        {
+            Assert.NotNull(PlayFabManager.Get);
+            Assert.True(EngineLoop.RunUntil(() => PFService.Get<AuthService>().IsLoggedIn && PFService.Get<CacheService>().Stats.Get("d") != null, 300));
+        }
+
+        /// <summary>From the main menu to the garage, and its drive button to the quick race.</summary>
+        protected static void ToQuickRace()
+        {
+            Assert.True(EngineLoop.RunUntil(() => HomeWindow.Get.Visible || WelcomePopup.Get.Visible));
+            if (WelcomePopup.Get.Visible) GameStart.Press("WelcomePopup/backButton");
+            Assert.True(EngineLoop.RunUntil(() => HomeWindow.Get.Visible));
+            GameStart.Press("HomeWindow/garageButton");
+            GameStart.Press("BottomBar/southButton/button");
+            Assert.True(QuickRaceWindow.Get.Visible);
+        }
+
+        /// <summary>The quick race's drive button: the stage loads behind the loading window, which
+        /// waits for the player to continue.</summary>
+        protected void Drive()
+        {
+            GameStart.Press("BottomBar/southButton/button");
+            Assert.True(EngineLoop.RunUntil(() => Boot.Find("GameLoadingWindow/pressToContinueContent").activeSelf));
+        }
+
+        /// <summary>Continues from the loading window and runs until the countdown's "go".</summary>
+        protected void ToGo()
+        {
+            GameStart.Press("GameLoadingWindow/continueButton");
+            Assert.True(EngineLoop.RunUntil(() => race.Checkpoints.Timer > 0f, 1200));
+        }
+
+        /// <summary>The quick race from the garage up to the countdown's "go".</summary>
+        protected void StartQuickRace()
+        {
+            ToQuickRace();
+            Drive();
+            ToGo();
+        }
+
+        protected static string Text(string path) => Boot.Find(path).GetComponent<TMP_Text>().text;
+
+        /// <summary>The repo's content with the folder laid over it, once per process.</summary>
+        private static string LayOver(string extra)
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "drive-tests", $"race-screens-content-{Environment.ProcessId}");
+            if (Directory.Exists(folder)) Directory.Delete(folder, true);
+            foreach (var from in new[] { GameStart.RepoContent, extra })
+            {
+                foreach (var file in Directory.EnumerateFiles(from, "*", SearchOption.AllDirectories))
+                {
+                    var target = Path.Combine(folder, Path.GetRelativePath(from, file));
+                    Directory.CreateDirectory(Path.GetDirectoryName(target));
+                    File.Copy(file, target, true);
+                }
+            }
+            AppDomain.CurrentDomain.ProcessExit += (_, _) => Directory.Delete(folder, true);
+            return folder;
+        }
+    }
+}

@@ -1,0 +1,111 @@
+using System.Linq;
+using DRIVE.IntroOutro;
+using DRIVE.Managers;
+using DRIVE.Start;
+using DRIVE.UI.Windows;
+using DRIVE.UI.Windows.FinalScreen;
+using DRIVE.UI.Windows.Gameplay;
+using PlayFab.StandIn;
+using Rewired.StandIn;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace DRIVE.Tests.RaceScreens
+{
+    /// <summary>A quick race through its screens: the stage loading, the intro and countdown, the
+    /// HUD, the finish, the race summary and the final screen.</summary>
+    public class RaceTests : RaceScreensTest
+    {
+        private static string Row(Component row, string text) => row.transform.Find(text).GetComponent<TMPro.TMP_Text>().text;
+
+        private static bool Playing(string notification) => Boot.Find("GameplayWindow/" + notification).GetComponent<TimeSplitNotification>().IsPlaying;
+
+        [Fact]
+        public void AQuickRaceRunsFromTheStageLoadingToTheFinalScreen()
+        {
+            SignIn();
+            ToQuickRace();
+            Drive();
+
+            // The stage is loaded behind the loading window, which waits for the player.
+            Assert.True(SceneManager.GetSceneByName("Holzberg").isLoaded);
+            EngineLoop.RunSeconds(2f);
+            Assert.True(GameLoadingWindow.Get.Visible);
+            Assert.Null(race.Car);
+
+            // The intro counts down; its "go" starts the timer.
+            GameStart.Press("GameLoadingWindow/continueButton");
+            EngineLoop.RunSeconds(8f);
+            Assert.False(GameLoadingWindow.Get.Visible);
+            Assert.True(race.Intro.Visible);
+            Assert.Equal(0f, race.Checkpoints.Timer);
+            Assert.True(EngineLoop.RunUntil(() => race.Checkpoints.Timer > 0f, 120));
+            EngineLoop.RunSeconds(4f);
+            Assert.False(race.Intro.Visible);
+            Assert.True(race.Window.Visible);
+
+            // The player's throttle reaches the car; the HUD shows its speed.
+            InputSimulator.SetAxis("Acceleration", 1f);
+            race.Car.Rigidbody.velocity = race.Car.transform.forward * 25f;
+            EngineLoop.RunSeconds(1f);
+            Assert.True(race.Car.GetComponentsInChildren<NWH.WheelController3D.WheelController>().All(w => w.motorTorque > 0f));
+            Assert.Equal("90", Text("speedometr/speedText"));
+
+            // The first gate, ahead of the rivals' 20 s or more: the split shows the gap; the
+            // progress grows along the road.
+            race.DriveAlong(0, 20);
+            Assert.Matches(@"^[1-9]\d?%$", Text("GameplayWindow/progressText"));
+            race.Enter(race.Gates[1]);
+            Assert.True(Playing("timeSplitLow"));
+            Assert.Matches(@"^- 00:1\d\.\d{3}$", Text("timeSplitLow/timeText"));
+
+            // Off the road for more than five seconds: back on the road, with 3 s on the clock.
+            var waypoint = race.TrackPath.WayPoints[20];
+            race.Place(waypoint.position + Vector3.right * 15f, Vector3.forward);
+            var timer = race.Checkpoints.Timer;
+            EngineLoop.RunSeconds(5.1f);
+            Assert.Equal(waypoint.position - Vector3.up * 0.5f, race.Car.transform.position);
+            Assert.Equal(timer + 5.1f + 3f, race.Checkpoints.Timer, 1);
+            Assert.Equal("+3.00s", Text("penaltyNotification/penaltyText"));
+
+            // The other gates, then the finish.
+            foreach (var gate in race.Gates.Skip(2))
+            {
+                EngineLoop.RunSeconds(5f);
+                race.Enter(gate);
+            }
+            var time = race.Checkpoints.Timer;
+            Assert.True(EngineLoop.RunUntil(() => RaceSummaryWindow.Get.Visible, 900));
+
+            // The summary: the winner's money, the header, the best time and the ride saved, the
+            // time uploaded to the class's leaderboard.
+            Assert.Equal("1000", Text("RaceSummaryWindow/moneyRewardText"));
+            Assert.Equal(1000, EconomyManager.Get.Money);
+            Assert.Equal("1", Text("top3ContentController/positionText"));
+            Assert.Equal($"00:{(int)time:00}:{(int)(time * 1000) % 1000:000}", Text("top3ContentController/timeText"));
+            var track = BiomesManager.Get.SelectedTrack;
+            Assert.Equal(time, track.BestTimeNormal, 3);
+            Assert.Equal(1, track.TotalRidesNormal);
+            Assert.Equal(1, track.BestPositionNormal);
+            Assert.True(EngineLoop.RunUntil(() => PlayFabBackend.LeaderboardEntries.Count > 0, 300));
+            var upload = Assert.Single(PlayFabBackend.LeaderboardEntries);
+            Assert.Equal(("track01", Mathf.FloorToInt(time * 1000)), (upload.TrackId, upload.Score));
+
+            // The final screen lists the player first among the rivals, then goes back to the
+            // garage; the race was not retired.
+            GameStart.Press("BottomBar/southButton/button");
+            Assert.True(FinalScreenWindow.Get.Visible);
+            var rows = Boot.Find("leaderboardsContentController/resultsContainer").GetComponentsInChildren<FinalScreenRecordElement>();
+            Assert.Equal(12, rows.Length);
+            Assert.Equal(("1.", "Driver"), (Row(rows[0], "positionText"), Row(rows[0], "driverNameText")));
+            Assert.Equal(new[] { "2.", "12." }, new[] { Row(rows[1], "positionText"), Row(rows[11], "positionText") });
+            Assert.Equal($"00:{(int)time:00}.{(int)(time * 1000) % 1000:000}", Text("leaderboardsContentController/recordText"));
+            GameStart.Press("BottomBar/southButton/button");
+            Assert.True(EngineLoop.RunUntil(() => GarageWindow.Get.Visible));
+            Assert.False(SceneManager.GetSceneByName("Holzberg").isLoaded);
+            Assert.False(race.Window.isRetired);
+        }
+    }
+}
