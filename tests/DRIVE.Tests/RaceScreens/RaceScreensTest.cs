@@ -93,19 +93,15 @@ namespace DRIVE.Tests.RaceScreens
             Assert.True(EngineLoop.RunUntil(() => Boot.Find("GameLoadingWindow/pressToContinueContent").activeSelf));
         }
 
-        /// <summary>Continues from the loading window and runs until the countdown's "go".</summary>
-        protected void ToGo()
-        {
-            GameStart.Press("GameLoadingWindow/continueButton");
-            Assert.True(EngineLoop.RunUntil(() => race.Checkpoints.Timer > 0f, 1200));
-        }
-
-        /// <summary>The quick race from the garage up to the countdown's "go".</summary>
+        /// <summary>The quick race from the garage: its stage loads, the player continues, the
+        /// intro counts down to "go" and closes; the race is on.</summary>
         protected void StartQuickRace()
         {
             ToQuickRace();
             Drive();
-            ToGo();
+            GameStart.Press("GameLoadingWindow/continueButton");
+            Assert.True(EngineLoop.RunUntil(() => race.Checkpoints.Timer > 0f && !race.Intro.Visible, 1200));
+            EngineLoop.Frame();
         }
 
         protected static string Text(string path) => Boot.Find(path).GetComponent<TMP_Text>().text;
