@@ -36,6 +36,9 @@ namespace DRIVE.Tests.RaceScreens
     {
         private static string content;
 
+        /// <summary>The repo's content with the quick race's laid over it.</summary>
+        protected static string Content => content ??= LayOver(Path.Combine(GameStart.TestContent(".."), "RaceScreens", "Content"));
+
         /// <summary>The stage the stage loading loaded, once it has.</summary>
         internal RaceScene race;
 
@@ -45,7 +48,7 @@ namespace DRIVE.Tests.RaceScreens
             ((IDictionary)typeof(PFService).GetField("Services", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
             PlayFabClientAPI.ForgetAllCredentials();
             PlayFabBackend.Reset();
-            GameStart.Run(content ??= LayOver(Path.Combine(GameStart.TestContent(".."), "RaceScreens", "Content")));
+            GameStart.Run(Content);
             SteamClientStandIn.StartLoggedIn("Driver");
             SceneManager.sceneLoaded += (scene, _) =>
             {
