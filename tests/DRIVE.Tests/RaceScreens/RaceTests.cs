@@ -1,6 +1,8 @@
 using System.Linq;
 using DRIVE.IntroOutro;
 using DRIVE.Managers;
+using DRIVE.PlayFab.Core;
+using DRIVE.PlayFab.Services.Replays;
 using DRIVE.Start;
 using DRIVE.UI.Windows;
 using DRIVE.UI.Windows.FinalScreen;
@@ -8,8 +10,10 @@ using DRIVE.UI.Windows.Gameplay;
 using PlayFab.StandIn;
 using Rewired.StandIn;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
+using UnityEngine.UI;
 using Xunit;
 
 namespace DRIVE.Tests.RaceScreens
@@ -106,6 +110,34 @@ namespace DRIVE.Tests.RaceScreens
             Assert.True(EngineLoop.RunUntil(() => GarageWindow.Get.Visible));
             Assert.False(SceneManager.GetSceneByName("Holzberg").isLoaded);
             Assert.False(race.Window.isRetired);
+        }
+
+        [Fact]
+        public void ARivalsRowOnTheFinalScreenStartsADuelAgainstTheirRun()
+        {
+            SignIn();
+            StartQuickRace();
+            EngineLoop.RunSeconds(30f);
+            race.Enter(race.Gates[^1]);
+            Assert.True(EngineLoop.RunUntil(() => RaceSummaryWindow.Get.Visible && PlayFabBackend.LeaderboardEntries.Count > 0, 900));
+            // A slower rival whose run is on the server (the player's uploaded one stands in).
+            var rival = PlayFabBackend.CreateAccount(displayName: "Rival");
+            PlayFabBackend.PostScore(rival.PlayFabId, "d", ".track01.score", "track01", 61250, PlayFabBackend.LeaderboardEntries[0].DetailsJson);
+            GameStart.Press("BottomBar/southButton/button");
+            GameStart.Press("leaderboardsContentController/globalRecordsButton");
+            var rows = Boot.Find("leaderboardsContentController/resultsContainer").GetComponentsInChildren<FinalScreenRecordElement>();
+            Assert.Equal(new[] { "Driver", "Rival" }, rows.Select(r => Row(r, "driverNameText")));
+
+            var stage = race;
+            rows[1].transform.Find("playButton").GetComponent<Button>().OnPointerClick(new PointerEventData(EventSystem.current));
+
+            // The stage loads again for the duel, the rival's run its ghost.
+            Assert.True(EngineLoop.RunUntil(() => race != stage && Boot.Find("GameLoadingWindow/pressToContinueContent").activeSelf, 300));
+            Assert.False(FinalScreenWindow.Get.Visible);
+            var replays = PFService.Get<ReplaysService>();
+            Assert.True(EngineLoop.RunUntil(() => replays.replayDownloadTask.Task.Status != Cysharp.Threading.Tasks.UniTaskStatus.Pending));
+            Assert.True(replays.replayDownloadTask.Task.GetAwaiter().GetResult());
+            Assert.Equal(rival.PlayFabId, replays.opponentReplayData.leaderboardEntryData.PlayerId);
         }
     }
 }

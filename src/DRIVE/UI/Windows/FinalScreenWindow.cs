@@ -134,6 +134,15 @@ namespace DRIVE.UI.Windows
 
 				this.UpdateGlobalRecords();
 			});
+
+			// In a quick race, a row's duel leaves the stage back to the quick race, which then
+			// starts the duel.
+			if (!this.isPlayingCareer) eventLoop.AddHandler<QuickRaceWindow.PlayDuelEvent>(async e =>
+			{
+				await SceneManager.UnloadSceneAsync(BiomesManager.Get.SelectedBiome.sceneName, UnloadSceneOptions.UnloadAllEmbeddedSceneObjects);
+				this.aox.CancelLoopStack(QuickRaceWindow.Get);
+				this.aox.EnqueueEvent(e);
+			});
 		}
 
 		/// <summary>

@@ -71,7 +71,8 @@ namespace DRIVE.UI.Windows.Career.Logbook.Leaderboards
 
         public PlayFabLeaderboardEntry(LeaderboardEntry data)
         {
-            pfEntryData = new PFLeaderboardEntryData();
+            // A copy of a server row keeps the server's data (its replay, for a duel).
+            pfEntryData = (data as PlayFabLeaderboardEntry)?.pfEntryData ?? new PFLeaderboardEntryData();
             
             id = data.id;
             carName = data.carName;
