@@ -163,7 +163,7 @@ namespace DRIVE.PhotoMode
                 exposureSlider.Init(exposureSlider.slider.value);
                 Exposure(exposureSlider);
                 
-                exposureSlider.Init(viewRollSlider.slider.value);
+                viewRollSlider.Init(viewRollSlider.slider.value);
                 ViewRoll(viewRollSlider);
                 
                 saturationSlider.Init(saturationSlider.slider.value);
