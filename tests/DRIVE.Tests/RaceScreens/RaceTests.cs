@@ -113,6 +113,25 @@ namespace DRIVE.Tests.RaceScreens
         }
 
         [Fact]
+        public void ASlowRunIsPaidByItsPlaceAndLeavesTheBestTimeAndTheLeaderboardAlone()
+        {
+            SignIn();
+            BiomesManager.Get.SelectedTrack.SetBestTime(50f, false);
+            StartQuickRace();
+            EngineLoop.RunSeconds(100f);
+            race.Enter(race.Gates[^1]);
+
+            // Last of twelve, behind every rival's 80 s or so: the rewards end at the sixth place.
+            Assert.True(EngineLoop.RunUntil(() => RaceSummaryWindow.Get.Visible, 900));
+            Assert.Equal(("100", "12"), (Text("RaceSummaryWindow/moneyRewardText"), Text("top3ContentController/positionText")));
+            Assert.Equal(100, EconomyManager.Get.Money);
+            var track = BiomesManager.Get.SelectedTrack;
+            Assert.Equal((50f, 1, 12), (track.BestTimeNormal, track.TotalRidesNormal, track.BestPositionNormal));
+            EngineLoop.RunSeconds(2f);
+            Assert.Empty(PlayFabBackend.LeaderboardEntries);
+        }
+
+        [Fact]
         public void ARivalsRowOnTheFinalScreenStartsADuelAgainstTheirRun()
         {
             SignIn();
