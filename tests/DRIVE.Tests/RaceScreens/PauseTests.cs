@@ -1,5 +1,4 @@
 using DRIVE.Managers;
-using DRIVE.Start;
 using DRIVE.UI.Popups;
 using DRIVE.UI.Windows;
 using UnityEngine;

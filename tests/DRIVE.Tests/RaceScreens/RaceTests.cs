@@ -1,5 +1,4 @@
 using System.Linq;
-using DRIVE.IntroOutro;
 using DRIVE.Managers;
 using DRIVE.PlayFab.Core;
 using DRIVE.PlayFab.Services.Replays;
