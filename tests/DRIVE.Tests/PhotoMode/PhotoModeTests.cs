@@ -87,7 +87,7 @@ namespace DRIVE.Tests.PhotoMode
             InputSimulator.SetMouseWheel(0f);
             Assert.Equal(1.5f, Offset.z, 3);
 
-            // The effects: exposure, contrast, saturation, depth of field, vignette.
+            // The effects: exposure, contrast, saturation, depth of field, vignette, a frame.
             Slider("exposure").value = -0.5f;
             Slider("contrast").value = 1f;
             Slider("saturation").value = -1f;
@@ -99,6 +99,8 @@ namespace DRIVE.Tests.PhotoMode
             Assert.Equal((-1.5f, 50f, -100f), (colour.postExposure.value, colour.contrast.value, colour.saturation.value));
             Assert.Equal((20f, 1f), (depth.focusDistance.value, depth.aperture.value));
             Assert.Equal(new Color(1, 1, 1, 0.5f), Boot.Find("photoModeController/photoModeVignette").GetComponent<Image>().color);
+            Slider("frames").value = 1;
+            Assert.Equal((false, true), (Boot.Find("canvasObject/frameNone").activeSelf, Boot.Find("canvasObject/frame1").activeSelf));
 
             // To the stickers and back: the camera's settings stay as they were.
             Press("PM-Option 2");
