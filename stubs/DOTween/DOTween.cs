@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening.Core;
 using UnityEngine;
+using UnityEngine.StandIn;
 
 namespace DG.Tweening
 {
@@ -12,14 +13,13 @@ namespace DG.Tweening
     {
         /// <summary>The tweens that run on their own (not inside a sequence) and are not killed.</summary>
         private static readonly List<Tween> running = new List<Tween>();
-        private static int lastFrame;
+        private static readonly LoopSession session = new LoopSession();
 
         /// <summary>Tweens of an earlier run of the frame loop (before EngineLoop.Reset) are
         /// forgotten: the reset dropped their tickers.</summary>
         private static void ForgetEarlierRun()
         {
-            if (Time.frameCount < lastFrame) running.Clear();
-            lastFrame = Time.frameCount;
+            if (session.Changed()) running.Clear();
         }
 
         internal static void Track(Tween tween)

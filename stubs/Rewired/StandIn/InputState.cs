@@ -14,7 +14,7 @@ namespace Rewired.StandIn
 {
     internal static class InputState
     {
-        private static object run;
+        private static readonly LoopSession session = new LoopSession();
         private static int generation;
 
         // What the test entry holds.
@@ -48,15 +48,12 @@ namespace Rewired.StandIn
         }
 
         /// <summary>
-        /// Starts Rewired afresh when the frame loop has been reset since the last call (a new
-        /// DontDestroyOnLoad scene marks each reset): no input held, the default maps, no
+        /// Starts Rewired afresh when the frame loop has been reset since the last call: no input held, the default maps, no
         /// delegates, no mapper listening; and adds the per-frame ticker for this run.
         /// </summary>
         internal static void Sync()
         {
-            var marker = SceneRegistry.DontDestroyOnLoadScene;
-            if (ReferenceEquals(marker, run)) return;
-            run = marker;
+            if (!session.Changed()) return;
 
             ReleaseAll();
             keys = new[] { new List<KeyboardKeyCode>(), new List<KeyboardKeyCode>() };

@@ -458,22 +458,4 @@ namespace UnityEngine.StandIn
             public override void WriteJson(JsonWriter writer, object value, JsonSerializer s) => throw new NotSupportedException();
         }
     }
-
-    /// <summary>
-    /// Tells a stand-in that keeps state for the run when EngineLoop.Reset has started a new one
-    /// (the reset makes a new DontDestroyOnLoad scene).
-    /// </summary>
-    internal sealed partial class LoopSession
-    {
-        private object seen;
-
-        /// <summary>True on the first call and on the first call after each reset.</summary>
-        public bool Changed()
-        {
-            var now = SceneRegistry.DontDestroyOnLoadScene;
-            if (ReferenceEquals(now, seen)) return false;
-            seen = now;
-            return true;
-        }
-    }
 }
