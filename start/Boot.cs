@@ -26,21 +26,23 @@ namespace DRIVE.Start
     /// </summary>
     public static class Boot
     {
-        /// <summary>The managers of the boot scene. PlayFabManager has no inspector fields: the
-        /// game creates it when it first asks for it, as for a missing singleton.</summary>
+        /// <summary>The managers of the boot scene.</summary>
         private static readonly Type[] managers =
         {
             typeof(AddressableManager), typeof(CarSetupsManager), typeof(CarPresetsManager), typeof(BiomesManager),
             typeof(CareerManager), typeof(DiscordManager), typeof(EconomyManager), typeof(RemoteConfigManager),
             typeof(SoundManager), typeof(StoreManager), typeof(CarPreviewRenderManager), typeof(RewiredGlyphManager),
-            typeof(ScreenTransition), typeof(MenuMusic),
+            typeof(ScreenTransition), typeof(MenuMusic), typeof(PlayFabManager),
         };
 
         /// <summary>Starts the player: an empty engine, the boot scene's objects, then their
-        /// Awake and OnEnable.</summary>
-        public static void LoadBootScene()
+        /// Awake and OnEnable. The server's manager logs in through Steam as it wakes, so outside
+        /// Steam the game quits here; a test has its Steam stand-in running through
+        /// beforeSceneWakes, which runs on the empty engine.</summary>
+        public static void LoadBootScene(Action beforeSceneWakes = null)
         {
             EngineLoop.Reset("Boot");
+            beforeSceneWakes?.Invoke();
             var game = typeof(MetaFlow).Assembly;
             EngineLoop.RunInitializeOnLoadMethods(game, RuntimeInitializeLoadType.SubsystemRegistration,
                 RuntimeInitializeLoadType.AfterAssembliesLoaded, RuntimeInitializeLoadType.BeforeSplashScreen,

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using DRIVE.Metagame.Core;
+using PlayFab.StandIn;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -11,8 +12,8 @@ namespace DRIVE.Tests
 {
     /// <summary>
     /// Base of the tests that run on the engine's frame loop: each test class gets its own
-    /// persistentDataPath, and each test starts with one empty scene, an empty Insta and the
-    /// repo's content.
+    /// persistentDataPath, and each test starts with one empty scene, an empty Insta, an empty
+    /// game server and the repo's content.
     /// </summary>
     public abstract class EngineTest : IDisposable
     {
@@ -28,6 +29,7 @@ namespace DRIVE.Tests
             Environment.SetEnvironmentVariable(ContentDatabase.ContentPathVariable, null);
             EngineLoop.Reset();
             Insta.Reset();
+            PlayFabBackend.Reset();
         }
 
         public virtual void Dispose()

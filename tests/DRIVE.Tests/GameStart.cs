@@ -1,10 +1,15 @@
 using System;
+using System.Collections;
 using System.IO;
+using System.Reflection;
 using Cysharp.Threading.Tasks;
 using DRIVE.Managers;
 using DRIVE.Metagame;
 using DRIVE.Metagame.Core;
+using DRIVE.PlayFab.Core;
 using DRIVE.Start;
+using PlayFab;
+using Steamworks.StandIn;
 using UnityEngine;
 using UnityEngine.StandIn;
 
@@ -34,20 +39,29 @@ namespace DRIVE.Tests
             throw new DirectoryNotFoundException($"No {name}/ folder above the test assembly.");
         }
 
-        /// <summary>Loads the boot scene and runs frames until MetaFlow has initialized the
-        /// managers; a later call is the game's next start over the same saves.</summary>
-        public static void Run(string content = null)
+        /// <summary>Loads the boot scene, launched through Steam by the user (the game logs in to
+        /// its server at boot), and runs frames until MetaFlow has initialized the managers; a
+        /// later call is the game's next start over the same saves and server.</summary>
+        public static void Run(string content = null, string steamUser = "Driver")
         {
             Environment.SetEnvironmentVariable(ContentDatabase.ContentPathVariable, content ?? RepoContent);
-            Insta.Reset();
-            Boot.LoadBootScene();
-            // A flag left true by an earlier start turns false when this start's initialization
-            // begins.
-            EngineLoop.RunUntil(() => !MetaFlow.ManagersInitialized, 60);
+            LoadBootScene(steamUser);
             if (!EngineLoop.RunUntil(() => MetaFlow.ManagersInitialized, 600))
             {
                 throw new TimeoutException("MetaFlow did not finish initializing the managers.");
             }
+        }
+
+        /// <summary>The boot scene of a new process (Insta, the managers' flag and the game's server
+        /// services made afresh, the client signed out) that Steam launched for the user: its
+        /// objects awake, no frame run yet.</summary>
+        public static void LoadBootScene(string steamUser = "Driver")
+        {
+            Insta.Reset();
+            typeof(MetaFlow).GetProperty(nameof(MetaFlow.ManagersInitialized)).SetValue(null, false);
+            ((IDictionary)typeof(PFService).GetField("Services", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+            PlayFabClientAPI.ForgetAllCredentials();
+            Boot.LoadBootScene(() => SteamClientStandIn.StartLoggedIn(steamUser));
         }
 
         /// <summary>Presses the button at the object path, as the start's press command does, and

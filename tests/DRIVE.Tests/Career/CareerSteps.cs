@@ -5,7 +5,6 @@ using DRIVE.UI.Windows;
 using DRIVE.UI.Windows.Career;
 using DRIVE.UI.Windows.Career.Definitions;
 using DRIVE.UI.Windows.Career.Logbook.Pages;
-using Steamworks.StandIn;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -15,12 +14,11 @@ namespace DRIVE.Tests.Career
     /// <summary>The player's way into the career, as the career tests take it.</summary>
     internal static class CareerSteps
     {
-        /// <summary>Starts the game, launched through Steam by the user when one is given, and goes
-        /// past the welcome popup to the main menu.</summary>
-        public static void ToMainMenu(string steamUser = null)
+        /// <summary>Starts the game, launched through Steam by the user, and goes past the welcome
+        /// popup to the main menu.</summary>
+        public static void ToMainMenu(string steamUser = "Driver")
         {
-            GameStart.Run();
-            if (steamUser != null) SteamClientStandIn.StartLoggedIn(steamUser);
+            GameStart.Run(steamUser: steamUser);
             Assert.True(EngineLoop.RunUntil(() => WelcomePopup.Get.Visible));
             GameStart.Press("WelcomePopup/backButton");
             Assert.True(EngineLoop.RunUntil(() => HomeWindow.Get.Visible));

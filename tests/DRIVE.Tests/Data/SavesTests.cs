@@ -2,9 +2,12 @@ using System.Collections.Generic;
 using System.Linq;
 using DRIVE.CarSetups.Core;
 using DRIVE.Managers;
+using DRIVE.PlayFab.Core;
+using DRIVE.PlayFab.Services.Authentication;
 using DRIVE.SaveSystem;
 using DRIVE.SaveSystem.Data;
 using DRIVE.UI.Windows.Career.Definitions;
+using UnityEngine.StandIn;
 using Xunit;
 
 namespace DRIVE.Tests.Data
@@ -101,6 +104,7 @@ namespace DRIVE.Tests.Data
             Assert.False(preset.Status.isPurchased);
         }
 
+        /// <summary>Kept on the server too: the next start's login reads it back.</summary>
         [Fact]
         public void MoneyAddedComesBack()
         {
@@ -108,6 +112,7 @@ namespace DRIVE.Tests.Data
             EconomyManager.Get.AddMoney(250);
 
             GameStart.Run();
+            Assert.True(EngineLoop.RunUntil(() => PFService.Get<AuthService>().IsLoggedIn));
 
             Assert.Equal(250, EconomyManager.Get.Money);
         }

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using DRIVE.Start;
 using DRIVE.UI.Windows;
-using Steamworks.StandIn;
 using TMPro;
 using UnityEngine.StandIn;
 using Xunit;
@@ -24,8 +23,7 @@ namespace DRIVE.Tests.Garage
         /// launched the game: buying counts a store stat.</summary>
         public static void Run(string content = null)
         {
-            GameStart.Run(content);
-            SteamClientStandIn.StartLoggedIn("player");
+            GameStart.Run(content, "player");
         }
 
         /// <summary>From the start to the main menu, then the garage button.</summary>

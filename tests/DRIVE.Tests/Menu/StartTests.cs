@@ -14,7 +14,7 @@ namespace DRIVE.Tests.Menu
         [Fact]
         public void FirstStartLoadsThenWelcomesThenShowsTheMainMenuAndASecondStartGoesStraightThere()
         {
-            Boot.LoadBootScene();
+            GameStart.LoadBootScene();
             Assert.True(EngineLoop.RunUntil(() => LoadingWindow.Get != null && LoadingWindow.Get.Visible));
             Assert.False(MetaFlow.ManagersInitialized);
 
@@ -33,7 +33,7 @@ namespace DRIVE.Tests.Menu
             Assert.True(Boot.Find("CarPreviewRenderManager/carVisualController/meshContainer").transform.childCount > 0);
 
             GameStart.Quit();
-            Boot.LoadBootScene();
+            GameStart.LoadBootScene();
             Assert.True(EngineLoop.RunUntil(() => HomeWindow.Get != null && HomeWindow.Get.Visible));
             Assert.False(WelcomePopup.Get.Visible);
         }

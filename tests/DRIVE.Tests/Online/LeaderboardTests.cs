@@ -67,9 +67,8 @@ namespace DRIVE.Tests.Online
             Assert.Empty(PlayFabBackend.Uploads);
         }
 
-        /// <summary>From the menus: the quick race window's leaderboard button. The first press
-        /// starts the server's manager and its login (nothing at boot does), and the main menu shows
-        /// the player's id; once logged in, a press shows the records.</summary>
+        /// <summary>From the menus: the boot logs in and the main menu shows the player's id; the
+        /// quick race window's leaderboard button shows the records.</summary>
         [Fact]
         public void TheQuickRaceLeaderboardShowsTheClassRecords()
         {
@@ -80,13 +79,12 @@ namespace DRIVE.Tests.Online
             PlayFabBackend.PostScore(ace.PlayFabId, "d", StatId, TrackId, 59000);
             Assert.True(EngineLoop.RunUntil(() => WelcomePopup.Get.Visible));
             GameStart.Press("WelcomePopup/backButton");
+            LogIn();
+            Assert.Equal(PlayFabBackend.Accounts.Last().PlayFabId, Boot.Find("HomeWindow/playFabPlayerId").GetComponent<TMP_Text>().text);
             GameStart.Press("HomeWindow/garageButton");
             GameStart.Press("BottomBar/southButton/button");
             Assert.True(QuickRaceWindow.Get.Visible);
 
-            GameStart.Press("QuickRaceWindow/trackElement/leaderboardButton");
-            LogIn();
-            Assert.Equal(PlayFabBackend.Accounts.Last().PlayFabId, Boot.Find("HomeWindow/playFabPlayerId").GetComponent<TMP_Text>().text);
             GameStart.Press("QuickRaceWindow/trackElement/leaderboardButton");
 
             Assert.True(LeaderboardPopup.Get.Visible);

@@ -75,7 +75,6 @@ namespace DRIVE.Tests.Online
         {
             PlayFabBackend.SteamTicketResolver = _ => (null, null);
             Start();
-            Assert.NotNull(PlayFabManager.Get);
             EngineLoop.RunFrames(30);
 
             Assert.True(PlayFabManager.Get.IsInitialized);

@@ -1,15 +1,9 @@
 using System;
-using System.Collections;
 using System.IO;
-using System.Reflection;
 using Cysharp.Threading.Tasks;
-using DRIVE.Managers;
 using DRIVE.PlayFab.Core;
 using DRIVE.PlayFab.Services.Authentication;
 using DRIVE.PlayFab.Services.Cache;
-using PlayFab;
-using PlayFab.StandIn;
-using Steamworks.StandIn;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -32,7 +26,6 @@ namespace DRIVE.Tests.Online
             dataPath = Path.Combine(Path.GetTempPath(), "drive-tests", $"{GetType().Name}-{Environment.ProcessId}");
             if (Directory.Exists(dataPath)) Directory.Delete(dataPath, true);
             Environment.SetEnvironmentVariable(Application.PersistentDataPathVariable, dataPath);
-            PlayFabBackend.Reset();
         }
 
         public override void Dispose()
@@ -44,17 +37,13 @@ namespace DRIVE.Tests.Online
         /// <summary>Boots the game, launched through Steam by this user.</summary>
         protected static void Start(string steamUser = "Driver")
         {
-            ((IDictionary)typeof(PFService).GetField("Services", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-            PlayFabClientAPI.ForgetAllCredentials();
-            GameStart.Run();
-            SteamClientStandIn.StartLoggedIn(steamUser);
+            GameStart.Run(steamUser: steamUser);
         }
 
-        /// <summary>Starts the server's manager as the game's first call to it does, and runs
-        /// until the login has answered and the player's characters are known.</summary>
+        /// <summary>Runs until the boot's login has answered and the player's characters are
+        /// known.</summary>
         protected static void LogIn()
         {
-            Assert.NotNull(PlayFabManager.Get);
             Assert.True(EngineLoop.RunUntil(() => PFService.Get<AuthService>().IsLoggedIn
                                                   && PFService.Get<CacheService>().Stats.Get("d") != null, 300));
         }

@@ -1,6 +1,8 @@
+using DRIVE.Start;
 using DRIVE.StoreSDKWrapper;
 using DRIVE.StoreSDKWrapper.Core;
 using DRIVE.StoreSDKWrapper.Local;
+using PlayFab.StandIn;
 using Steamworks.StandIn;
 using UnityEngine.StandIn;
 using Xunit;
@@ -49,18 +51,16 @@ namespace DRIVE.Tests.Online
             Assert.False(local.IsAchievementUnlocked(StatsConfigs.CarCustomized.achievements[1]));
         }
 
-        /// <summary>Not launched by Steam: the first touch of Steam (here the play time stat, a
-        /// minute in) asks Steam to start the game and quits.</summary>
+        /// <summary>Not launched by Steam: the boot's login to the game's server touches Steam,
+        /// which asks Steam to start the game, and the game quits after its first frame.</summary>
         [Fact]
-        public void OutsideSteamTheFirstTouchOfSteamQuitsTheGame()
+        public void OutsideSteamTheBootQuitsTheGame()
         {
-            GameStart.Run();
-
-            EngineLoop.RunSeconds(59);
-            Assert.False(EngineLoop.HasQuit);
-            EngineLoop.RunSeconds(2);
+            Boot.LoadBootScene();
+            EngineLoop.Frame();
 
             Assert.True(EngineLoop.HasQuit);
+            Assert.Empty(PlayFabBackend.Accounts);
             Assert.False(SteamClientStandIn.IsRunning);
         }
     }

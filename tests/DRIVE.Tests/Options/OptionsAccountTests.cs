@@ -23,7 +23,6 @@ namespace DRIVE.Tests.Options
         /// does.</summary>
         private static void SignIn()
         {
-            PlayFabBackend.Reset();
             Assert.True(EngineLoop.RunUntil(() => PlayFabManager.Get.IsInitialized && PFService.Get<AuthService>().IsLoggedIn));
         }
 
@@ -88,8 +87,9 @@ namespace DRIVE.Tests.Options
         }
 
         [Fact]
-        public void RedeemCodeBeforeTheServerHasSignedThePlayerInShowsTheLoginError()
+        public void RedeemCodeWhenTheServerRefusedTheLoginShowsTheLoginError()
         {
+            PlayFabBackend.SteamTicketResolver = _ => (null, null);
             OptionsScene.OpenFromMainMenu();
 
             GameStart.Press("OptionsWindow/redeemButton");

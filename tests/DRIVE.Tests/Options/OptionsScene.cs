@@ -1,19 +1,15 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using DRIVE.Metagame;
 using DRIVE.Metagame.Core;
 using DRIVE.PhotoMode.Utils;
-using DRIVE.PlayFab.Core;
 using DRIVE.Start;
 using DRIVE.UI.Core;
 using DRIVE.UI.Windows;
 using DRIVE.UI.Windows.Options;
 using DRIVE.UI.Windows.Options.Remapping;
-using PlayFab;
 using Rewired;
-using Steamworks.StandIn;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.StandIn;
@@ -41,20 +37,14 @@ namespace DRIVE.Tests.Options
         };
 
         /// <summary>Starts the game (the boot scene with the options window's objects) as a
-        /// player whom Steam launched (the quality page's Steam Deck check reaches Steam at the
-        /// first frame), and runs until the managers are initialized; again is the next start
-        /// over the same saves.</summary>
+        /// player whom Steam launched (the boot's login reaches Steam as the scene wakes), and
+        /// runs until the managers are initialized; again is the next start over the same
+        /// saves.</summary>
         public static void Start(string steamUser = "Player One")
         {
             Environment.SetEnvironmentVariable(ContentDatabase.ContentPathVariable, GameStart.RepoContent);
-            // A new process: the game's server services are made afresh, the client signed out.
-            ((IDictionary)typeof(PFService).GetField("Services", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-            PlayFabClientAPI.ForgetAllCredentials();
-            Insta.Reset();
-            Boot.LoadBootScene();
-            SteamClientStandIn.StartLoggedIn(steamUser);
+            GameStart.LoadBootScene(steamUser);
             Build(OptionsWindow.Get);
-            EngineLoop.RunUntil(() => !MetaFlow.ManagersInitialized, 60);
             if (!EngineLoop.RunUntil(() => MetaFlow.ManagersInitialized, 600))
             {
                 throw new TimeoutException("MetaFlow did not finish initializing the managers.");

@@ -1,5 +1,3 @@
-using Steamworks.StandIn;
-
 namespace DRIVE.Tests.Race
 {
     /// <summary>
@@ -13,8 +11,6 @@ namespace DRIVE.Tests.Race
         protected RaceTest()
         {
             GameStart.Run();
-            // The boot's start of the loop is the engine's reset; Steam runs from there on.
-            SteamClientStandIn.StartLoggedIn("Driver");
             race = RaceScene.Build();
         }
     }

@@ -75,12 +75,8 @@ namespace DRIVE.Tests.RaceScreens
         }
 
         [Fact]
-        public void TheLeaderboardButtonShowsTheClassesBestOnceSignedIn()
+        public void TheLeaderboardButtonShowsTheClassesBest()
         {
-            // Not signed in to the game's server: nothing opens.
-            GameStart.Press("trackElement/leaderboardButton");
-            Assert.False(LeaderboardPopup.Get.Visible);
-
             SignIn();
             var rival = PlayFabBackend.CreateAccount(displayName: "Rival");
             PlayFabBackend.PostScore(rival.PlayFabId, "d", ".track01.score", "track01", 61250);

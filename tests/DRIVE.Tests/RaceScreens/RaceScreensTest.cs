@@ -1,8 +1,6 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using DRIVE.CarSetups.Core;
 using DRIVE.Managers;
 using DRIVE.PlayFab.Core;
@@ -12,9 +10,6 @@ using DRIVE.Start;
 using DRIVE.Tests.Race;
 using DRIVE.TrackPaths.Configs;
 using DRIVE.UI.Windows;
-using PlayFab;
-using PlayFab.StandIn;
-using Steamworks.StandIn;
 using TMPro;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
@@ -42,12 +37,7 @@ namespace DRIVE.Tests.RaceScreens
 
         protected RaceScreensTest()
         {
-            // The game server's services are made afresh, as by a new process.
-            ((IDictionary)typeof(PFService).GetField("Services", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-            PlayFabClientAPI.ForgetAllCredentials();
-            PlayFabBackend.Reset();
             GameStart.Run(Content);
-            SteamClientStandIn.StartLoggedIn("Driver");
             SceneManager.sceneLoaded += (scene, _) =>
             {
                 if (scene.name != BiomesManager.Get.SelectedBiome.sceneName) return;
@@ -68,10 +58,9 @@ namespace DRIVE.Tests.RaceScreens
             track.finalLineTimes = Times();
         }
 
-        /// <summary>Signs in to the game's server, as the game's first call to it does.</summary>
+        /// <summary>Runs until the boot's sign-in to the game's server has answered.</summary>
         protected static void SignIn()
         {
-            Assert.NotNull(PlayFabManager.Get);
             Assert.True(EngineLoop.RunUntil(() => PFService.Get<AuthService>().IsLoggedIn && PFService.Get<CacheService>().Stats.Get("d") != null, 300));
         }
 

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using DRIVE.Managers;
 using DRIVE.PlayFab.Core;
@@ -25,10 +26,11 @@ namespace DRIVE.Tests.RaceScreens
 
         private static bool Playing(string notification) => Boot.Find("GameplayWindow/" + notification).GetComponent<TimeSplitNotification>().IsPlaying;
 
+        /// <summary>No online screen is opened before: the boot's login is what uploads the
+        /// time.</summary>
         [Fact]
         public void AQuickRaceRunsFromTheStageLoadingToTheFinalScreen()
         {
-            SignIn();
             ToQuickRace();
             Drive();
 
@@ -83,7 +85,7 @@ namespace DRIVE.Tests.RaceScreens
             Assert.True(EngineLoop.RunUntil(() => RaceSummaryWindow.Get.Visible, 900));
 
             // The summary: the winner's money, the header, the best time and the ride saved, the
-            // time uploaded to the class's leaderboard.
+            // time uploaded to the class's leaderboard with its replay.
             Assert.Equal("1000", Text("RaceSummaryWindow/moneyRewardText"));
             Assert.Equal(1000, EconomyManager.Get.Money);
             Assert.Equal("1", Text("top3ContentController/positionText"));
@@ -95,6 +97,7 @@ namespace DRIVE.Tests.RaceScreens
             Assert.True(EngineLoop.RunUntil(() => PlayFabBackend.LeaderboardEntries.Count > 0, 300));
             var upload = Assert.Single(PlayFabBackend.LeaderboardEntries);
             Assert.Equal(("track01", Mathf.FloorToInt(time * 1000)), (upload.TrackId, upload.Score));
+            Assert.True(File.Exists(Assert.Single(PlayFabBackend.Uploads).FilePath));
 
             // The final screen lists the player first among the rivals, then goes back to the
             // garage; the race was not retired.
