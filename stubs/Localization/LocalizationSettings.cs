@@ -11,7 +11,9 @@
 //       "UITexts": { "sunday.driver": "Sunday Driver" }
 //     }
 //   }
-// AvailableLocales.Locales lists them in file-name order. The locale first selected is the one
+// AvailableLocales.Locales lists them in file-name order. As the package's default locale
+// selectors do, the locale first selected is the one chosen before (its code kept in PlayerPrefs
+// under the stand-in's own key "selected-locale" whenever SelectedLocale changes), else the one
 // whose language is Application.systemLanguage, else the first. GetLocalizedString(table, key)
 // gives the selected locale's entry, or the key itself where content has none; GetTableAsync
 // gives the locale's table, or an empty table of that name where content has none.
@@ -79,6 +81,7 @@ namespace UnityEngine.Localization.Settings
         private static State state;
 
         private const string LocalesFolder = "Locales";
+        private const string SelectedLocaleKey = "selected-locale";
 
         private static State Current
         {
@@ -113,7 +116,8 @@ namespace UnityEngine.Localization.Settings
 
         public static LocalizedStringDatabase StringDatabase => Current.database;
 
-        /// <summary>Setting another locale raises SelectedLocaleChanged.</summary>
+        /// <summary>Setting another locale keeps its code for the next start and raises
+        /// SelectedLocaleChanged.</summary>
         public static Locale SelectedLocale
         {
             get => Loaded().selected;
@@ -122,6 +126,7 @@ namespace UnityEngine.Localization.Settings
                 var current = Loaded();
                 if (current.selected == value) return;
                 current.selected = value;
+                PlayerPrefs.SetString(SelectedLocaleKey, value?.Identifier.Code);
                 current.selectedLocaleChanged?.Invoke(value);
             }
         }
@@ -162,7 +167,9 @@ namespace UnityEngine.Localization.Settings
             {
                 current.provider.Locales.Add(ReadLocale(entry));
             }
-            current.selected = SystemLocale(current.provider.Locales) ?? current.provider.Locales.FirstOrDefault();
+            var locales = current.provider.Locales;
+            current.selected = locales.FirstOrDefault(l => l.Identifier.Code == PlayerPrefs.GetString(SelectedLocaleKey, null))
+                               ?? SystemLocale(locales) ?? locales.FirstOrDefault();
             return current;
         }
 

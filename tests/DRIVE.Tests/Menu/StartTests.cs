@@ -23,6 +23,7 @@ namespace DRIVE.Tests.Menu
             Assert.False(LoadingWindow.Get.Visible);
 
             var english = LocalizationSettings.SelectedLocale;
+            Assert.Equal("en", english.Identifier.Code);
             GameStart.Press("WelcomePopup/languageSlider/leftArrowButton");
             Assert.NotEqual(english, LocalizationSettings.SelectedLocale);
             Assert.Equal(0, PlayerPrefs.GetInt("settings:language"));
@@ -36,6 +37,7 @@ namespace DRIVE.Tests.Menu
             Boot.LoadBootScene();
             Assert.True(EngineLoop.RunUntil(() => HomeWindow.Get != null && HomeWindow.Get.Visible));
             Assert.False(WelcomePopup.Get.Visible);
+            Assert.Equal("de", LocalizationSettings.SelectedLocale.Identifier.Code);
         }
     }
 }
