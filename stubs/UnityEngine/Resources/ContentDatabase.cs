@@ -45,7 +45,9 @@
 // Unity's serializer gives them),
 // then, for a ScriptableObject, its Awake and OnEnable (as Unity runs them on a loaded asset).
 // A file asked for as GameObject (or as plain Object with no "$type") is a prefab: a blank
-// template GameObject named after the file, outside every scene (art is not written).
+// template GameObject named after the file, outside every scene (art is not written). Asked for
+// as a component (a field holding a prefab's component, as an engine sound), it is that template
+// carrying the component, its fields filled from the file; its messages run in its copies only.
 // A KEY THAT CONTENT DOES NOT HOLD gives:
 //   - a GameObject (or plain Object): a blank template GameObject named after the key's last
 //     part, as for a prefab whose art is not written;
@@ -212,13 +214,15 @@ namespace UnityEngine.StandIn
                 loaded[entry.Path] = prefab;
                 return prefab;
             }
-            if (typeof(Component).IsAssignableFrom(assetType) || assetType.IsAbstract || !typeof(Object).IsAssignableFrom(assetType))
+            if (assetType.IsAbstract || !typeof(Object).IsAssignableFrom(assetType))
             {
                 Debug.LogWarning($"Content file {entry.Key} cannot be loaded as {assetType.Name}.");
                 return null;
             }
 
-            var asset = (Object)SerializedCopy.CreateInstance(assetType);
+            var asset = typeof(Component).IsAssignableFrom(assetType)
+                ? PrefabComponent(entry.Name, assetType)
+                : (Object)SerializedCopy.CreateInstance(assetType);
             asset.name = entry.Name;
             loaded[entry.Path] = asset;
             try
@@ -233,6 +237,17 @@ namespace UnityEngine.StandIn
             }
             if (asset is ScriptableObject scriptable) Lifecycle.AssetCreated(scriptable);
             return asset;
+        }
+
+        /// <summary>A prefab's component: the prefab's blank template carrying it, under an inactive
+        /// root so that the component's messages run in the prefab's copies only.</summary>
+        private static Component PrefabComponent(string name, Type type)
+        {
+            var root = Template(name + " (prefab root)");
+            root.SetActive(false);
+            var prefab = Template(name);
+            prefab.transform.SetParent(root.transform, false);
+            return prefab.AddComponent(type);
         }
 
         /// <summary>The asset for a key: content's, else what Unity gives for a missing one (see the

@@ -46,10 +46,8 @@ namespace DRIVE.Tests.Career
             Assert.True(Boot.Press("LeftPage-0/trackDriveController/driveButton", out var reason), reason);
             var stage = RaceScene.Build();
             stage.Track();
-            // The stage's camera hears the race; the car's engine sounds are the stage's.
+            // The stage's camera hears the race.
             stage.Camera.CameraBrain.gameObject.AddComponent<AudioListener>();
-            var physics = CarPresetsManager.Get.SelectedPreset.GetPhysics().carPhysicsSetup;
-            physics.exteriorSounds = physics.interiorSounds = stage.EngineSound;
             Assert.True(EngineLoop.RunUntil(() => GameLoadingWindow.Get.Visible));
             GameStart.Press("GameLoadingWindow/continueButton");
             Assert.True(EngineLoop.RunUntil(() => GameplayWindow.Get.Visible, 300));
@@ -67,7 +65,7 @@ namespace DRIVE.Tests.Career
         public void AFinishedRaceCompletesTheTrackSavesTheCareerAndUnlocksItsCarReward()
         {
             var menuCar = CarPresetsManager.Get.SelectedPreset;
-            var rewardCar = CarPresetsManager.Get.presets.Single(p => p.classType == ClassType.A);
+            var rewardCar = CarPresetsManager.Get.presets.Single(p => p.GetLocalSaveKey() == "rally01-a");
             Assert.False(rewardCar.Status.isUnlocked);
 
             DriveTheFirstTrack();
@@ -84,7 +82,9 @@ namespace DRIVE.Tests.Career
 
             GameStart.Press("CarUnlockWindow/continueButton");
 
-            Assert.True(EngineLoop.RunUntil(() => CareerRacesWindow.Get.Visible && CareerSteps.Spread == (2, 3)));
+            // The rally's next track, on the right page.
+            Assert.True(EngineLoop.RunUntil(() => CareerRacesWindow.Get.Visible && CareerSteps.Spread == (0, 1)));
+            Assert.Equal(RaceDefinition.RaceTrackStatus.NotCompleted, Race.GetRallyTrackStatus(Race.raceTracks[1].trackPathDefinition));
         }
 
         [Fact]

@@ -1,12 +1,9 @@
-using DRIVE.Managers;
 using DRIVE.Start;
 using DRIVE.UI.Popups;
 using DRIVE.UI.Windows;
 using DRIVE.UI.Windows.Career;
-using DRIVE.UI.Windows.Career.Definitions;
 using DRIVE.UI.Windows.Career.Logbook.Pages;
 using Steamworks.StandIn;
-using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
@@ -55,21 +52,5 @@ namespace DRIVE.Tests.Career
         }
 
         public static (int, int) Spread => (CareerRacesWindow.Get.GetLeftPage().pageIndex, CareerRacesWindow.Get.GetRightPage().pageIndex);
-
-        /// <summary>A team beside the content's one, sharing its cars, co-driver and classes.</summary>
-        public static TeamDefinition AddTeam(int index, BiomesManager.BiomeEnum biome, TeamDefinition.TeamStatus status)
-        {
-            var content = CareerManager.Get.RuntimeTeams[0];
-            var team = ScriptableObject.CreateInstance<TeamDefinition>();
-            team.name = team.teamName = "Team0" + (index + 1);
-            team.index = index;
-            team.biomeType = biome;
-            team.status = status;
-            team.teamCar = content.teamCar;
-            team.copilotConfig = content.copilotConfig;
-            team.raceClasses = content.raceClasses;
-            CareerManager.Get.RuntimeTeams.Add(team);
-            return team;
-        }
     }
 }

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using DRIVE.CarSetups.Core;
 using DRIVE.Managers;
 using DRIVE.SaveSystem.Data;
 using DRIVE.Start;
@@ -28,14 +27,14 @@ namespace DRIVE.Tests.Career
 
         private static RaceDefinition Race(int classIndex) => CareerManager.Get.RuntimeTeams[0].raceClasses[classIndex].races[0];
 
-        /// <summary>Completes the race's track with a leaderboard as a race's summary stores it:
-        /// the player and two rivals, the player stored first.</summary>
+        /// <summary>Completes the race's tracks, each with a leaderboard as a race's summary stores
+        /// it when a time is given: the player and two rivals, the player stored first.</summary>
         private static void Complete(RaceDefinition race, float playerTime = 0)
         {
-            var track = race.raceTracks[0].trackPathDefinition;
-            race.UpdateTrackStatus(track, RaceDefinition.RaceTrackStatus.Completed);
-            if (playerTime > 0)
+            foreach (var track in race.raceTracks.Select(t => t.trackPathDefinition))
             {
+                race.UpdateTrackStatus(track, RaceDefinition.RaceTrackStatus.Completed);
+                if (playerTime <= 0) continue;
                 race.saveData.racesData[track.name].leaderboardEntries = new List<LeaderboardEntryData>
                 {
                     new LeaderboardEntryData { id = 9999, playerName = "Driver", time = playerTime, isPlayerRecord = true },
@@ -66,7 +65,7 @@ namespace DRIVE.Tests.Career
         {
             Complete(Race(0));
             OpenLogbookAtTheStart();
-            var preset = CarPresetsManager.Get.presets.Single(p => p.classType == ClassType.A);
+            var preset = CarPresetsManager.Get.presets.Single(p => p.GetLocalSaveKey() == "rally01-a");
             Assert.False(preset.Status.isUnlocked);
 
             GameStart.Press("LeftPage-0/trackCarRewardController/rewardButton");
@@ -91,15 +90,11 @@ namespace DRIVE.Tests.Career
         public void APartRewardCardUnlocksThePartAndShowsItsUnlockWindow()
         {
             Complete(Race(0));
-            Complete(Race(1));
-            CareerSteps.ToTeamChoice();
-            CareerSteps.ToLogbook();
-            GameStart.Press("LeftPage-4/prevButton");
-            CareerSteps.EndPageTurn();
-            var part = Race(1).raceTracks[0].reward.carPartDefinition;
+            OpenLogbookAtTheStart();
+            var part = Race(0).raceTracks[1].reward.carPartDefinition;
             Assert.False(part.IsPurchased);
 
-            GameStart.Press("RightPage-3/trackCarPartRewardController/rewardButton");
+            GameStart.Press("RightPage-1/trackCarPartRewardController/rewardButton");
 
             Assert.True(CarPartUnlockWindow.Get.Visible);
             Assert.True(part.IsPurchased);
@@ -110,15 +105,17 @@ namespace DRIVE.Tests.Career
         {
             Complete(Race(0), 60f);
             OpenLogbookAtTheStart();
+            GameStart.Press("RightPage-1/nextButton");
+            CareerSteps.EndPageTurn();
 
-            GameStart.Press("RightPage-1/raceLeaderboardController/leaderboardButton");
+            GameStart.Press("LeftPage-2/raceLeaderboardController/leaderboardButton");
 
             Assert.True(LeaderboardPopup.Get.Visible);
             Assert.Equal(new[] { "1.Rival2", "2.Driver", "3.Rival1" }, Rows("LeaderboardPopup"));
             GameStart.Press("LeaderboardPopup/backButton");
             Assert.False(LeaderboardPopup.Get.Visible);
 
-            GameStart.Press("RightPage-1/racePhotoController/viewPhotoButton");
+            GameStart.Press("LeftPage-2/racePhotoController/viewPhotoButton");
 
             Assert.True(ViewPhotoPopup.Get.Visible);
         }
@@ -133,7 +130,7 @@ namespace DRIVE.Tests.Career
             var pages = Boot.Find("CareerRacesWindow/pagesController").GetComponent<LogbookPagesController>().pageDetails;
 
             Assert.Equal(2, ((RacePageDetails)pages[0]).position);
-            Assert.Equal(new[] { 2 }, ((RacePageSummaryDetails)pages[1]).trackPositions);
+            Assert.Equal(new[] { 2, 2 }, ((RacePageSummaryDetails)pages[2]).trackPositions);
         }
     }
 }

@@ -14,8 +14,8 @@ using Xunit;
 
 namespace DRIVE.Tests.Career
 {
-    /// <summary>The logbook of the content's team: class D (race 1, a car reward) and class A (race
-    /// 2, a part reward), one track each.</summary>
+    /// <summary>The logbook of the content's first team: class D (race 1 of two tracks, a car and a
+    /// part reward) and class A (race 2 of one track, a part reward).</summary>
     public class LogbookTests : EngineTest
     {
         public LogbookTests()
@@ -49,21 +49,22 @@ namespace DRIVE.Tests.Career
             Assert.True(CareerRacesWindow.Get.Visible);
         }
 
+        /// <summary>Seven pages: an end page makes the last spread whole.</summary>
         [Fact]
         public void PagesAreBuiltForEachTrackWithRaceAndClassSummariesAndOpenOnTheFirstUncompletedTrack()
         {
             var race1 = Team.raceClasses[0].races[0];
-            race1.UpdateTrackStatus(race1.raceTracks[0].trackPathDefinition, RaceDefinition.RaceTrackStatus.Completed);
+            race1.raceTracks.ForEach(t => race1.UpdateTrackStatus(t.trackPathDefinition, RaceDefinition.RaceTrackStatus.Completed));
             CareerSteps.ToTeamChoice();
 
             CareerSteps.ToLogbook();
 
-            Assert.Equal(new[] { typeof(RacePageDetails), typeof(RacePageSummaryDetails), typeof(ClassSummaryPageDetails),
-                    typeof(RacePageDetails), typeof(RacePageSummaryDetails), typeof(ClassSummaryPageDetails) },
+            Assert.Equal(new[] { typeof(RacePageDetails), typeof(RacePageDetails), typeof(RacePageSummaryDetails), typeof(ClassSummaryPageDetails),
+                    typeof(RacePageDetails), typeof(RacePageSummaryDetails), typeof(ClassSummaryPageDetails), typeof(EndPageDetails) },
                 Pages.pageDetails.Select(p => p.GetType()));
-            Assert.Equal(new[] { "Race01", "Race01", "Race01", "Race02", "Race02", "Race02" }, Pages.pageDetails.Select(p => p.race.name));
-            Assert.Equal((2, 3), CareerSteps.Spread);
-            Assert.True(Boot.Find("RightPage-3/trackDriveController").activeInHierarchy);
+            Assert.Equal(new[] { "Race01", "Race01", "Race01", "Race01", "Race02", "Race02", "Race02", "Race02" }, Pages.pageDetails.Select(p => p.race.name));
+            Assert.Equal((4, 5), CareerSteps.Spread);
+            Assert.True(Boot.Find("LeftPage-4/trackDriveController").activeInHierarchy);
         }
 
         [Fact]
@@ -82,27 +83,12 @@ namespace DRIVE.Tests.Career
 
             GameStart.Press("CareerRacesWindow/classA/button");
             CareerSteps.EndPageTurn();
-            Assert.Equal((2, 3), CareerSteps.Spread);
+            Assert.Equal((4, 5), CareerSteps.Spread);
             Assert.Equal("team01-a", PlayerPrefs.GetString("selectedRaceClass"));
             GameStart.Press("CareerRacesWindow/classD/button");
             CareerSteps.EndPageTurn();
             Assert.Equal((0, 1), CareerSteps.Spread);
             Assert.Equal("team01-d", PlayerPrefs.GetString("selectedRaceClass"));
-        }
-
-        /// <summary>A team of one class has three pages; an end page makes the last spread whole.</summary>
-        [Fact]
-        public void AnOddNumberOfPagesEndsOnAnEndPage()
-        {
-            var team = CareerSteps.AddTeam(1, BiomesManager.BiomeEnum.Holzberg, TeamDefinition.TeamStatus.NotCompleted);
-            team.raceClasses = Team.raceClasses.Take(1).ToList();
-            CareerManager.Get.SelectTeam(team);
-            CareerSteps.ToTeamChoice();
-
-            CareerSteps.ToLogbook();
-
-            Assert.Equal(new[] { typeof(RacePageDetails), typeof(RacePageSummaryDetails), typeof(ClassSummaryPageDetails), typeof(EndPageDetails) },
-                Pages.pageDetails.Select(p => p.GetType()));
         }
     }
 }

@@ -2,7 +2,6 @@ using DRIVE.Managers;
 using DRIVE.UI.Popups;
 using DRIVE.UI.Windows;
 using DRIVE.UI.Windows.Career;
-using DRIVE.UI.Windows.Career.Definitions;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -20,28 +19,32 @@ namespace DRIVE.Tests.Career
             Assert.True(EngineLoop.RunUntil(() => HomeWindow.Get.Visible));
         }
 
+        /// <summary>The content's teams: the first two open, the third locked.</summary>
         [Fact]
-        public void ChoosingATeamSelectsAndSavesItAndItsBiomeButALockedTeamIsNotChosen()
+        public void ChoosingATeamSelectsAndSavesItButALockedTeamIsNotChosen()
         {
-            var northern = CareerSteps.AddTeam(1, BiomesManager.BiomeEnum.Revontuli, TeamDefinition.TeamStatus.NotCompleted);
-            CareerSteps.AddTeam(2, BiomesManager.BiomeEnum.DryCrumbs, TeamDefinition.TeamStatus.Locked);
-            BiomesManager.Get.biomes.Add(new BiomesManager.BiomeConfig { biomeType = BiomesManager.BiomeEnum.Revontuli });
+            var teams = CareerManager.Get.RuntimeTeams;
             GameStart.Press("HomeWindow/careerButton");
             GameStart.Press("TutorialChooseTeamPopup/closeButton");
 
             GameStart.Press("TeamChooseWindow/nextTeamButton");
 
-            Assert.Same(northern, CareerManager.Get.LatestSelectedTeam);
+            Assert.Same(teams[1], CareerManager.Get.LatestSelectedTeam);
             Assert.Equal(1, PlayerPrefs.GetInt("selectedTeam"));
-            Assert.Equal(BiomesManager.BiomeEnum.Revontuli, BiomesManager.Get.SelectedBiome.biomeType);
 
             GameStart.Press("TeamChooseWindow/nextTeamButton");
 
-            Assert.Same(northern, CareerManager.Get.LatestSelectedTeam);
+            Assert.Same(teams[1], CareerManager.Get.LatestSelectedTeam);
             Assert.Equal(1, PlayerPrefs.GetInt("selectedTeam"));
             GameStart.Press("BottomBar/southButton/button");
             Assert.True(GenericPopup.Get.Visible);
             Assert.False(CareerRacesWindow.Get.Visible);
+
+            // Past the last team, the first.
+            GameStart.Press("GenericPopup/closeButton");
+            GameStart.Press("TeamChooseWindow/nextTeamButton");
+            Assert.Same(teams[0], CareerManager.Get.LatestSelectedTeam);
+            Assert.Equal(0, PlayerPrefs.GetInt("selectedTeam"));
         }
 
         [Fact]

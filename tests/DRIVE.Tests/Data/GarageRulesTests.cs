@@ -25,15 +25,15 @@ namespace DRIVE.Tests.Data
             GameStart.Run();
             var parts = CarSetupsManager.Get.resources.RuntimeCarParts;
             parts.ForEach(p => p.Purchase(true, true, false));
-            var partD = parts.Single(p => p.classType == ClassType.D);
-            var partA = parts.Single(p => p.classType == ClassType.A);
+            var partD = parts.Single(p => p.name == "Rally01-Bonnet-01");
+            var partA = parts.Single(p => p.name == "Rally01-Bonnet-02");
             var presets = CarPresetsManager.Get;
 
-            presets.PreviewPreset = presets.presets.Single(p => p.classType == ClassType.D);
+            presets.PreviewPreset = presets.presets.Single(p => p.GetLocalSaveKey() == "rally01-d");
             Assert.True(partD.IsEquippable);
             Assert.False(partA.IsEquippable);
 
-            presets.PreviewPreset = presets.presets.Single(p => p.classType == ClassType.A);
+            presets.PreviewPreset = presets.presets.Single(p => p.GetLocalSaveKey() == "rally01-a");
             Assert.True(partD.IsEquippable);
             Assert.True(partA.IsEquippable);
         }
@@ -43,7 +43,7 @@ namespace DRIVE.Tests.Data
         {
             GameStart.Run();
             // As the garage selects a car.
-            var preset = CarPresetsManager.Get.presets.Single(p => p.classType == ClassType.A);
+            var preset = CarPresetsManager.Get.presets.Single(p => p.GetLocalSaveKey() == "rally01-a");
             preset.Select(true);
             CarPresetsManager.Get.SelectedPreset = preset;
             GameStart.Quit();

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using DRIVE.CarSetups.Core;
 using DRIVE.Managers;
 using DRIVE.SaveSystem;
 using DRIVE.SaveSystem.Data;
@@ -71,33 +70,33 @@ namespace DRIVE.Tests.Data
         public void ABoughtCarAndItsEquippedPartComeBack()
         {
             GameStart.Run();
-            var preset = CarPresetsManager.Get.presets.Single(p => p.classType == ClassType.A);
-            var part = CarSetupsManager.Get.resources.RuntimeCarParts.Single(p => p.classType == ClassType.D);
+            var preset = CarPresetsManager.Get.presets.Single(p => p.GetLocalSaveKey() == "rally01-a");
+            var part = CarSetupsManager.Get.resources.RuntimeCarParts.Single(p => p.name == "Rally01-Bonnet-01");
             preset.Purchase(true, true, false);
             part.Purchase(true, true, false);
             preset.Equip(part);
 
             GameStart.Run();
 
-            preset = CarPresetsManager.Get.presets.Single(p => p.classType == ClassType.A);
-            part = CarSetupsManager.Get.resources.RuntimeCarParts.Single(p => p.classType == ClassType.D);
+            preset = CarPresetsManager.Get.presets.Single(p => p.GetLocalSaveKey() == "rally01-a");
+            part = CarSetupsManager.Get.resources.RuntimeCarParts.Single(p => p.name == "Rally01-Bonnet-01");
             Assert.True(preset.Status.isUnlocked);
             Assert.True(preset.Status.isPurchased);
             Assert.True(part.IsPurchased);
-            Assert.Equal(new[] { part }, preset.equippedParts);
+            Assert.Equal(new[] { "Rally01-Bonnet-01", "Rally01-Spoiler-03" }, preset.equippedParts.Select(p => p.name));
         }
 
         [Fact]
         public void ARemovedPresetStartsAfreshAtTheNextStart()
         {
             GameStart.Run();
-            var preset = CarPresetsManager.Get.presets.Single(p => p.classType == ClassType.A);
+            var preset = CarPresetsManager.Get.presets.Single(p => p.GetLocalSaveKey() == "rally01-a");
             preset.Purchase(true, true, false);
             CarPresetsManager.Get.RemovePreset(preset);
 
             GameStart.Run();
 
-            preset = CarPresetsManager.Get.presets.Single(p => p.classType == ClassType.A);
+            preset = CarPresetsManager.Get.presets.Single(p => p.GetLocalSaveKey() == "rally01-a");
             Assert.False(preset.Status.isPurchased);
         }
 

@@ -18,7 +18,7 @@ namespace DRIVE.Tests.Garage
         /// <summary>Rally02's class D (unlocked, for sale at 500) in the garage, with this money.</summary>
         private static void ToCarForSale(int money)
         {
-            GarageStart.Run(GarageStart.TwoCars);
+            GarageStart.Run();
             EconomyManager.Get.AddMoney(money);
             GarageStart.ToGarage();
             GameStart.Press("GarageWindow/nextCarButton");
@@ -42,7 +42,7 @@ namespace DRIVE.Tests.Garage
             Assert.Equal("button.drive", GarageStart.Text("BottomBar/southButton/label"));
             GameStart.Quit();
 
-            GarageStart.Run(GarageStart.TwoCars);
+            GarageStart.Run();
 
             Assert.True(Rally02D.Status.isPurchased);
             Assert.Same(Rally02D, CarPresetsManager.Get.SelectedPreset);

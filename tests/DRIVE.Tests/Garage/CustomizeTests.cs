@@ -16,10 +16,10 @@ namespace DRIVE.Tests.Garage
         private static string[] Equipped => CarPresetsManager.Get.SelectedPreset.equippedParts.Select(p => p.name).ToArray();
 
         /// <summary>Rally02's class D, bought, customized with this money: its bonnets are 01 (its
-        /// own), 02 (class D, 200) and 03 (class A).</summary>
+        /// own), 02 (class D, 200), 03 (class A) and 04 (class S).</summary>
         private static void ToCustomize(int money)
         {
-            GarageStart.Run(GarageStart.TwoCars);
+            GarageStart.Run();
             var rally02 = CarSetupsManager.Get.resources.RuntimeCarSetups.Single(c => c.carName == "Rally02");
             // As a career reward gives it.
             CarPresetsManager.Get.UnlockCar(rally02, ClassType.D);
@@ -67,7 +67,7 @@ namespace DRIVE.Tests.Garage
             Assert.Equal(new[] { "Rally02-Bonnet-02", "Rally02-Spoiler-01" }, Equipped);
             GameStart.Quit();
 
-            GarageStart.Run(GarageStart.TwoCars);
+            GarageStart.Run();
 
             Assert.Equal(new[] { "Rally02-Bonnet-02", "Rally02-Spoiler-01" }, Equipped);
             Assert.True(Part("Rally02-Bonnet-02").IsPurchased);

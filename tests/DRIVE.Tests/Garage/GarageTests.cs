@@ -30,9 +30,13 @@ namespace DRIVE.Tests.Garage
         [Fact]
         public void TheCarAndClassButtonsMoveTheSelectionAndWrapAround()
         {
-            GarageStart.Run(GarageStart.TwoCars);
+            GarageStart.Run();
             GarageStart.ToGarage();
 
+            GameStart.Press("GarageWindow/nextCarClassButton");
+            Assert.Equal("rally01-s", Current);
+            GameStart.Press("GarageWindow/prevCarClassButton");
+            Assert.Equal("rally01-d", Current);
             GameStart.Press("GarageWindow/nextCarButton");
             Assert.Equal("rally02-d", Current);
             GameStart.Press("GarageWindow/nextCarButton");
@@ -66,7 +70,7 @@ namespace DRIVE.Tests.Garage
             GarageStart.Run();
 
             Assert.Equal("rally01-a", Selected);
-            Assert.Equal(new[] { false, true }, CarPresetsManager.Get.presets.Select(p => p.Status.isSelected));
+            Assert.Equal(new[] { "rally01-a" }, CarPresetsManager.Get.presets.Where(p => p.Status.isSelected).Select(p => p.GetLocalSaveKey()));
         }
 
         [Fact]

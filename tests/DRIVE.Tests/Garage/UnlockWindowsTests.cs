@@ -3,7 +3,6 @@ using Cysharp.Threading.Tasks;
 using DRIVE.CarSetups.Core;
 using DRIVE.Managers;
 using DRIVE.Start;
-using DRIVE.UI.Elements;
 using DRIVE.UI.Windows;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -16,7 +15,7 @@ namespace DRIVE.Tests.Garage
     {
         public UnlockWindowsTests()
         {
-            GarageStart.Run(GarageStart.TwoCars);
+            GarageStart.Run();
         }
 
         /// <summary>The names of the car's pieces the window's preview holds.</summary>
@@ -43,11 +42,6 @@ namespace DRIVE.Tests.Garage
         [Fact]
         public void ThePartUnlockWindowShowsThePartOnItsClassUntilContinued()
         {
-            // The scene's part cameras are cameras.
-            foreach (var camera in CarPartUnlockWindow.Get.GetComponentsInChildren<CarUnlockCamera>(true))
-            {
-                camera.gameObject.AddComponent<Camera>();
-            }
             // Not the part its class's car has on.
             var part = CarSetupsManager.Get.resources.RuntimeCarParts.Single(p => p.name == "Rally02-Bonnet-02");
             var flow = default(UniTask);

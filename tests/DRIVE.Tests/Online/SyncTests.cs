@@ -1,7 +1,6 @@
 using System.IO;
 using System.Linq;
 using Cysharp.Threading.Tasks;
-using DRIVE.CarSetups.Core;
 using DRIVE.Managers;
 using DRIVE.UI.Popups;
 using DRIVE.UI.Windows.Career.Definitions;
@@ -31,7 +30,7 @@ namespace DRIVE.Tests.Online
             Start();
             LogIn();
             EconomyManager.Get.AddMoney(100);
-            var part = CarSetupsManager.Get.resources.RuntimeCarParts.Single(p => p.classType == ClassType.A);
+            var part = CarSetupsManager.Get.resources.RuntimeCarParts.Single(p => p.name == "Rally01-Bonnet-02");
             EngineLoop.Run(() => BuyPartPopup.Get.Flow(part, CarPresetsManager.Get.SelectedPreset).Forget());
             GameStart.Press("BuyPartPopup/buyPartButton");
             // Parts go to the server in batches; leaving the game's window sends what is waiting.
@@ -40,9 +39,9 @@ namespace DRIVE.Tests.Online
 
             StartOnAnotherMachine();
 
-            part = CarSetupsManager.Get.resources.RuntimeCarParts.Single(p => p.classType == ClassType.A);
+            part = CarSetupsManager.Get.resources.RuntimeCarParts.Single(p => p.name == "Rally01-Bonnet-02");
             Assert.True(EngineLoop.RunUntil(() => part.IsPurchased && part.IsUnlocked, 60));
-            Assert.False(CarPresetsManager.Get.presets.Single(p => p.classType == ClassType.A).Status.isPurchased);
+            Assert.False(CarPresetsManager.Get.presets.Single(p => p.GetLocalSaveKey() == "rally01-a").Status.isPurchased);
         }
 
         /// <summary>A bought car is sent at once; parts wait for a full batch or for the game to
@@ -53,7 +52,7 @@ namespace DRIVE.Tests.Online
             Start();
             LogIn();
             EconomyManager.Get.AddMoney(1000);
-            var car = CarPresetsManager.Get.presets.Single(p => p.classType == ClassType.A);
+            var car = CarPresetsManager.Get.presets.Single(p => p.GetLocalSaveKey() == "rally01-a");
             EngineLoop.Run(() => BuyCarPopup.Get.Flow(car).Forget());
 
             GameStart.Press("BuyCarPopup/buyCarButton");
@@ -62,8 +61,8 @@ namespace DRIVE.Tests.Online
             Assert.Equal(new[] { car.GetRemoteSaveKey() }, inventory.Select(i => i.ItemId));
             EngineLoop.SetFocus(false);
             EngineLoop.RunFrames(5);
-            Assert.Equal(new[] { "car-setup", "car-part" }, inventory.Select(i => i.ItemClass));
-            Assert.Equal(car.equippedParts[0].GetRemoteSaveKey(), inventory[1].ItemId);
+            Assert.Equal(new[] { "car-setup", "car-part", "car-part" }, inventory.Select(i => i.ItemClass));
+            Assert.Equal(car.equippedParts.Select(p => p.GetRemoteSaveKey()), inventory.Skip(1).Select(i => i.ItemId));
         }
 
         [Fact]

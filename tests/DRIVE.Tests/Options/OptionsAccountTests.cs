@@ -46,6 +46,9 @@ namespace DRIVE.Tests.Options
             GameStart.Press("ChangeNamePopup/backButton");
             Assert.False(ChangeNamePopup.Get.Visible);
             Assert.Equal("Rally Ace", Text("displayNameText"));
+            // The popup closed, the top bar's back leaves the options.
+            GameStart.Press("TopBar/eastButton/button");
+            Assert.True(HomeWindow.Get.Visible);
         }
 
         [Fact]
@@ -62,6 +65,9 @@ namespace DRIVE.Tests.Options
             Assert.False(Boot.Find("EndlessCodePopup/loginError").activeSelf);
             Assert.Equal("Cannot resolve destination host", Text("EndlessCodePopup/codeText"));
             Assert.False(PlayerPrefs.HasKey("endless-redeem-code-001"));
+            GameStart.Press("EndlessCodePopup/backButton");
+            GameStart.Press("TopBar/eastButton/button");
+            Assert.True(HomeWindow.Get.Visible);
         }
 
         [Fact]

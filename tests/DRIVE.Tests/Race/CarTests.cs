@@ -82,7 +82,8 @@ namespace DRIVE.Tests.Race
         [Fact]
         public void TheAutomaticGearboxShiftsUpAndDownWithTheRevs()
         {
-            Speed(20f, 0.5f);
+            // Just past first gear's up-shift (6000 rpm): second gear holds (3700 rpm).
+            Speed(15f, 0.5f);
             Assert.Equal("2", Gear);
             Speed(35f, 0.5f);
             Assert.Equal("3", Gear);
@@ -128,7 +129,7 @@ namespace DRIVE.Tests.Race
             // The spring stiffens with speed (full at 30 m/s); braking shakes it (full from 15 m/s).
             Assert.Equal((0, 30, 30), wheel.Spring);
             Assert.Equal(16, wheel.SlipperyRoad);
-            Assert.Equal((4000f, 6000f), (wheel.Leds.Value.firstLed, wheel.Leds.Value.redLine));
+            Assert.Equal((3000f, 6000f), (wheel.Leds.Value.firstLed, wheel.Leds.Value.redLine));
             InputSimulator.SetAxis("Brakes", 0f);
             EngineLoop.RunSeconds(0.1f);
             Assert.Null(wheel.SlipperyRoad);

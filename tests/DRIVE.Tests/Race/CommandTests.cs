@@ -52,7 +52,7 @@ namespace DRIVE.Tests.Race
             Assert.True(inside.activeSelf && !behind.activeSelf);
             Assert.Equal(1, PlayerPrefs.GetInt("settings:interiorCamera"));
             // The inside engine sound plays now, and the camera sits at the driver's head.
-            var sounds = race.Car.GetComponentsInChildren<SoldaTec.RealisticEngineSound>(true).Where(s => s.name.StartsWith("EngineSound")).ToArray();
+            var sounds = race.Car.GetComponentsInChildren<SoldaTec.RealisticEngineSound>(true).Where(s => s.name.StartsWith(RaceScene.EngineSound)).ToArray();
             Assert.True(!sounds[0].gameObject.activeSelf && sounds[1].gameObject.activeSelf);
             Assert.Equal(race.Car.HeadObject.transform.position, race.Camera.transform.position);
 

@@ -50,7 +50,7 @@ namespace DRIVE.Tests.RaceScreens
 
             // The region and the track are saved when the game quits; the way round is not.
             GameStart.Quit();
-            GameStart.Run(Content);
+            GameStart.Run();
             Assert.Equal((BiomeEnum.Holzberg, "forest02", false), Selected);
         }
 
@@ -83,7 +83,7 @@ namespace DRIVE.Tests.RaceScreens
 
             SignIn();
             var rival = PlayFabBackend.CreateAccount(displayName: "Rival");
-            PlayFabBackend.PostScore(rival.PlayFabId, "d", ".track01.score", "track01", 61250);
+            PlayFabBackend.PostScore(rival.PlayFabId, "d", "de.track01.score", "track01", 61250);
             GameStart.Press("trackElement/leaderboardButton");
             Assert.True(EngineLoop.RunUntil(() => LeaderboardPopup.Get.Visible));
             Assert.Equal("Rival", Text("entriesContainer/entryPrefab(Clone)/driverNameText"));

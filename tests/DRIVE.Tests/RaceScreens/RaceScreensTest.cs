@@ -1,7 +1,5 @@
-using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
 using DRIVE.CarSetups.Core;
 using DRIVE.Managers;
@@ -24,19 +22,14 @@ namespace DRIVE.Tests.RaceScreens
 {
     /// <summary>
     /// The race's screens as the player reaches them: the game started over the repo's content
-    /// with the quick race's laid over it (RaceScreens/Content: two regions, each with its stage
-    /// scene, the second locked; a second track that can be driven reversed), launched by Steam,
-    /// with a fresh game server. When the stage loading loads a region's scene, the test makes
-    /// what that scene holds (RaceScene, with its intro's countdown) and authors the selected track
-    /// over its road, the rivals of class D taking 20 s for each of its legs.
+    /// (two regions, each with its stage scene, the second locked; a second track that can be
+    /// driven reversed), launched by Steam, with a fresh game server. When the stage loading loads
+    /// a region's scene, the test makes what that scene holds (RaceScene, with its intro's
+    /// countdown) and authors the selected track over its road, the rivals of class D taking 20 s
+    /// for each of its legs to the last checkpoint (the content's 20 s from there to the finish).
     /// </summary>
     public abstract class RaceScreensTest : EngineTest
     {
-        private static string content;
-
-        /// <summary>The repo's content with the quick race's laid over it.</summary>
-        protected static string Content => content ??= LayOver(Path.Combine(GameStart.TestContent(".."), "RaceScreens", "Content"));
-
         /// <summary>The stage the stage loading loaded, once it has.</summary>
         internal RaceScene race;
 
@@ -46,7 +39,7 @@ namespace DRIVE.Tests.RaceScreens
             ((IDictionary)typeof(PFService).GetField("Services", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
             PlayFabClientAPI.ForgetAllCredentials();
             PlayFabBackend.Reset();
-            GameStart.Run(Content);
+            GameStart.Run();
             SteamClientStandIn.StartLoggedIn("Driver");
             SceneManager.sceneLoaded += (scene, _) =>
             {
@@ -57,15 +50,17 @@ namespace DRIVE.Tests.RaceScreens
             };
         }
 
-        /// <summary>The track's rivals in class D: the same time for each leg, plus up to 1.9 s.</summary>
+        /// <summary>The track's rivals in class D at its checkpoints: the same time for each leg,
+        /// plus up to 1.9 s.</summary>
         private static void Rivals(TrackPathDefinition track, float legSeconds)
         {
-            List<TrackPathCheckpoint.CheckpointTime> Times() => new List<TrackPathCheckpoint.CheckpointTime>
+            foreach (var checkpoint in track.checkpoints)
             {
-                new TrackPathCheckpoint.CheckpointTime { carClassType = ClassType.D, times = new List<float> { legSeconds } },
-            };
-            foreach (var checkpoint in track.checkpoints) checkpoint.checkpointTimes = Times();
-            track.finalLineTimes = Times();
+                checkpoint.checkpointTimes = new List<TrackPathCheckpoint.CheckpointTime>
+                {
+                    new TrackPathCheckpoint.CheckpointTime { carClassType = ClassType.D, times = new List<float> { legSeconds } },
+                };
+            }
         }
 
         /// <summary>Signs in to the game's server, as the game's first call to it does.</summary>
@@ -106,23 +101,5 @@ namespace DRIVE.Tests.RaceScreens
         }
 
         protected static string Text(string path) => Boot.Find(path).GetComponent<TMP_Text>().text;
-
-        /// <summary>The repo's content with the folder laid over it, once per process.</summary>
-        private static string LayOver(string extra)
-        {
-            var folder = Path.Combine(Path.GetTempPath(), "drive-tests", $"race-screens-content-{Environment.ProcessId}");
-            if (Directory.Exists(folder)) Directory.Delete(folder, true);
-            foreach (var from in new[] { GameStart.RepoContent, extra })
-            {
-                foreach (var file in Directory.EnumerateFiles(from, "*", SearchOption.AllDirectories))
-                {
-                    var target = Path.Combine(folder, Path.GetRelativePath(from, file));
-                    Directory.CreateDirectory(Path.GetDirectoryName(target));
-                    File.Copy(file, target, true);
-                }
-            }
-            AppDomain.CurrentDomain.ProcessExit += (_, _) => Directory.Delete(folder, true);
-            return folder;
-        }
     }
 }

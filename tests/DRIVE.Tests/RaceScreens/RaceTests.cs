@@ -104,6 +104,8 @@ namespace DRIVE.Tests.RaceScreens
             Assert.Equal(12, rows.Length);
             Assert.Equal(("1.", "Driver"), (Row(rows[0], "positionText"), Row(rows[0], "driverNameText")));
             Assert.Equal(new[] { "2.", "12." }, new[] { Row(rows[1], "positionText"), Row(rows[11], "positionText") });
+            // The rivals' four legs: 20 s or so each.
+            Assert.Matches(@"^01:2\d\.\d{3}$", Row(rows[1], "totalTimeText"));
             Assert.Equal($"00:{(int)time:00}.{(int)(time * 1000) % 1000:000}", Text("leaderboardsContentController/recordText"));
             GameStart.Press("BottomBar/southButton/button");
             Assert.True(EngineLoop.RunUntil(() => GarageWindow.Get.Visible));
@@ -140,7 +142,7 @@ namespace DRIVE.Tests.RaceScreens
             Assert.True(EngineLoop.RunUntil(() => RaceSummaryWindow.Get.Visible && PlayFabBackend.LeaderboardEntries.Count > 0, 900));
             // A slower rival whose run is on the server (the player's uploaded one stands in).
             var rival = PlayFabBackend.CreateAccount(displayName: "Rival");
-            PlayFabBackend.PostScore(rival.PlayFabId, "d", ".track01.score", "track01", 61250, PlayFabBackend.LeaderboardEntries[0].DetailsJson);
+            PlayFabBackend.PostScore(rival.PlayFabId, "d", "de.track01.score", "track01", 61250, PlayFabBackend.LeaderboardEntries[0].DetailsJson);
             GameStart.Press("BottomBar/southButton/button");
             GameStart.Press("leaderboardsContentController/globalRecordsButton");
             var rows = Boot.Find("leaderboardsContentController/resultsContainer").GetComponentsInChildren<FinalScreenRecordElement>();

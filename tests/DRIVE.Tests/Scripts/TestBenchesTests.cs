@@ -130,6 +130,12 @@ namespace DRIVE.Tests.Scripts
             Assert.Equal(SystemInfo.deviceUniqueIdentifier, canvas.idText.text);
             Assert.Equal("1/3", Get<Text>(changer, "currentCarText").text);
             Assert.Same(changer, CarChanger.Instance);
+
+            // The "Hide UI" key hides the canvases.
+            var ui = hud.AddComponent<Canvas>();
+            InputSimulator.PressKey(Rewired.KeyboardKeyCode.F2);
+            EngineLoop.Frame();
+            Assert.False(ui.enabled);
         }
     }
 }
