@@ -171,10 +171,18 @@ namespace DRIVE.TrackPaths.Configs
            }
        }
        
+       /// <summary>
+       /// Makes the track driven the other way: a new definition with its own id over these nodes
+       /// in reverse order, authored as SetNodesFromText does, linked as reversedPathDefinition.
+       /// </summary>
        [Button(ButtonSizes.Large)]
        [ShowIf("@this.CanMakeReversed()==true")]
        public void MakeReversed()
        {
+           reversedPathDefinition = CreateInstance<TrackPathDefinition>();
+           reversedPathDefinition.isReversed = true;
+           reversedPathDefinition.GenerateNewID();
+           reversedPathDefinition.SetNodesFromText(string.Join(";", Enumerable.Reverse(nodes).Select(n => n.genaNodeId)));
        }
 
        private bool CanMakeReversed()
@@ -226,14 +234,14 @@ namespace DRIVE.TrackPaths.Configs
        }
        
        /// <summary>
-       /// Expects node IDs separated by ';'. An empty or non-numeric piece, including after a
-       /// trailing ';', makes uint.Parse throw.
+       /// Expects node IDs separated by ';'. Empty pieces, as after the trailing ';' that
+       /// GetNodesText prints, are skipped; a non-numeric piece makes uint.Parse throw.
        /// </summary>
        [Button(ButtonSizes.Large)]
        public void SetNodesFromText(string nodeText)
        {
            List<GeNaNode> foundNodes = new List<GeNaNode>();
-           foreach (var values in nodeText.Split(";"[0], StringSplitOptions.None))
+           foreach (var values in nodeText.Split(";"[0], StringSplitOptions.RemoveEmptyEntries))
            {
                uint element = uint.Parse(values);
                foundNodes.Add(MonoBehaviourSingleton<GameplayManager>.Get.trackPathController.CurrentBiomeSpline.GetNode(element));
@@ -255,7 +263,6 @@ namespace DRIVE.TrackPaths.Configs
        [Button(ButtonSizes.Large)]
        public void GetNodesText()
        {
-           // The output ends with ';', so it cannot go back into SetNodesFromText unchanged.
            var result = "";
            foreach (var trackPathNode in this.nodes)
            {

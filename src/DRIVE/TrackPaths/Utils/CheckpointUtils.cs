@@ -26,12 +26,11 @@ namespace DRIVE.TrackPaths.Utils
                 int netCheckpoints = Mathf.FloorToInt(tempDistance / 500f);
                 GeNaNode node = spline.GetNode(nodes[i].ID);
 
-                if (amountOfCheckpoints < netCheckpoints)
+                // Nodes joining more than two curves are junctions and are skipped; the
+                // checkpoint falls to a later node.
+                if (amountOfCheckpoints < netCheckpoints && spline.GetCurves(node).Count <= 2)
                 {
                     Vector3 forward = Vector3.zero;
-                    // Nodes joining more than two curves are junctions and are skipped; the
-                    // checkpoint falls to a later node.
-                    if (spline.GetCurves(node).Count > 2) continue;
                     // First and last nodes keep a zero forward because there is no following node
                     // to sample toward.
                     if (i > 0 && i < nodes.Count - 1)
