@@ -144,7 +144,7 @@ namespace DRIVE.Car
                             // Influence runs from 20 to 22; a mood of -0.1 gives 20 + 2 = 22.
                             var influence = 20 + Mathf.RoundToInt(-mood * 20f);
                             copilotController.PlayReaction(
-                                other.relativeVelocity.sqrMagnitude > 300 ? VoiceOverTypeEnum.Hit : VoiceOverTypeEnum.BigHit,
+                                other.relativeVelocity.sqrMagnitude > 300 ? VoiceOverTypeEnum.BigHit : VoiceOverTypeEnum.Hit,
                                 influence);
                         }
                     }

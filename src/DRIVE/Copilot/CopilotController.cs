@@ -122,14 +122,15 @@ namespace DRIVE.Copilot
                 return;
             }
             
-            var played = Play(voiceOverController.GetAudioClip(type), pacenoteTypeDefinition[0].weight);
+            var clip = voiceOverController.GetAudioClip(type);
+            var played = Play(clip, pacenoteTypeDefinition[0].weight);
             // The second definition is chained only when the first line was accepted. Its delay
-            // uses the first type's clip length, fetched again here.
+            // is the length of the first line played.
             if (secondReactions && played && pacenoteTypeDefinition.Count > 1)
             {
                 var type2 = pacenoteTypeDefinition[1].pacenoteType;
                 PlayDelayed(voiceOverController.GetAudioClip(type2), pacenoteTypeDefinition[1].weight,
-                    voiceOverController.GetAudioClip(type).length);
+                    clip.length);
             }
         }
         
@@ -186,13 +187,13 @@ namespace DRIVE.Copilot
         private async void PlayDelayed(AudioClip reactionClip, int weight, float firstDelay)
         {
             var intoClip = voiceOverController.GetAudioClip(VoiceOverTypeEnum.Into, CopilotMoodEnum.Neutral);
-            // Waits for the Into clip's length plus 0.7 s before playing it, then waits for the
-            // reaction clip's length plus 0.7 s before playing that. Both plays are forced, so
+            // Waits for the first line's length plus 0.7 s before playing Into, then waits for
+            // Into's length plus 0.7 s before playing the reaction. Both plays are forced, so
             // they cut off whatever is sounding.
-            await UniTask.Delay(Mathf.RoundToInt((intoClip.length + .7f) * 1000));
+            await UniTask.Delay(Mathf.RoundToInt((firstDelay + .7f) * 1000));
             Play(intoClip, 0, true);
             
-            await UniTask.Delay(Mathf.RoundToInt((reactionClip.length + .7f) * 1000));
+            await UniTask.Delay(Mathf.RoundToInt((intoClip.length + .7f) * 1000));
             Play(reactionClip, weight, true);
         }
         

@@ -91,10 +91,10 @@ namespace DRIVE.IntroOutro
 						MonoBehaviourSingleton<GameplayManager>.Get.trackPathController.debugTrackPath;
 				}
 
-				// The distance is formatted with two decimals, so 12.345 shows as "Distance:
-				// 12.35km".
+				// The distance in metres is shown in km with two decimals, so 12345 shows as
+				// "Distance: 12.35km".
 				trackName.text    = trackNameString.GetString(trackPathDefinition.TrackNameKey);
-				trackDistance.text = $"Distance: {trackPathDefinition.distance:F2}km";
+				trackDistance.text = $"Distance: {trackPathDefinition.distance / 1000f:F2}km";
 				
 				ScreenSingleton<GameLoadingWindow, VoidC>.Get.HideMeta();
 
@@ -103,6 +103,8 @@ namespace DRIVE.IntroOutro
 				overlayImage.DOFade(0f, 0.25f)
 				            .Play();
 			}
+
+			await PlayMapIntroAnimation();
 
 			// SetupGhost is not awaited, so the camera move starts while the replay may still be
 			// downloading.

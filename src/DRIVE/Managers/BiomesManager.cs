@@ -38,14 +38,25 @@ namespace DRIVE.Managers
             await LoadTracks();
         }
 
+        /// <summary>
+        /// The track left is no longer Selected; a Locked track stays Locked.
+        /// </summary>
         public void SelectTrack(TrackConfig trackConfig, bool isReversed)
         {
+            if (SelectedTrack != null && SelectedTrack.status == QuickRaceWindow.TrackStatus.Selected)
+            {
+                SelectedTrack.status = QuickRaceWindow.TrackStatus.NotSelected;
+            }
+
             SelectedTrack = trackConfig;
 
             if (SelectedTrack != null)
             {
                 SelectedTrack.selectedReversed = isReversed;
-                SelectedTrack.status = QuickRaceWindow.TrackStatus.Selected;
+                if (SelectedTrack.status != QuickRaceWindow.TrackStatus.Locked)
+                {
+                    SelectedTrack.status = QuickRaceWindow.TrackStatus.Selected;
+                }
             }
         }
 
@@ -59,13 +70,7 @@ namespace DRIVE.Managers
                 trackConfig.normalDefinition.id == definition.id ||
                 trackConfig.normalDefinition.reversedPathDefinition != null &&
                 trackConfig.normalDefinition.reversedPathDefinition.id == definition.id);
-            SelectedTrack = trackConfig;
-
-            if (SelectedTrack != null)
-            {
-                SelectedTrack.selectedReversed = definition.isReversed;
-                SelectedTrack.status = QuickRaceWindow.TrackStatus.Selected;
-            }
+            SelectTrack(trackConfig, definition.isReversed);
         }
 
         /// <summary>

@@ -283,14 +283,9 @@ namespace DRIVE.PhotoMode
 
         public void RotateCamera(Vector2 value)
         {
-            // The horizontal input is negated so the orbit turns the way the stick is pushed. The
-            // stored axes are overwritten with raw input here, so the pose that ResetValues
-            // restores is the last input rather than the pose captured in Initialize.
-            photoModeCameraXAxis = -value.x;
-            photoModeCameraYAxis = value.y;
-
-            photoModeCamera.m_XAxis.Value += photoModeCameraXAxis * rotateArmSpeedHorizontal;
-            photoModeCamera.m_YAxis.Value += photoModeCameraYAxis * rotateArmSpeedVertical;
+            // The horizontal input is negated so the orbit turns the way the stick is pushed.
+            photoModeCamera.m_XAxis.Value += -value.x * rotateArmSpeedHorizontal;
+            photoModeCamera.m_YAxis.Value += value.y * rotateArmSpeedVertical;
         }
 
         public void FocusDistance(OptionValueSlider option)

@@ -8,6 +8,7 @@ using DRIVE.UI.Windows;
 using DRIVE.UI.Windows.Career;
 using DRIVE.UI.Windows.Career.Definitions;
 using DRIVE.UI.Windows.Career.Logbook;
+using DRIVE.UI.Windows.Career.Logbook.Pages.Controllers;
 using DRIVE.UI.Windows.Career.Logbook.Pages.Data;
 using DRIVE.UI.Windows.FinalScreen;
 using TMPro;
@@ -121,6 +122,27 @@ namespace DRIVE.Tests.Career
             GameStart.Press("RightPage-1/racePhotoController/viewPhotoButton");
 
             Assert.True(ViewPhotoPopup.Get.Visible);
+        }
+
+        /// <summary>The class's summary page, each time it is drawn: a magazine cover with a title
+        /// and its own subtitle, each pair in turn.</summary>
+        [Fact]
+        public void TheClassCoverShowsATitleWithItsSubtitle()
+        {
+            Complete(Race(0));
+            CareerSteps.ToTeamChoice();
+            CareerSteps.ToLogbook();
+            var page = Boot.Find("LeftPage-2").GetComponent<ClassSummaryPageController>();
+            string Cover(string text) => Boot.Find("LeftPage-2/magazineController/" + text).GetComponent<TMP_Text>().text;
+
+            var covers = Enumerable.Range(0, 20).Select(_ =>
+            {
+                page.UpdatePage();
+                return (Cover("classSummaryTitle"), Cover("classSummarySubtitle"));
+            });
+
+            Assert.Equal(new[] { ("Clean sweep", "Not a second lost on any stage"), ("Down to the wire", "The last stage decided it") },
+                covers.Distinct().OrderBy(c => c.Item1));
         }
 
         /// <summary>The race's summary page places the player on each track by time, as the

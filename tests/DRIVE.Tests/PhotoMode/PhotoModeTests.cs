@@ -108,6 +108,10 @@ namespace DRIVE.Tests.PhotoMode
             Assert.Equal((-0.5f, 0.5f), (Slider("exposure").value, Slider("viewRoll").value));
             Assert.Equal(-1.5f, colour.postExposure.value);
 
+            // The reset turns the camera back to where it opened.
+            Press("PM-Submit");
+            Assert.Equal((0f, 0.5f), (Camera.m_XAxis.Value, Camera.m_YAxis.Value));
+
             // Leaving photo mode goes back to the pause menu.
             Press("PM-Cancel");
             Assert.False(race.PhotoMode.Visible);

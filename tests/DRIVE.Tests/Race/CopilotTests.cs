@@ -51,23 +51,42 @@ namespace DRIVE.Tests.Race
             Assert.Equal("", race.Subtitle.text);
         }
 
+        /// <summary>Left1 takes 2 s to say, Into 1 s: Into follows 0.7 s after Left1 ends, the
+        /// second call 0.7 s after Into ends; each subtitle shows 0.5 s after its line.</summary>
         [Fact]
-        public void ASecondCallOnTheMarkerFollowsAfterInto()
+        public void ASecondCallOnTheMarkerFollowsAfterIntoAndTheNextCallSaysTheOtherTake()
         {
-            FirstCall.pacenoteTypeDefinition = new List<PacenoteTypeDefinition>
+            var calls = track.pacenotes.Where(p => p.visible).Take(2).ToList();
+            foreach (var call in calls)
             {
-                Type(PacenoteTypeDefinition.PacenoteEnum.Left1), Type(PacenoteTypeDefinition.PacenoteEnum.Right3),
-            };
+                call.pacenoteTypeDefinition = new List<PacenoteTypeDefinition>
+                {
+                    Type(PacenoteTypeDefinition.PacenoteEnum.Left1), Type(PacenoteTypeDefinition.PacenoteEnum.Right3),
+                };
+            }
+            var neutral = race.Voice.voiceOvers[CopilotMoodEnum.Neutral];
+            foreach (var take in neutral[VoiceOverTypeEnum.Left1].audioClips) RaceScene.Set(take, "lengthSeconds", 2f);
+            foreach (var take in neutral[VoiceOverTypeEnum.Into].audioClips) RaceScene.Set(take, "lengthSeconds", 1f);
             race.Start(track);
 
-            race.Enter(race.Markers.First(m => m.pacenotes == FirstCall));
+            race.Enter(race.Markers.First(m => m.pacenotes == calls[0]));
 
             EngineLoop.RunSeconds(0.55f);
-            Assert.StartsWith("Left1 ", race.Subtitle.text);
-            EngineLoop.RunSeconds(0.7f);
+            var first = race.Subtitle.text;
+            Assert.StartsWith("Left1 ", first);
+            EngineLoop.RunSeconds(2.5f);
+            Assert.Equal(first, race.Subtitle.text);
+            EngineLoop.RunSeconds(0.25f);
             Assert.StartsWith("Into ", race.Subtitle.text);
-            EngineLoop.RunSeconds(0.7f);
+            EngineLoop.RunSeconds(1.5f);
+            Assert.StartsWith("Into ", race.Subtitle.text);
+            EngineLoop.RunSeconds(0.25f);
             Assert.StartsWith("Right3 ", race.Subtitle.text);
+
+            race.Enter(race.Markers.First(m => m.pacenotes == calls[1]));
+            EngineLoop.RunSeconds(0.55f);
+            Assert.StartsWith("Left1 ", race.Subtitle.text);
+            Assert.NotEqual(first, race.Subtitle.text);
         }
 
         [Fact]

@@ -124,10 +124,16 @@ namespace DRIVE.Tests.Race
 
             Assert.Equal(mood - 0.1f, Mood, 3);
             EngineLoop.RunSeconds(0.6f);
-            Assert.StartsWith("BigHit", race.Subtitle.text);
+            Assert.StartsWith("Hit ", race.Subtitle.text);
             var bang = Boot.Find("vfxController/bangVfx");
             Assert.True(bang.activeSelf);
             Assert.Equal(point, bang.transform.position);
+
+            // A harder hit, once he may speak of one again, is a big one.
+            EngineLoop.RunSeconds(20f);
+            Contacts.Collide(race.CarCollider, wall.GetComponent<Collider>(), race.Car.transform.forward * 20f, point, Vector3.back);
+            EngineLoop.RunSeconds(0.6f);
+            Assert.StartsWith("BigHit", race.Subtitle.text);
         }
     }
 }

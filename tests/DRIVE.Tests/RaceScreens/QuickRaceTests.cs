@@ -1,3 +1,4 @@
+using System.Linq;
 using DRIVE.Managers;
 using DRIVE.Start;
 using DRIVE.UI.Popups;
@@ -24,13 +25,17 @@ namespace DRIVE.Tests.RaceScreens
         private static (BiomeEnum, string, bool) Selected
             => (BiomesManager.Get.SelectedBiome.biomeType, BiomesManager.Get.SelectedTrack.SelectedTrackDefinition.id, BiomesManager.Get.SelectedTrack.selectedReversed);
 
+        /// <summary>The tracks marked Selected.</summary>
+        private static string[] Marked => BiomesManager.Get.biomes.SelectMany(b => b.tracks)
+            .Where(t => t.status == QuickRaceWindow.TrackStatus.Selected).Select(t => t.normalDefinition.id).ToArray();
+
         private static Vector3 MapStart => Boot.Find("QuickRaceWindow/trackPathGenerator/startPointPivot").transform.localPosition;
 
         [Fact]
         public void ChoosingARegionAndATrackEitherWayRoundSelectsThemAndTheNextStartKeepsThem()
         {
             Assert.Equal((BiomeEnum.Holzberg, "track01", false), Selected);
-            Assert.Equal("1/2", Text("trackElement/trackNumberText"));
+            Assert.Equal("1/3", Text("trackElement/trackNumberText"));
 
             // The other region, then back: its first track each time.
             GameStart.Press("QuickRaceWindow/nextBiomeButton");
@@ -42,7 +47,8 @@ namespace DRIVE.Tests.RaceScreens
             // The next track, driven reversed: the map starts at its other end.
             GameStart.Press("QuickRaceWindow/nextTrackButton");
             Assert.Equal((BiomeEnum.Holzberg, "forest02", false), Selected);
-            Assert.Equal(("2/2", "1.90 km"), (Text("trackElement/trackNumberText"), Text("trackElement/trackDistanceText")));
+            Assert.Equal(("2/3", "1.90 km"), (Text("trackElement/trackNumberText"), Text("trackElement/trackDistanceText")));
+            Assert.Equal(new[] { "forest02" }, Marked);
             GameStart.Press("trackElement/reversedTrackSelectionButton");
             Assert.Equal((BiomeEnum.Holzberg, "forest02-reversed", true), Selected);
             Assert.True(Boot.Find("trackElement/reversedTrackSelectedDoodleGameObject").activeSelf);
@@ -55,8 +61,18 @@ namespace DRIVE.Tests.RaceScreens
         }
 
         [Fact]
-        public void ALockedRegionShowsTheSoonAvailablePopupInsteadOfARace()
+        public void ALockedTrackOrRegionShowsTheSoonAvailablePopupInsteadOfARace()
         {
+            // Back from the first track to the last, which is locked: it stays locked.
+            GameStart.Press("QuickRaceWindow/prevTrackButton");
+            Assert.Equal(("forest03", QuickRaceWindow.TrackStatus.Locked), (BiomesManager.Get.SelectedTrack.normalDefinition.id, BiomesManager.Get.SelectedTrack.status));
+            Assert.Empty(Marked);
+            Assert.Equal("button.locked", Text("BottomBar/southButton/label"));
+            GameStart.Press("BottomBar/southButton/button");
+            Assert.True(SoonAvailablePopup.Get.Visible);
+            Assert.False(SceneManager.GetSceneByName("Holzberg").isLoaded);
+            GameStart.Press("SoonAvailablePopup/cancelButton");
+
             GameStart.Press("QuickRaceWindow/nextBiomeButton");
             Assert.Equal(BiomesManager.StageStatus.Locked, BiomesManager.Get.SelectedBiome.status);
             Assert.True(Boot.Find("biomeSelectorElementPrefab(Clone)/lockedContent").activeInHierarchy);

@@ -25,10 +25,10 @@ namespace DRIVE.Tests.RaceScreens
     /// <summary>
     /// The race's screens as the player reaches them: the game started over the repo's content
     /// with the quick race's laid over it (RaceScreens/Content: two regions, each with its stage
-    /// scene, the second locked; a second track that can be driven reversed), launched by Steam,
-    /// with a fresh game server. When the stage loading loads a region's scene, the test makes
-    /// what that scene holds (RaceScene, with its intro's countdown) and authors the selected track
-    /// over its road, the rivals of class D taking 20 s for each of its legs.
+    /// scene, the second locked; a second track that can be driven reversed, a third locked),
+    /// launched by Steam, with a fresh game server. When the stage loading loads a region's scene,
+    /// the test makes what that scene holds (RaceScene, with its intro's countdown) and authors
+    /// the selected track over its road, the rivals of class D taking 20 s for each of its legs.
     /// </summary>
     public abstract class RaceScreensTest : EngineTest
     {

@@ -23,6 +23,8 @@ namespace DRIVE.Tests.RaceScreens
     {
         private static string Row(Component row, string text) => row.transform.Find(text).GetComponent<TMPro.TMP_Text>().text;
 
+        private static bool Shown(string intro) => Boot.Find("IntroWindow/" + intro).GetComponent<Graphic>().color.a == 1f;
+
         private static bool Playing(string notification) => Boot.Find("GameplayWindow/" + notification).GetComponent<TimeSplitNotification>().IsPlaying;
 
         [Fact]
@@ -38,9 +40,13 @@ namespace DRIVE.Tests.RaceScreens
             Assert.True(GameLoadingWindow.Get.Visible);
             Assert.Null(race.Car);
 
-            // The intro counts down; its "go" starts the timer.
+            // The intro shows the stage's region, name and length; then it counts down, and its
+            // "go" starts the timer.
             GameStart.Press("GameLoadingWindow/continueButton");
-            EngineLoop.RunSeconds(8f);
+            Assert.True(EngineLoop.RunUntil(() => Shown("trackDistance"), 300));
+            Assert.True(Shown("biomeLogoImage") && Shown("trackName"));
+            Assert.Equal("Distance: 1.50km", Text("IntroWindow/trackDistance"));
+            EngineLoop.RunSeconds(5.5f);
             Assert.False(GameLoadingWindow.Get.Visible);
             Assert.True(race.Intro.Visible);
             Assert.Equal(0f, race.Checkpoints.Timer);

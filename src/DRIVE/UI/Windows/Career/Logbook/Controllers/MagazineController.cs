@@ -39,12 +39,12 @@ namespace DRIVE.UI.Windows.Career.Logbook.Controllers
             magazineCoverImage.sprite = pageDetails.team.magazineBackgroundPhotos.PickRandom();
             magazineTitle.text = localizedString.GetString(pageDetails.raceClass.raceMagazineTitles.PickRandom());
 
-            // Range(1, 21) with ints gives 1 to 20, never 0, so index 0 is never picked here.
-            var index = Random.Range(1, 21);
+            var index = Random.Range(0, pageDetails.raceClass.raceSummaryTitles.Count);
             var title = "";
             var subtitle = "";
 
-            // If an index is out of range in either list, random titles are picked instead.
+            // If the index is out of range in either list, a random title and subtitle are picked
+            // instead.
             try
             {
                 title = pageDetails.raceClass.raceSummaryTitles[index];
@@ -53,8 +53,7 @@ namespace DRIVE.UI.Windows.Career.Logbook.Controllers
             catch
             {
                 title = pageDetails.raceClass.raceSummaryTitles.PickRandom();
-                // The fallback subtitle is taken from the title list, so it can be any title.
-                subtitle = pageDetails.raceClass.raceSummaryTitles.PickRandom();
+                subtitle = pageDetails.raceClass.raceSummarySubtitles.PickRandom();
             }
             
             classSummaryTitle.text = localizedString.GetString(title);
