@@ -1,5 +1,6 @@
 using DG.Tweening;
 using Cysharp.Threading.Tasks;
+using DRIVE.UI.Buttons.Core;
 using DRIVE.UI.Navigation.Glyphs.Core;
 using DRIVE.PlayFab.Services.Profile;
 using DRIVE.Utils.Extensions;

@@ -26,22 +26,9 @@ namespace Cysharp.Threading.Tasks
 
     public enum PlayerLoopTiming
     {
-        Initialization = 0,
-        LastInitialization = 1,
-        EarlyUpdate = 2,
-        LastEarlyUpdate = 3,
-        FixedUpdate = 4,
-        LastFixedUpdate = 5,
-        PreUpdate = 6,
-        LastPreUpdate = 7,
         Update = 8,
-        LastUpdate = 9,
-        PreLateUpdate = 10,
-        LastPreLateUpdate = 11,
         PostLateUpdate = 12,
         LastPostLateUpdate = 13,
-        TimeUpdate = 14,
-        LastTimeUpdate = 15,
     }
 
     public enum DelayType
@@ -339,19 +326,6 @@ namespace Cysharp.Threading.Tasks
         {
             switch (timing)
             {
-                case PlayerLoopTiming.Initialization:
-                case PlayerLoopTiming.LastInitialization:
-                case PlayerLoopTiming.EarlyUpdate:
-                case PlayerLoopTiming.LastEarlyUpdate:
-                case PlayerLoopTiming.TimeUpdate:
-                case PlayerLoopTiming.LastTimeUpdate:
-                    return LoopPhase.Initialization;
-                case PlayerLoopTiming.FixedUpdate:
-                case PlayerLoopTiming.LastFixedUpdate:
-                    return LoopPhase.FixedUpdate;
-                case PlayerLoopTiming.PreLateUpdate:
-                case PlayerLoopTiming.LastPreLateUpdate:
-                    return LoopPhase.PreLateUpdate;
                 case PlayerLoopTiming.PostLateUpdate:
                     return LoopPhase.PostLateUpdate;
                 case PlayerLoopTiming.LastPostLateUpdate:

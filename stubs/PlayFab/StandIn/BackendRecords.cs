@@ -52,17 +52,6 @@ namespace PlayFab.StandIn
         public string ItemId { get; internal set; }
         public string ItemInstanceId { get; internal set; }
         public string ItemClass { get; internal set; }
-        public string DisplayName { get; internal set; }
-        public string CatalogVersion { get; internal set; }
-    }
-
-    /// <summary>An item of the title's legacy catalog, which unlocks grant from.</summary>
-    public partial class BackendCatalogDefinition
-    {
-        public string ItemId { get; internal set; }
-        public string ItemClass { get; internal set; }
-        public string DisplayName { get; internal set; }
-        public string CatalogVersion { get; internal set; }
     }
 
     /// <summary>

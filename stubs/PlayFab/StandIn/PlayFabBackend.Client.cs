@@ -168,7 +168,6 @@ namespace PlayFab.StandIn
             {
                 throw Fail(PlayFabErrorCode.AccountNotFound, "No account has this email address");
             }
-            sentRecoveryEmails.Add(account.Email);
             return new SendAccountRecoveryEmailResult();
         }
 
@@ -409,8 +408,6 @@ namespace PlayFab.StandIn
                 ItemId = i.ItemId,
                 ItemInstanceId = i.ItemInstanceId,
                 ItemClass = i.ItemClass,
-                DisplayName = i.DisplayName,
-                CatalogVersion = i.CatalogVersion,
             }).ToList();
         }
 

@@ -18,7 +18,6 @@ namespace PlayFab.StandIn
         private const int MaxLeaderboardResults = 100;
 
         private static readonly List<BackendLeaderboardEntry> leaderboard = new List<BackendLeaderboardEntry>();
-        private static readonly Dictionary<string, BackendCatalogDefinition> legacyCatalog = new Dictionary<string, BackendCatalogDefinition>();
         private static long leaderboardSequence;
 
         private static readonly Dictionary<string, Func<BackendAccount, JObject, JToken>> cloudScriptFunctions =
@@ -36,15 +35,6 @@ namespace PlayFab.StandIn
         public static IReadOnlyList<BackendLeaderboardEntry> LeaderboardEntries => leaderboard;
 
         /// <summary>
-        /// The entries of one leaderboard (stat id and track) for one car class, best first: what
-        /// getTrackLeaderboardData ranks. A null track takes every track.
-        /// </summary>
-        public static IReadOnlyList<BackendLeaderboardEntry> GetLeaderboard(string statId, string trackId, string classType)
-        {
-            lock (sync) return Board(statId, trackId, classType);
-        }
-
-        /// <summary>
         /// Posts a score for a player's character of that class, as uploadLeaderboardData does
         /// (kept only when better than the character's current one); for tests seeding others.
         /// </summary>
@@ -57,24 +47,6 @@ namespace PlayFab.StandIn
                 var character = account.Characters.FirstOrDefault(c => c.CharacterType == classType)
                                 ?? throw new InvalidOperationException($"Account {playFabId} has no character of type {classType}");
                 return PostScore(account, character, statId, trackId, score, detailsJson).Entry;
-            }
-        }
-
-        /// <summary>
-        /// Adds an item to the title's legacy catalog. While the catalog is empty, unlocks grant
-        /// any id; once it holds items, only its items of the asked class are granted.
-        /// </summary>
-        public static void DefineCatalogItem(string itemId, string itemClass, string displayName = null, string catalogVersion = null)
-        {
-            lock (sync)
-            {
-                legacyCatalog[itemId] = new BackendCatalogDefinition
-                {
-                    ItemId = itemId,
-                    ItemClass = itemClass,
-                    DisplayName = displayName,
-                    CatalogVersion = catalogVersion,
-                };
             }
         }
 
@@ -365,8 +337,8 @@ namespace PlayFab.StandIn
         /// <summary>
         /// unlockCarParts / unlockCarSetups {ids}: grants each id to the caller's inventory as an
         /// item of the class ("car-part" / "car-setup"), once (an owned item is answered as it
-        /// is). Answers one {Result, ItemId, ItemInstanceId, ItemClass, DisplayName,
-        /// CatalogVersion} per id; Result false where the catalog has no such item.
+        /// is). Answers one {Result, ItemId, ItemInstanceId, ItemClass} per id; Result false where
+        /// the id is empty.
         /// </summary>
         private static JToken Unlock(BackendAccount account, JObject args, string itemClass)
         {
@@ -378,11 +350,7 @@ namespace PlayFab.StandIn
             foreach (var token in ids)
             {
                 var itemId = token.Type == JTokenType.String ? (string)token : null;
-                BackendCatalogDefinition definition = null;
-                var grantable = !string.IsNullOrEmpty(itemId)
-                                && (legacyCatalog.Count == 0
-                                    || legacyCatalog.TryGetValue(itemId, out definition) && definition.ItemClass == itemClass);
-                if (!grantable)
+                if (string.IsNullOrEmpty(itemId))
                 {
                     result.Add(new JObject { ["Result"] = false, ["ItemId"] = itemId });
                     continue;
@@ -396,8 +364,6 @@ namespace PlayFab.StandIn
                         ItemId = itemId,
                         ItemInstanceId = NewHexId(),
                         ItemClass = itemClass,
-                        DisplayName = definition?.DisplayName,
-                        CatalogVersion = definition?.CatalogVersion,
                     };
                     account.Inventory.Add(item);
                 }
@@ -407,8 +373,6 @@ namespace PlayFab.StandIn
                     ["ItemId"] = item.ItemId,
                     ["ItemInstanceId"] = item.ItemInstanceId,
                     ["ItemClass"] = item.ItemClass,
-                    ["DisplayName"] = item.DisplayName,
-                    ["CatalogVersion"] = item.CatalogVersion,
                 });
             }
             return result;

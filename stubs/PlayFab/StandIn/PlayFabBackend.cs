@@ -32,7 +32,6 @@ namespace PlayFab.StandIn
         private static readonly List<BackendAccount> accounts = new List<BackendAccount>();
         private static readonly Dictionary<string, BackendAccount> sessionsByTicket = new Dictionary<string, BackendAccount>();
         private static readonly Dictionary<string, BackendAccount> sessionsByEntityToken = new Dictionary<string, BackendAccount>();
-        private static readonly List<string> sentRecoveryEmails = new List<string>();
         private static System.Random random;
         private static DateTime lastTime;
         private static string uploadFolder;
@@ -70,12 +69,9 @@ namespace PlayFab.StandIn
         /// </summary>
         public static Func<string, (string SteamId, string SteamName)> SteamTicketResolver { get; set; }
 
-        /// <summary>The addresses SendAccountRecoveryEmail has sent a recovery mail to.</summary>
-        public static IReadOnlyList<string> SentRecoveryEmails => sentRecoveryEmails;
-
         /// <summary>
-        /// Forgets everything: accounts, sessions, leaderboards, catalogs, uploads (their folder is
-        /// deleted), the Steam resolver; the client is logged out and the title id set back.
+        /// Forgets everything: accounts, sessions, leaderboards, the catalog, uploads (their folder
+        /// is deleted), the Steam resolver; the client is logged out and the title id set back.
         /// </summary>
         public static void Reset()
         {
@@ -84,9 +80,7 @@ namespace PlayFab.StandIn
                 accounts.Clear();
                 sessionsByTicket.Clear();
                 sessionsByEntityToken.Clear();
-                sentRecoveryEmails.Clear();
                 leaderboard.Clear();
-                legacyCatalog.Clear();
                 catalogItems.Clear();
                 uploads.Clear();
                 leaderboardSequence = 0;

@@ -25,17 +25,8 @@ namespace UnityEngine
         [SerializeField] private Keyframe[] m_Keys;
 
         public AnimationCurve(params Keyframe[] keys) { m_Keys = (keys ?? new Keyframe[0]).OrderBy(k => k.time).ToArray(); }
+        /// <summary>What an unedited inspector gives a curve field (Inspector makes it by reflection).</summary>
         public AnimationCurve() : this(new Keyframe[0]) { }
-
-        public Keyframe[] keys { get => (Keyframe[])m_Keys.Clone(); set => m_Keys = value.OrderBy(k => k.time).ToArray(); }
-        public int length => m_Keys.Length;
-        public Keyframe this[int index] => m_Keys[index];
-
-        public int AddKey(float time, float value)
-        {
-            m_Keys = m_Keys.Append(new Keyframe(time, value)).OrderBy(k => k.time).ToArray();
-            return Array.FindIndex(m_Keys, k => k.time == time);
-        }
 
         public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
         {
@@ -43,12 +34,6 @@ namespace UnityEngine
             var tangent = (valueEnd - valueStart) / (timeEnd - timeStart);
             return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
         }
-
-        public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
-            => new AnimationCurve(new Keyframe(timeStart, value), new Keyframe(timeEnd, value));
-
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-            => new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
 
         /// <summary>Clamped outside the first and last keys, as the default wrap mode does.</summary>
         public float Evaluate(float time)

@@ -7,14 +7,6 @@ using UnityEngine.StandIn;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform
-    {
-        WindowsPlayer = 2,
-        WindowsEditor = 7,
-        LinuxPlayer = 13,
-        LinuxEditor = 16,
-    }
-
     public enum SystemLanguage
     {
         English = 10,
@@ -30,19 +22,12 @@ namespace UnityEngine
 
         public static event LogCallback logMessageReceived;
         public static event Action quitting;
-        public static event Action<bool> focusChanged;
 
         public static bool isPlaying => !EditorStandIn.EditMode;
-        public static bool isEditor => false;
-        public static bool isFocused { get; internal set; } = true;
-        public static bool runInBackground { get; set; }
         public static int targetFrameRate { get; set; } = -1;
         public static string version => "1.0";
         public static string productName => "DRIVE";
         public static string companyName => "DRIVE";
-        public static string identifier => "com.drive.rally";
-        public static string unityVersion => "2022.3";
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static SystemLanguage systemLanguage => SystemLanguage.English;
 
         /// <summary>The variable's folder when it is set, else a folder under the user's data.</summary>
@@ -61,8 +46,6 @@ namespace UnityEngine
         }
 
         public static string dataPath => Path.Combine(AppContext.BaseDirectory, "DRIVE_Data");
-        public static string streamingAssetsPath => Path.Combine(dataPath, "StreamingAssets");
-        public static string temporaryCachePath => Path.Combine(Path.GetTempPath(), companyName, productName);
 
         public static void OpenURL(string url) => Console.Out.WriteLine($"[OpenURL] {url}");
 
@@ -73,11 +56,5 @@ namespace UnityEngine
         internal static void RaiseLog(string condition, string stackTrace, LogType type) => logMessageReceived?.Invoke(condition, stackTrace, type);
 
         internal static void RaiseQuitting() => quitting?.Invoke();
-
-        internal static void RaiseFocusChanged(bool focus)
-        {
-            isFocused = focus;
-            focusChanged?.Invoke(focus);
-        }
     }
 }

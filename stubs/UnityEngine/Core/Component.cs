@@ -1,7 +1,6 @@
 // Stand-in for Unity's UnityEngine.Component: the part of a GameObject that scripts and engine
 // parts derive from, with the GameObject's lookups.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -37,14 +36,11 @@ namespace UnityEngine
         public Component GetComponent(Type type) => attachedObject.GetComponent(type);
         public bool TryGetComponent<T>(out T component) => attachedObject.TryGetComponent(out component);
         public T[] GetComponents<T>() => attachedObject.GetComponents<T>();
-        public void GetComponents<T>(List<T> results) => attachedObject.GetComponents(results);
         public Component[] GetComponents(Type type) => attachedObject.GetComponents(type);
         public T GetComponentInChildren<T>() => attachedObject.GetComponentInChildren<T>();
         public T GetComponentInChildren<T>(bool includeInactive) => attachedObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>() => attachedObject.GetComponentsInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive) => attachedObject.GetComponentsInChildren<T>(includeInactive);
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) => attachedObject.GetComponentsInChildren(includeInactive, results);
-        public void GetComponentsInChildren<T>(List<T> results) => attachedObject.GetComponentsInChildren(results);
         public T GetComponentInParent<T>() => attachedObject.GetComponentInParent<T>();
         public T GetComponentInParent<T>(bool includeInactive) => attachedObject.GetComponentInParent<T>(includeInactive);
         public T[] GetComponentsInParent<T>(bool includeInactive = false) => attachedObject.GetComponentsInParent<T>(includeInactive);

@@ -27,8 +27,6 @@ namespace UnityEngine
         /// <summary>The scene of a root object; children report their root's scene.</summary>
         internal SceneRegistry.SceneData sceneData;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name) : this(name, new Type[0]) { }
 
         public GameObject(string name, params Type[] components)
@@ -70,8 +68,6 @@ namespace UnityEngine
         }
 
         public int layer { get; set; }
-
-        public bool isStatic { get; set; }
 
         public string tag
         {
@@ -148,33 +144,16 @@ namespace UnityEngine
 
         public T[] GetComponents<T>() => GetComponents(typeof(T)).Cast<T>().ToArray();
 
-        public void GetComponents<T>(List<T> results)
-        {
-            results.Clear();
-            results.AddRange(GetComponents<T>());
-        }
-
         public Component[] GetComponents(Type type) => componentList.Where(c => !c.isDestroyed && type.IsInstanceOfType(c)).ToArray();
 
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
 
         public T GetComponentInChildren<T>(bool includeInactive) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
 
-        public Component GetComponentInChildren(Type type, bool includeInactive = false)
-            => EnumerateChildren(includeInactive).SelectMany(go => go.GetComponents(type)).FirstOrDefault();
-
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
 
         public T[] GetComponentsInChildren<T>(bool includeInactive)
             => EnumerateChildren(includeInactive).SelectMany(go => go.GetComponents<T>()).ToArray();
-
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-        {
-            results.Clear();
-            results.AddRange(GetComponentsInChildren<T>(includeInactive));
-        }
-
-        public void GetComponentsInChildren<T>(List<T> results) => GetComponentsInChildren(false, results);
 
         public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
 
@@ -205,27 +184,8 @@ namespace UnityEngine
 
         #region Statics
 
-        /// <summary>An active object by name, or by path when the name holds '/'.</summary>
-        public static GameObject Find(string name)
-        {
-            if (name.Contains("/"))
-            {
-                var parts = name.TrimStart('/').Split('/');
-                foreach (var root in SceneRegistry.AllRoots())
-                {
-                    if (root.name != parts[0] || !root.activeInHierarchy) continue;
-                    var found = parts.Length == 1 ? root.transform : root.transform.Find(string.Join("/", parts.Skip(1)));
-                    if (found != null && found.gameObject.activeInHierarchy) return found.gameObject;
-                }
-                return null;
-            }
-            return SceneRegistry.AllRoots().SelectMany(r => r.EnumerateChildren(false)).FirstOrDefault(go => go.name == name);
-        }
-
         public static GameObject[] FindGameObjectsWithTag(string tag)
             => SceneRegistry.AllRoots().SelectMany(r => r.EnumerateChildren(false)).Where(go => go.CompareTag(tag)).ToArray();
-
-        public static GameObject FindWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
 
         #endregion
 

@@ -17,18 +17,10 @@ namespace UnityEngine
             ObjectCreationHandling = ObjectCreationHandling.Replace,
         };
 
-        public static string ToJson(object obj) => ToJson(obj, false);
-
-        public static string ToJson(object obj, bool prettyPrint)
-            => obj == null ? "" : JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, settings);
-
         public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
 
         public static object FromJson(string json, Type type)
             => string.IsNullOrEmpty(json) ? null : JsonConvert.DeserializeObject(json, type, settings);
-
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-            => JsonConvert.PopulateObject(json, objectToOverwrite, settings);
 
         /// <summary>Unity's serialized fields, for Newtonsoft.</summary>
         internal sealed class UnityFieldsResolver : DefaultContractResolver

@@ -15,18 +15,13 @@ namespace UnityEngine
 
         [SerializeField] private int m_Mask;
 
-        public int value { get => m_Mask; set => m_Mask = value; }
-
         public static implicit operator int(LayerMask mask) => mask.m_Mask;
-        public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
 
         public static int NameToLayer(string layerName)
         {
             var index = Array.IndexOf(layerNames, layerName);
             return string.IsNullOrEmpty(layerName) ? -1 : index;
         }
-
-        public static string LayerToName(int layer) => layer >= 0 && layer < layerNames.Length ? layerNames[layer] : "";
 
         public static int GetMask(params string[] layerNames)
         {

@@ -9,31 +9,6 @@ using UnityEngine.StandIn;
 
 namespace UnityEngine
 {
-    public enum HideFlags
-    {
-        None = 0,
-        HideInHierarchy = 1,
-        HideInInspector = 2,
-        DontSaveInEditor = 4,
-        NotEditable = 8,
-        DontSaveInBuild = 16,
-        DontUnloadUnusedAsset = 32,
-        DontSave = 52,
-        HideAndDontSave = 61,
-    }
-
-    public enum FindObjectsSortMode
-    {
-        None,
-        InstanceID,
-    }
-
-    public enum FindObjectsInactive
-    {
-        Exclude,
-        Include,
-    }
-
     [Serializable]
     public partial class Object
     {
@@ -45,8 +20,6 @@ namespace UnityEngine
         /// <summary>Set once the object is destroyed; from then on it compares equal to null.</summary>
         internal bool isDestroyed;
 
-        public HideFlags hideFlags { get; set; }
-
         public string name
         {
             get => GetName();
@@ -55,8 +28,6 @@ namespace UnityEngine
 
         internal virtual string GetName() => objectName;
         internal virtual void SetName(string value) => objectName = value ?? "";
-
-        public int GetInstanceID() => instanceId;
 
         public override string ToString() => $"{name} ({GetType().FullName})";
 
@@ -125,8 +96,6 @@ namespace UnityEngine
 
         public static Object Instantiate(Object original) => Clone(original, null, false, null, null);
 
-        public static Object Instantiate(Object original, Transform parent) => Instantiate(original, parent, false);
-
         public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
             => Clone(original, parent, instantiateInWorldSpace, null, null);
 
@@ -179,19 +148,9 @@ namespace UnityEngine
         public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object
             => SceneRegistry.FindComponents(typeof(T), includeInactive).OfType<T>().ToArray();
 
-        public static Object[] FindObjectsOfType(Type type) => SceneRegistry.FindComponents(type, false).ToArray();
-
         public static T FindFirstObjectByType<T>() where T : Object => FindObjectOfType<T>(false);
 
-        public static T FindFirstObjectByType<T>(FindObjectsInactive findObjectsInactive) where T : Object
-            => FindObjectOfType<T>(findObjectsInactive == FindObjectsInactive.Include);
-
         public static T FindAnyObjectByType<T>() where T : Object => FindObjectOfType<T>(false);
-
-        public static T[] FindObjectsByType<T>(FindObjectsSortMode sortMode) where T : Object => FindObjectsOfType<T>(false);
-
-        public static T[] FindObjectsByType<T>(FindObjectsInactive findObjectsInactive, FindObjectsSortMode sortMode) where T : Object
-            => FindObjectsOfType<T>(findObjectsInactive == FindObjectsInactive.Include);
 
         #endregion
     }

@@ -180,8 +180,6 @@ namespace UnityEngine.StandIn
             go.sceneData?.roots.RemoveRef(go);
         }
 
-        internal static int RootIndex(GameObject go) => go.sceneData?.roots.IndexOfRef(go) ?? 0;
-
         internal static void SetRootIndex(GameObject go, int index)
         {
             var roots = go.sceneData?.roots;

@@ -51,14 +51,8 @@ namespace UnityEngine
             set => fullScreenMode = value ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed;
         }
 
-        public static void SetResolution(int width, int height, bool fullscreen)
-            => SetResolution(width, height, fullscreen ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed);
-
         public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate)
             => SetResolution(width, height, fullscreen ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed, preferredRefreshRate);
-
-        public static void SetResolution(int width, int height, FullScreenMode fullscreenMode)
-            => SetResolution(width, height, fullscreenMode, currentResolution.refreshRateRatio);
 
         public static void SetResolution(int width, int height, FullScreenMode fullscreenMode, RefreshRate preferredRefreshRate)
         {

@@ -110,16 +110,6 @@ namespace UnityEngine.StandIn
             }
         }
 
-        internal static void Stop(MonoBehaviour owner, Coroutine co)
-        {
-            if (co != null && ReferenceEquals(co.owner, owner)) Finish(co);
-        }
-
-        internal static void Stop(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (var co in running.Where(c => ReferenceEquals(c.owner, owner) && ReferenceEquals(c.routine, routine)).ToList()) Finish(co);
-        }
-
         internal static void Stop(MonoBehaviour owner, string methodName)
         {
             foreach (var co in running.Where(c => ReferenceEquals(c.owner, owner) && c.methodName == methodName).ToList()) Finish(co);
@@ -153,9 +143,6 @@ namespace UnityEngine.StandIn
 
         internal static void Cancel(MonoBehaviour owner, string methodName)
             => entries.RemoveAll(e => ReferenceEquals(e.owner, owner) && (methodName == null || e.methodName == methodName));
-
-        internal static bool IsInvoking(MonoBehaviour owner, string methodName)
-            => entries.Any(e => ReferenceEquals(e.owner, owner) && (methodName == null || e.methodName == methodName));
 
         internal static void Run()
         {

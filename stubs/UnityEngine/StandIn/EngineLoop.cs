@@ -213,7 +213,6 @@ namespace UnityEngine.StandIn
         /// focus.</summary>
         public static void SetFocus(bool focus)
         {
-            Application.RaiseFocusChanged(focus);
             Lifecycle.RunApplicationMessage(m => m.OnApplicationFocus, focus);
         }
 

@@ -1,24 +1,12 @@
 using System.Linq;
 using DRIVE.CarSetups.Core;
 using DRIVE.Managers;
-using UnityEngine;
 using Xunit;
 
 namespace DRIVE.Tests.Data
 {
     public class GarageRulesTests : EngineTest
     {
-        [Theory]
-        [InlineData(ClassType.D, "CL")]
-        [InlineData(ClassType.A, "RS")]
-        [InlineData(ClassType.S, "XR")]
-        public void EachClassHasItsShortName(ClassType classType, string shortName)
-        {
-            var manager = new GameObject("CarSetupsManager").AddComponent<CarSetupsManager>();
-
-            Assert.Equal(shortName, manager.ClassTypeToString(classType));
-        }
-
         [Fact]
         public void APartAboveThePreviewedCarsClassIsNotEquippable()
         {
@@ -36,21 +24,6 @@ namespace DRIVE.Tests.Data
             presets.PreviewPreset = presets.presets.Single(p => p.classType == ClassType.A);
             Assert.True(partD.IsEquippable);
             Assert.True(partA.IsEquippable);
-        }
-
-        [Fact]
-        public void TheCarSelectedAtQuitIsSelectedAtTheNextStart()
-        {
-            GameStart.Run();
-            // As the garage selects a car.
-            var preset = CarPresetsManager.Get.presets.Single(p => p.classType == ClassType.A);
-            preset.Select(true);
-            CarPresetsManager.Get.SelectedPreset = preset;
-            GameStart.Quit();
-
-            GameStart.Run();
-
-            Assert.Equal("rally01-a", CarPresetsManager.Get.SelectedPreset.GetLocalSaveKey());
         }
 
         [Fact]

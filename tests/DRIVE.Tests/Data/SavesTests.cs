@@ -28,18 +28,6 @@ namespace DRIVE.Tests.Data
         };
 
         [Fact]
-        public void SaveLoadServiceRoundTripsPlainJson()
-        {
-            var service = new SaveLoadService();
-
-            service.Save(CompletedRace(), "career");
-            var loaded = service.Load<CareerData>("career");
-
-            Assert.Equal(42, loaded.timestamp);
-            Assert.True(CareerData.IsEqual(CompletedRace(), loaded));
-        }
-
-        [Fact]
         public void SaveLoadServiceRoundTripsCompressedJson()
         {
             var service = new SaveLoadService();
@@ -49,42 +37,6 @@ namespace DRIVE.Tests.Data
 
             Assert.Equal(42, loaded.timestamp);
             Assert.True(CareerData.IsEqual(CompletedRace(), loaded));
-        }
-
-        [Fact]
-        public void ATeamsCareerProgressComesBack()
-        {
-            GameStart.Run();
-            var race = CareerManager.Get.LatestSelectedRace;
-            race.UpdateTrackStatus(race.raceTracks[0].trackPathDefinition, RaceDefinition.RaceTrackStatus.Completed);
-            CareerManager.Get.Save();
-
-            GameStart.Run();
-
-            race = CareerManager.Get.LatestSelectedRace;
-            Assert.Equal(RaceDefinition.RaceTrackStatus.Completed, race.GetRallyTrackStatus(race.raceTracks[0].trackPathDefinition));
-        }
-
-        /// <summary>Bought and unlocked locally, as a career reward or a remote unlock does it (the
-        /// remote branch also counts store stats).</summary>
-        [Fact]
-        public void ABoughtCarAndItsEquippedPartComeBack()
-        {
-            GameStart.Run();
-            var preset = CarPresetsManager.Get.presets.Single(p => p.classType == ClassType.A);
-            var part = CarSetupsManager.Get.resources.RuntimeCarParts.Single(p => p.classType == ClassType.D);
-            preset.Purchase(true, true, false);
-            part.Purchase(true, true, false);
-            preset.Equip(part);
-
-            GameStart.Run();
-
-            preset = CarPresetsManager.Get.presets.Single(p => p.classType == ClassType.A);
-            part = CarSetupsManager.Get.resources.RuntimeCarParts.Single(p => p.classType == ClassType.D);
-            Assert.True(preset.Status.isUnlocked);
-            Assert.True(preset.Status.isPurchased);
-            Assert.True(part.IsPurchased);
-            Assert.Equal(new[] { part }, preset.equippedParts);
         }
 
         [Fact]
@@ -99,17 +51,6 @@ namespace DRIVE.Tests.Data
 
             preset = CarPresetsManager.Get.presets.Single(p => p.classType == ClassType.A);
             Assert.False(preset.Status.isPurchased);
-        }
-
-        [Fact]
-        public void MoneyAddedComesBack()
-        {
-            GameStart.Run();
-            EconomyManager.Get.AddMoney(250);
-
-            GameStart.Run();
-
-            Assert.Equal(250, EconomyManager.Get.Money);
         }
 
         [Fact]

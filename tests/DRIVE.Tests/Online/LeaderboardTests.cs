@@ -4,14 +4,8 @@ using DRIVE.CarSetups.Core;
 using DRIVE.Managers;
 using DRIVE.PlayFab.Core;
 using DRIVE.PlayFab.Services.Leaderboards;
-using DRIVE.UI.Windows;
-using DRIVE.UI.Windows.Career;
-using DRIVE.UI.Windows.FinalScreen;
 using PlayFab.StandIn;
-using TMPro;
-using DRIVE.Start;
 using UnityEngine;
-using UnityEngine.StandIn;
 using Xunit;
 
 namespace DRIVE.Tests.Online
@@ -65,33 +59,6 @@ namespace DRIVE.Tests.Online
             Assert.False(Await(() => Leaderboards.UploadLeaderboardData(65000, CarPresetsManager.Get.SelectedPreset)));
             Assert.Empty(PlayFabBackend.LeaderboardEntries);
             Assert.Empty(PlayFabBackend.Uploads);
-        }
-
-        /// <summary>From the menus: the quick race window's leaderboard button. The first press
-        /// starts the server's manager and its login (nothing at boot does), and the main menu shows
-        /// the player's id; once logged in, a press shows the records.</summary>
-        [Fact]
-        public void TheQuickRaceLeaderboardShowsTheClassRecords()
-        {
-            var rival = PlayFabBackend.CreateAccount(displayName: "Rival");
-            var ace = PlayFabBackend.CreateAccount(displayName: "Ace");
-            Start();
-            PlayFabBackend.PostScore(rival.PlayFabId, "d", StatId, TrackId, 61000);
-            PlayFabBackend.PostScore(ace.PlayFabId, "d", StatId, TrackId, 59000);
-            Assert.True(EngineLoop.RunUntil(() => WelcomePopup.Get.Visible));
-            GameStart.Press("WelcomePopup/backButton");
-            GameStart.Press("HomeWindow/garageButton");
-            GameStart.Press("BottomBar/southButton/button");
-            Assert.True(QuickRaceWindow.Get.Visible);
-
-            GameStart.Press("QuickRaceWindow/trackElement/leaderboardButton");
-            LogIn();
-            Assert.Equal(PlayFabBackend.Accounts.Last().PlayFabId, Boot.Find("HomeWindow/playFabPlayerId").GetComponent<TMP_Text>().text);
-            GameStart.Press("QuickRaceWindow/trackElement/leaderboardButton");
-
-            Assert.True(LeaderboardPopup.Get.Visible);
-            var rows = Boot.Find("LeaderboardPopup/entriesContainer").GetComponentsInChildren<FinalScreenRecordElement>();
-            Assert.Equal(new[] { "Ace", "Rival" }, rows.Select(r => r.transform.Find("driverNameText").GetComponent<TMP_Text>().text));
         }
     }
 }

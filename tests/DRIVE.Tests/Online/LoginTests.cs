@@ -48,24 +48,17 @@ namespace DRIVE.Tests.Online
             Assert.Equal("Gravel Ace", Assert.Single(PlayFabBackend.Accounts).DisplayName);
         }
 
-        /// <summary>A new account whose Steam name another player holds gets a default name; a
-        /// rename to a name another player holds fails and keeps the name.</summary>
+        /// <summary>A new account whose Steam name another player holds gets a default name (a
+        /// rename to a taken name is the options' test).</summary>
         [Fact]
         public void ATakenNameIsRefused()
         {
             PlayFabBackend.CreateAccount(displayName: "Driver");
-            PlayFabBackend.CreateAccount(displayName: "Gravel Ace");
             Start("Driver");
             LogIn();
             EngineLoop.RunFrames(5);
-            var name = Profile.PlayFabDisplayName;
-            Assert.Matches("^Player[0-9]{11}$", name);
 
-            var (renamed, message) = Await(() => Profile.UpdateDisplayName("Gravel Ace"));
-
-            Assert.False(renamed);
-            Assert.Equal("Name not available", message);
-            Assert.Equal(name, Profile.PlayFabDisplayName);
+            Assert.Matches("^Player[0-9]{11}$", Profile.PlayFabDisplayName);
         }
 
         /// <summary>Steam refuses the ticket: no account, the ticket is cancelled, and the game

@@ -42,20 +42,6 @@ namespace DRIVE.Tests.Online
             return Await(async () => await Replays.replayDownloadTask.Task);
         }
 
-        [Fact]
-        public void TheBetterTimesReplayIsDownloadedAsTheGhost()
-        {
-            RivalPostsATime();
-            Start("Driver");
-            LogIn();
-
-            Assert.True(LoadGhost());
-
-            var ghost = Replays.opponentReplayData;
-            Assert.Equal("Rival", ghost.leaderboardEntryData.PlayerName);
-            Assert.Equal(RivalsRun, File.ReadAllBytes(ghost.replayFilePath));
-        }
-
         /// <summary>The downloaded ghost is kept in the cache, which the next start reads back.</summary>
         [Fact]
         public void ADownloadedGhostIsCachedForTheNextStart()

@@ -82,6 +82,7 @@ namespace DRIVE.Tests.RaceScreens
             Assert.False(LeaderboardPopup.Get.Visible);
 
             SignIn();
+            Assert.Equal(PlayFabBackend.CurrentAccount.PlayFabId, Text("HomeWindow/playFabPlayerId"));
             var rival = PlayFabBackend.CreateAccount(displayName: "Rival");
             PlayFabBackend.PostScore(rival.PlayFabId, "d", ".track01.score", "track01", 61250);
             GameStart.Press("trackElement/leaderboardButton");

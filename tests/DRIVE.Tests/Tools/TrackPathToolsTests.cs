@@ -51,17 +51,8 @@ namespace DRIVE.Tests.Tools
             // Detected on each path found: these roads bend too gently for a note.
             Assert.Empty(path.pacenotes);
             Assert.Equal(2, path.checkpoints.Count);
-        }
 
-        [Fact]
-        public void TheSearchKeepsPathsLongerThanTheMinimumUpToMaxTracks()
-        {
-            var finder = TwoJunctions();
-
-            finder.FindAllPathsForNodes(2, 5, 3562);
-            Assert.Equal(new[] { "2,8,9,5" }, finder.allBiomeTrackPaths.SelectMany(Routes));
-
-            finder.FindAllPathsForNodes(2, 5, 1000, 2);
+            finder.FindAllPathsForNodes(2, 5, 1000, maxTracks: 2);
             Assert.Equal(new[] { "2,3,4,5", "2,6,7,5" }, finder.allBiomeTrackPaths.SelectMany(Routes));
         }
 

@@ -1,10 +1,8 @@
-namespace DRIVE.UI.Core
-{
+namespace DRIVE.UI.Core {
     /// <summary>
     /// Non-generic view of a screen, for the event loops and the UIManager.
     /// </summary>
-    public interface IScreenSingleton
-    {
+    public interface IScreenSingleton {
         bool Visible { get; }
 
         void TempHide();

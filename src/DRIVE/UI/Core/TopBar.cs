@@ -5,45 +5,35 @@ using DRIVE.UI.Buttons.Core;
 using TMPro;
 using UnityEngine;
 
-namespace DRIVE.UI.Core
-{
+namespace DRIVE.UI.Core {
     /// <summary>
     /// The bar above every full screen: the back button (the gamepad's east button), which raises
     /// GoBackEvent, and the player's money. Each screen sets it up when it shows, through
     /// ScreenSingleton.RefreshBarsVisibility.
     /// </summary>
-    public class TopBar : ScreenSingleton<TopBar, VoidC>
-    {
+    public class TopBar : ScreenSingleton<TopBar, VoidC> {
         public BarButton eastButton;
 
-        [SerializeField]
-        private GameObject moneyPanel;
+        [SerializeField] private GameObject moneyPanel;
 
-        [SerializeField]
-        private TMP_Text moneyText;
+        [SerializeField] private TMP_Text moneyText;
 
         private bool isMoneyVisible;
         private int shownMoney = -1;
 
-        public bool IsVisible
-        {
+        public bool IsVisible {
             get => Visible;
             set => Window.SetActive(value);
         }
 
-        private void Awake()
-        {
+        private void Awake() {
             Insta.Init(this);
         }
 
-        public void Initialize(bool isBackActive, bool isMoneyVisible)
-        {
-            if (isBackActive)
-            {
+        public void Initialize(bool isBackActive, bool isMoneyVisible) {
+            if (isBackActive) {
                 eastButton.Init(() => aox.RaiseEvent(new GoBackEvent()), "button.back");
-            }
-            else
-            {
+            } else {
                 eastButton.Disable();
             }
 
@@ -56,8 +46,7 @@ namespace DRIVE.UI.Core
         /// <summary>
         /// Puts the bar just above the screen's canvas.
         /// </summary>
-        public void UpdateSortingOrder(int sortingOrder)
-        {
+        public void UpdateSortingOrder(int sortingOrder) {
             Window.canvasObject.sortingOrder = sortingOrder + 1;
         }
 
@@ -65,13 +54,11 @@ namespace DRIVE.UI.Core
         /// Money changes while screens are open (buying, race rewards), so the shown amount follows
         /// it each frame.
         /// </summary>
-        private void Update()
-        {
+        private void Update() {
             UpdateMoney();
         }
 
-        private void UpdateMoney()
-        {
+        private void UpdateMoney() {
             if (!isMoneyVisible || !EconomyManager.HasInstance) return;
 
             var money = EconomyManager.Get.Money;

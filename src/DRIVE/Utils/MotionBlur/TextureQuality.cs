@@ -1,12 +1,10 @@
-namespace DRIVE.Utils.MotionBlur
-{
-    /// <summary>
-    /// Quality of the motion texture the motion blur works from.
-    /// </summary>
-    public enum TextureQuality
-    {
-        Low,
-        Medium,
-        High
-    }
+namespace DRIVE.Utils.MotionBlur {
+	/// <summary>
+	/// Quality of the motion texture the motion blur works from.
+	/// </summary>
+	public enum TextureQuality {
+		Low,
+		Medium,
+		High
+	}
 }

@@ -124,9 +124,6 @@ namespace DRIVE.UI.Navigation.Glyphs.Core
             }
         }
 
-        /// <summary>
-        /// Pads are told apart by their names.
-        /// </summary>
         private static HardwareDefinition GetHardwareDefinition(Controller controller)
         {
             if (controller == null) return HardwareDefinition.Undefined;
@@ -138,12 +135,6 @@ namespace DRIVE.UI.Navigation.Glyphs.Core
                 case ControllerType.Mouse:
                     return HardwareDefinition.Mouse;
             }
-
-            var name = (controller.name ?? string.Empty).ToLowerInvariant();
-            if (name.Contains("xbox") || name.Contains("xinput")) return HardwareDefinition.Xbox;
-            if (name.Contains("dualshock") || name.Contains("dualsense") || name.Contains("playstation") || name.Contains("sony"))
-                return HardwareDefinition.PlayStation;
-            if (name.Contains("switch") || name.Contains("nintendo")) return HardwareDefinition.NintendoSwitch;
 
             return HardwareDefinition.Gamepad;
         }

@@ -9,9 +9,6 @@ namespace DRIVE.UI.Navigation.Glyphs.Core.Enums
         Undefined,
         Keyboard,
         Mouse,
-        Xbox,
-        PlayStation,
-        NintendoSwitch,
         Gamepad,
     }
 }
