@@ -7,6 +7,7 @@ using DRIVE.UI.Windows;
 using DRIVE.UI.Windows.Career;
 using DRIVE.UI.Windows.Career.Definitions;
 using DRIVE.UI.Windows.Career.Logbook;
+using DRIVE.UI.Windows.Career.Logbook.Pages.Controllers;
 using DRIVE.UI.Windows.Career.Logbook.Pages.Data;
 using DRIVE.UI.Windows.FinalScreen;
 using TMPro;
@@ -118,6 +119,29 @@ namespace DRIVE.Tests.Career
             GameStart.Press("LeftPage-2/racePhotoController/viewPhotoButton");
 
             Assert.True(ViewPhotoPopup.Get.Visible);
+        }
+
+        /// <summary>The class's summary page, each time it is drawn: a magazine cover with a title
+        /// and its own subtitle, each pair in turn.</summary>
+        [Fact]
+        public void TheClassCoverShowsATitleWithItsSubtitle()
+        {
+            Complete(Race(0));
+            CareerSteps.ToTeamChoice();
+            CareerSteps.ToLogbook();
+            GameStart.Press($"LeftPage-{CareerSteps.Spread.Item1}/prevButton");
+            CareerSteps.EndPageTurn();
+            var page = Boot.Find("RightPage-3").GetComponent<ClassSummaryPageController>();
+            string Cover(string text) => Boot.Find("RightPage-3/magazineController/" + text).GetComponent<TMP_Text>().text;
+
+            var covers = Enumerable.Range(0, 20).Select(_ =>
+            {
+                page.UpdatePage();
+                return (Cover("classSummaryTitle"), Cover("classSummarySubtitle"));
+            });
+
+            Assert.Equal(new[] { ("Clean sweep", "Not a second lost on any stage"), ("Down to the wire", "The last stage decided it") },
+                covers.Distinct().OrderBy(c => c.Item1));
         }
 
         /// <summary>The race's summary page places the player on each track by time, as the

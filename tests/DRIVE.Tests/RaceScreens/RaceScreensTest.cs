@@ -23,10 +23,11 @@ namespace DRIVE.Tests.RaceScreens
     /// <summary>
     /// The race's screens as the player reaches them: the game started over the repo's content
     /// (two regions, each with its stage scene, the second locked; a second track that can be
-    /// driven reversed), launched by Steam, with a fresh game server. When the stage loading loads
-    /// a region's scene, the test makes what that scene holds (RaceScene, with its intro's
-    /// countdown) and authors the selected track over its road, the rivals of class D taking 20 s
-    /// for each of its legs to the last checkpoint (the content's 20 s from there to the finish).
+    /// driven reversed, a third locked), launched by Steam, with a fresh game server. When the
+    /// stage loading loads a region's scene, the test makes what that scene holds (RaceScene, with
+    /// its intro's countdown) and authors the selected track over its road, the rivals of class D
+    /// taking 20 s for each of its legs to the last checkpoint (the content's 20 s from there to
+    /// the finish).
     /// </summary>
     public abstract class RaceScreensTest : EngineTest
     {
