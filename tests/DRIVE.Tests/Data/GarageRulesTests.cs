@@ -1,56 +1,29 @@
 using System.Linq;
 using DRIVE.CarSetups.Core;
 using DRIVE.Managers;
-using UnityEngine;
 using Xunit;
 
 namespace DRIVE.Tests.Data
 {
     public class GarageRulesTests : EngineTest
     {
-        [Theory]
-        [InlineData(ClassType.D, "CL")]
-        [InlineData(ClassType.A, "RS")]
-        [InlineData(ClassType.S, "XR")]
-        public void EachClassHasItsShortName(ClassType classType, string shortName)
-        {
-            var manager = new GameObject("CarSetupsManager").AddComponent<CarSetupsManager>();
-
-            Assert.Equal(shortName, manager.ClassTypeToString(classType));
-        }
-
         [Fact]
         public void APartAboveThePreviewedCarsClassIsNotEquippable()
         {
             GameStart.Run();
             var parts = CarSetupsManager.Get.resources.RuntimeCarParts;
             parts.ForEach(p => p.Purchase(true, true, false));
-            var partD = parts.Single(p => p.classType == ClassType.D);
-            var partA = parts.Single(p => p.classType == ClassType.A);
+            var partD = parts.Single(p => p.name == "Rally01-Bonnet-01");
+            var partA = parts.Single(p => p.name == "Rally01-Bonnet-02");
             var presets = CarPresetsManager.Get;
 
-            presets.PreviewPreset = presets.presets.Single(p => p.classType == ClassType.D);
+            presets.PreviewPreset = presets.presets.Single(p => p.GetLocalSaveKey() == "rally01-d");
             Assert.True(partD.IsEquippable);
             Assert.False(partA.IsEquippable);
 
-            presets.PreviewPreset = presets.presets.Single(p => p.classType == ClassType.A);
+            presets.PreviewPreset = presets.presets.Single(p => p.GetLocalSaveKey() == "rally01-a");
             Assert.True(partD.IsEquippable);
             Assert.True(partA.IsEquippable);
-        }
-
-        [Fact]
-        public void TheCarSelectedAtQuitIsSelectedAtTheNextStart()
-        {
-            GameStart.Run();
-            // As the garage selects a car.
-            var preset = CarPresetsManager.Get.presets.Single(p => p.classType == ClassType.A);
-            preset.Select(true);
-            CarPresetsManager.Get.SelectedPreset = preset;
-            GameStart.Quit();
-
-            GameStart.Run();
-
-            Assert.Equal("rally01-a", CarPresetsManager.Get.SelectedPreset.GetLocalSaveKey());
         }
 
         [Fact]

@@ -24,6 +24,8 @@ namespace DRIVE.Tests.RaceScreens
     {
         private static string Row(Component row, string text) => row.transform.Find(text).GetComponent<TMPro.TMP_Text>().text;
 
+        private static bool Shown(string intro) => Boot.Find("IntroWindow/" + intro).GetComponent<Graphic>().color.a == 1f;
+
         private static bool Playing(string notification) => Boot.Find("GameplayWindow/" + notification).GetComponent<TimeSplitNotification>().IsPlaying;
 
         /// <summary>No online screen is opened before: the boot's login is what uploads the
@@ -40,9 +42,13 @@ namespace DRIVE.Tests.RaceScreens
             Assert.True(GameLoadingWindow.Get.Visible);
             Assert.Null(race.Car);
 
-            // The intro counts down; its "go" starts the timer.
+            // The intro shows the stage's region, name and length; then it counts down, and its
+            // "go" starts the timer.
             GameStart.Press("GameLoadingWindow/continueButton");
-            EngineLoop.RunSeconds(8f);
+            Assert.True(EngineLoop.RunUntil(() => Shown("trackDistance"), 300));
+            Assert.True(Shown("biomeLogoImage") && Shown("trackName"));
+            Assert.Equal("Distance: 1.50km", Text("IntroWindow/trackDistance"));
+            EngineLoop.RunSeconds(5.5f);
             Assert.False(GameLoadingWindow.Get.Visible);
             Assert.True(race.Intro.Visible);
             Assert.Equal(0f, race.Checkpoints.Timer);
@@ -107,6 +113,8 @@ namespace DRIVE.Tests.RaceScreens
             Assert.Equal(12, rows.Length);
             Assert.Equal(("1.", "Driver"), (Row(rows[0], "positionText"), Row(rows[0], "driverNameText")));
             Assert.Equal(new[] { "2.", "12." }, new[] { Row(rows[1], "positionText"), Row(rows[11], "positionText") });
+            // The rivals' four legs: 20 s or so each.
+            Assert.Matches(@"^01:2\d\.\d{3}$", Row(rows[1], "totalTimeText"));
             Assert.Equal($"00:{(int)time:00}.{(int)(time * 1000) % 1000:000}", Text("leaderboardsContentController/recordText"));
             GameStart.Press("BottomBar/southButton/button");
             Assert.True(EngineLoop.RunUntil(() => GarageWindow.Get.Visible));
@@ -143,7 +151,7 @@ namespace DRIVE.Tests.RaceScreens
             Assert.True(EngineLoop.RunUntil(() => RaceSummaryWindow.Get.Visible && PlayFabBackend.LeaderboardEntries.Count > 0, 900));
             // A slower rival whose run is on the server (the player's uploaded one stands in).
             var rival = PlayFabBackend.CreateAccount(displayName: "Rival");
-            PlayFabBackend.PostScore(rival.PlayFabId, "d", ".track01.score", "track01", 61250, PlayFabBackend.LeaderboardEntries[0].DetailsJson);
+            PlayFabBackend.PostScore(rival.PlayFabId, "d", "de.track01.score", "track01", 61250, PlayFabBackend.LeaderboardEntries[0].DetailsJson);
             GameStart.Press("BottomBar/southButton/button");
             GameStart.Press("leaderboardsContentController/globalRecordsButton");
             var rows = Boot.Find("leaderboardsContentController/resultsContainer").GetComponentsInChildren<FinalScreenRecordElement>();
