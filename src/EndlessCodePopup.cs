@@ -129,7 +129,7 @@ public class EndlessCodePopup : ScreenSingleton<EndlessCodePopup, VoidC>
             //copy or close
             if (GUIUtility.systemCopyBuffer.Equals(targetPromoCode))
             {
-                aox.RaiseEvent(new GoBackEvent());
+                aox.EnqueueEvent(new GoBackEvent());
             }
             else
             {

@@ -1,5 +1,6 @@
-// Stand-in for Unity's UnityEngine.Screen: one display with one display mode. Values set on it
-// are kept until the player starts again (EngineLoop.Reset), which starts on the display's mode.
+// Stand-in for Unity's UnityEngine.Screen: one display with a few display modes, as a monitor
+// lists them. Values set on it are kept until the player starts again (EngineLoop.Reset), which
+// starts on the display's native mode, its last.
 using System;
 
 namespace UnityEngine
@@ -31,17 +32,22 @@ namespace UnityEngine
 
     public static partial class Screen
     {
-        private static readonly Resolution displayMode = new Resolution
+        /// <summary>The display's modes, smallest first as Unity lists them; the last is its
+        /// native one.</summary>
+        private static readonly Resolution[] displayModes =
         {
-            width = 1920,
-            height = 1080,
-            refreshRateRatio = new RefreshRate { numerator = 60, denominator = 1 },
+            Mode(1280, 720, 60), Mode(1600, 900, 60), Mode(1920, 1080, 50), Mode(1920, 1080, 60),
         };
+
+        private static Resolution displayMode => displayModes[displayModes.Length - 1];
+
+        private static Resolution Mode(int width, int height, uint hertz)
+            => new Resolution { width = width, height = height, refreshRateRatio = new RefreshRate { numerator = hertz, denominator = 1 } };
 
         public static int width { get; private set; } = displayMode.width;
         public static int height { get; private set; } = displayMode.height;
         public static float dpi => 96f;
-        public static Resolution[] resolutions => new[] { displayMode };
+        public static Resolution[] resolutions => (Resolution[])displayModes.Clone();
         public static Resolution currentResolution { get; private set; } = displayMode;
         public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
 

@@ -1,6 +1,7 @@
-// Stand-in for Unity's UnityEngine.Events (UnityAction, UnityEvent, UnityEvent<T0>): listeners
-// added at run time are kept and called in order by Invoke. Persistent (inspector) listeners do
-// not exist here, so a clone starts with no listeners, as a Unity clone has no run-time ones.
+// Stand-in for Unity's UnityEngine.Events (UnityAction, UnityEvent, UnityEvent<T0>): Invoke calls
+// the listeners wired in the inspector (persistent calls, read from scene data), then those added
+// at run time, in order. A clone keeps the persistent calls and starts with no run-time
+// listeners, as a Unity clone does.
 using System;
 using System.Collections.Generic;
 
@@ -13,6 +14,9 @@ namespace UnityEngine.Events
     [Serializable]
     public abstract partial class UnityEventBase
     {
+        [SerializeField]
+        private PersistentCallGroup m_PersistentCalls = new PersistentCallGroup();
+
         /// <summary>The run-time listeners, in the order they were added.</summary>
         [NonSerialized]
         private List<Delegate> listeners;
@@ -35,6 +39,8 @@ namespace UnityEngine.Events
         /// listener take effect from the next Invoke.</summary>
         internal Delegate[] Calls() => listeners == null ? Array.Empty<Delegate>() : listeners.ToArray();
 
+        internal void InvokePersistentCalls() => m_PersistentCalls.Invoke();
+
         public void RemoveAllListeners() => listeners?.Clear();
     }
 
@@ -47,7 +53,9 @@ namespace UnityEngine.Events
 
         public void Invoke()
         {
-            foreach (UnityAction call in Calls()) call();
+            var calls = Calls();
+            InvokePersistentCalls();
+            foreach (UnityAction call in calls) call();
         }
     }
 
@@ -62,7 +70,9 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0)
         {
-            foreach (UnityAction<T0> call in Calls()) call(arg0);
+            var calls = Calls();
+            InvokePersistentCalls();
+            foreach (UnityAction<T0> call in calls) call(arg0);
         }
     }
 }

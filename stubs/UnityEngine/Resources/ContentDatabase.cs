@@ -36,9 +36,16 @@
 // There a reference to another object of the scene is written as a child of the object being
 // filled: {"$child": "name", …} finds or makes the child object of that name carrying the
 // field's component (or the GameObject itself); the other keys fill that component's fields the
-// same way, and the inspector's blank values fill the rest. "$components": [{"$type": "Class",
-// …}, …], at the top or in a "$child", are the other components that the object carries beside
-// the one filled, filled alike.
+// same way, and the inspector's blank values fill the rest of a component made there. "$type"
+// names the component's class where the field's type is abstract or a base class (a field of
+// type Object gets the GameObject without it). {"$ref": "path/from/the/object", …} is the same
+// for an object elsewhere under the object that the file fills ("canvasObject/game"; the
+// objects on the path made when missing). "$components": [{"$type": "Class", …}, …], at the top,
+// in a "$child" or a "$ref", are the other components that the object carries beside the one
+// filled, filled alike. A UnityEvent's listeners wired in the inspector are written in Unity's
+// shape: {"m_PersistentCalls": {"m_Calls": [{"m_Target": {"$ref": "…", "$type": "Class"},
+// "m_MethodName": "Method", "m_Arguments": {"m_BoolArgument": true}}]}} (or m_IntArgument,
+// m_FloatArgument, m_StringArgument, m_ObjectArgument: the one of the method's parameter type).
 //
 // WHAT A LOAD GIVES: a new instance of the asked type (or of "$type"), its fields filled in
 // (strings, lists and [Serializable] classes that the file leaves out are "", empty and new, as
@@ -309,6 +316,8 @@ namespace UnityEngine.StandIn
         {
             var entry = Find($"{SceneFolder}/{component.gameObject.scene.name}/{component.GetType().Name}");
             if (entry == null) return;
+            var outer = sceneRoot;
+            sceneRoot = component;
             try
             {
                 FillSceneObject(component, entry.Json);
@@ -317,11 +326,20 @@ namespace UnityEngine.StandIn
             {
                 throw new InvalidOperationException($"Content file {entry.Key}: {e.Message}", e);
             }
+            finally
+            {
+                sceneRoot = outer;
+            }
         }
 
         /// <summary>The scene component being filled: "$child" references are its children.</summary>
         [ThreadStatic]
         private static Component sceneOwner;
+
+        /// <summary>The component that the scene file being read fills: "$ref" paths start at its
+        /// object.</summary>
+        [ThreadStatic]
+        private static Component sceneRoot;
 
         private static void FillSceneObject(Component component, JObject json)
         {
@@ -345,18 +363,33 @@ namespace UnityEngine.StandIn
             }
         }
 
-        /// <summary>A "$child" reference: the owner's child of that name (made when missing) with
-        /// the asked component, its fields filled from the JSON and then by the inspector.</summary>
+        /// <summary>A "$child" reference: the owner's child of that name, or a "$ref": the object
+        /// at that path under the file's object (made when missing), with the asked component (or
+        /// the "$type" one), its fields filled from the JSON and, when made here, by the
+        /// inspector.</summary>
         private static Object SceneChild(Component owner, JObject json, Type type)
         {
-            var go = Inspector.PlaceholderObject(owner, (string)json["$child"]);
-            if (type == typeof(GameObject)) return go;
-            var componentType = Inspector.Concrete(type);
-            var component = go.GetComponent(componentType) ?? go.AddComponent(componentType);
+            var go = json["$ref"] == null ? Inspector.PlaceholderObject(owner, (string)json["$child"]) : Descendant(sceneRoot, (string)json["$ref"]);
+            var named = json["$type"] == null ? null
+                : FindType((string)json["$type"]) ?? throw new InvalidOperationException($"no class named '{json["$type"]}'.");
+            if (type == typeof(GameObject) || (named == null && !typeof(Component).IsAssignableFrom(type))) return go;
+            var componentType = named ?? Inspector.Concrete(type);
+            var component = go.GetComponent(componentType);
+            var made = component == null;
+            if (made) component = go.AddComponent(componentType);
             if (component is Transform) return component;
             FillSceneObject(component, json);
-            Inspector.Fill(component);
+            if (made) Inspector.Fill(component);
             return component;
+        }
+
+        /// <summary>The object at the '/'-separated path under the root's object, made with the
+        /// objects on the way when missing.</summary>
+        private static GameObject Descendant(Component root, string path)
+        {
+            var go = root.gameObject;
+            foreach (var name in path.Split('/')) go = Inspector.PlaceholderObject(go.transform, name);
+            return go;
         }
 
         /// <summary>Fills the object's serialized fields from the JSON, the loader's "$" keys left out.</summary>
@@ -439,11 +472,11 @@ namespace UnityEngine.StandIn
                     var key = (string)o["$asset"];
                     return key == null ? null : LoadOrPlaceholder(key, objectType);
                 }
-                if (token is JObject c && c["$child"] != null && sceneOwner != null)
+                if (token is JObject c && (c["$child"] != null || c["$ref"] != null) && sceneOwner != null)
                 {
                     return SceneChild(sceneOwner, c, objectType);
                 }
-                throw new JsonSerializationException($"A reference to a {objectType.Name} is written {{\"$asset\": \"key\"}}, in scene data {{\"$child\": \"name\"}}, or null (at {reader.Path}).");
+                throw new JsonSerializationException($"A reference to a {objectType.Name} is written {{\"$asset\": \"key\"}}, in scene data {{\"$child\": \"name\"}} or {{\"$ref\": \"path\"}}, or null (at {reader.Path}).");
             }
 
             public override void WriteJson(JsonWriter writer, object value, JsonSerializer s) => throw new NotSupportedException();

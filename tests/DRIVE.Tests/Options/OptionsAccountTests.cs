@@ -64,7 +64,13 @@ namespace DRIVE.Tests.Options
             Assert.False(Boot.Find("EndlessCodePopup/loginError").activeSelf);
             Assert.Equal("Cannot resolve destination host", Text("EndlessCodePopup/codeText"));
             Assert.False(PlayerPrefs.HasKey("endless-redeem-code-001"));
-            GameStart.Press("EndlessCodePopup/backButton");
+
+            // The first confirm copies the code, the second closes the popup; then the top bar's
+            // back leaves the options.
+            GameStart.Press("EndlessCodePopup/confirmButton");
+            Assert.True(EndlessCodePopup.Get.Visible);
+            GameStart.Press("EndlessCodePopup/confirmButton");
+            Assert.False(EndlessCodePopup.Get.Visible);
             GameStart.Press("TopBar/eastButton/button");
             Assert.True(HomeWindow.Get.Visible);
         }

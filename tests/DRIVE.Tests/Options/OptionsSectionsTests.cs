@@ -102,7 +102,7 @@ namespace DRIVE.Tests.Options
             => (AudioMixer)typeof(AudioSettingsContent).GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(audio);
 
         [Fact]
-        public void FullScreenModeIsSavedShownAgainAndAppliedAtTheNextStart()
+        public void DisplayModeIsSavedShownAgainAndAppliedAtTheNextStart()
         {
             OptionsScene.OpenFromMainMenu();
             OpenSection("display");
@@ -110,17 +110,25 @@ namespace DRIVE.Tests.Options
             Assert.Equal("60Hz", Shown("refreshRateSlider"));
             Assert.Equal("settings.option.fullscreen", Shown("fullscreenModeSlider"));
 
+            GameStart.Press("refreshRateSlider/leftArrowButton");
+            Assert.Equal(50, Screen.currentResolution.refreshRate);
+            // Another resolution offers its own rates: the rate goes back to one of them.
+            GameStart.Press("resolutionsSlider/leftArrowButton");
             GameStart.Press("fullscreenModeSlider/rightArrowButton");
+            Assert.Equal((1600, 900, 60), (Screen.width, Screen.height, Screen.currentResolution.refreshRate));
             Assert.Equal(FullScreenMode.Windowed, Screen.fullScreenMode);
+            Assert.Equal(1, PlayerPrefs.GetInt("settings:resolution"));
             Assert.Equal((int)FullScreenMode.Windowed, PlayerPrefs.GetInt("settings:fullscreenMode"));
 
             Reopen();
             OpenSection("display");
+            Assert.Equal("1600x900", Shown("resolutionsSlider"));
+            Assert.Equal("60Hz", Shown("refreshRateSlider"));
             Assert.Equal("settings.option.windowed", Shown("fullscreenModeSlider"));
 
             NextStart();
             Assert.Equal(FullScreenMode.Windowed, Screen.fullScreenMode);
-            Assert.Equal(1920, Screen.width);
+            Assert.Equal((1600, 900), (Screen.width, Screen.height));
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using DRIVE.Managers;
+using DRIVE.Start;
 using DRIVE.UI.Popups;
 using DRIVE.UI.Windows;
 using UnityEngine;
@@ -8,8 +9,8 @@ using Xunit;
 
 namespace DRIVE.Tests.RaceScreens
 {
-    /// <summary>The pause menu of a quick race under way: resume, retire, restart and the main
-    /// menu.</summary>
+    /// <summary>The pause menu of a quick race under way: resume, options, retire, restart and
+    /// the main menu.</summary>
     public class PauseTests : RaceScreensTest
     {
         public PauseTests()
@@ -30,6 +31,17 @@ namespace DRIVE.Tests.RaceScreens
             Assert.Equal(0f, Time.timeScale);
             Assert.Equal(timer, race.Checkpoints.Timer);
             Assert.Equal(Text("GameplayWindow/progressText"), Text("PausePopup/trackPathProgressText"));
+
+            // The options open over the paused race, without the progress reset, and back
+            // returns to the pause menu.
+            GameStart.Press("PausePopup/optionsButton");
+            Assert.True(OptionsWindow.Get.Visible);
+            Assert.False(PausePopup.Get.Visible);
+            Assert.False(Boot.Find("game/resetProgressButton").activeSelf);
+            GameStart.Press("TopBar/eastButton/button");
+            Assert.False(OptionsWindow.Get.Visible);
+            Assert.True(PausePopup.Get.Visible);
+            Assert.Equal(timer, race.Checkpoints.Timer);
 
             GameStart.Press("PausePopup/resumeButton");
             Assert.False(PausePopup.Get.Visible);

@@ -67,10 +67,11 @@ namespace DRIVE.UI.Windows.Options
             InitializeResolutions();
 
             bool newSettings = false;
-            // While the "settings:newDisplayFirst" key is absent, saved display indices are
-            // overwritten with the current screen's values. Nothing here ever sets that key.
+            // While the "settings:newDisplayFirst" key is absent (the first start), saved display
+            // indices are overwritten with the current screen's values; the key is then set.
             if (!PlayerPrefs.HasKey("settings:newDisplayFirst"))
                 newSettings = true;
+            PlayerPrefs.SetInt("settings:newDisplayFirst", 1);
 
             var resolutionIndex = PlayerPrefs.GetInt("settings:resolution", GetDefaultResolution());
             if (newSettings || resolutionIndex < 0 || resolutionIndex >= resolutions.Count)
