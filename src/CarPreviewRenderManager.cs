@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DRIVE.Rally.Car;
 using DRIVE.Utils;
+using DRIVE.Utils.UI;
 using DG.Tweening;
 using UnityEngine;
 
@@ -36,6 +37,18 @@ public class CarPreviewRenderManager : MonoBehaviourSingleton<CarPreviewRenderMa
     
     private RenderTexture renderTexture;
     private RenderTexture renderTexture2;
+
+    /// <summary>
+    /// The render camera draws the preview into a texture of the game view's size, which the
+    /// garage's preview image shows.
+    /// </summary>
+    public override void Awake()
+    {
+        base.Awake();
+        Vector2 canvasSize = RTSize.GetMainGameViewSize();
+        renderTexture = new RenderTexture((int) canvasSize.x, (int) canvasSize.y, 24);
+        renderCamera.targetTexture = renderTexture;
+    }
 
     public void CustomUpdateLookAt(CarPreviewCameraPositionType cameraPositionType, bool useTween = true)
     {

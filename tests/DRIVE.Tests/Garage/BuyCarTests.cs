@@ -2,10 +2,12 @@ using System.Linq;
 using DRIVE.CarSetups.Core;
 using DRIVE.CarSetups.Presets;
 using DRIVE.Managers;
-using DRIVE.UI.Core;
+using DRIVE.UI.Elements;
 using DRIVE.UI.Popups;
 using DRIVE.UI.Windows;
+using UnityEngine.EventSystems;
 using UnityEngine.StandIn;
+using UnityEngine.UI;
 using Xunit;
 
 namespace DRIVE.Tests.Garage
@@ -25,12 +27,23 @@ namespace DRIVE.Tests.Garage
             Assert.Equal("$500", GarageStart.Text("BottomBar/southButton/label"));
         }
 
+        /// <summary>The gamepad's confirm on the selected object: the current car's selector.</summary>
+        private static void ConfirmTheCurrentCarsSelector()
+        {
+            var selector = EventSystem.current.currentSelectedGameObject.GetComponent<CarSelectorElement>();
+            EngineLoop.Run(() => selector.GetComponentInChildren<Button>().onClick.Invoke());
+            EngineLoop.RunFrames(5);
+        }
+
         [Fact]
         public void BuyingACarTakesItsPriceAndBothAreSaved()
         {
             ToCarForSale(600);
+            ConfirmTheCurrentCarsSelector();
+            Assert.True(BuyCarPopup.Get.Visible);
+            GameStart.Press("BuyCarPopup/cancelButton");
 
-            GameStart.Press("GarageWindow/actionButton");
+            GameStart.Press("BottomBar/southButton/button");
             Assert.True(BuyCarPopup.Get.Visible);
             GameStart.Press("BuyCarPopup/buyCarButton");
 
@@ -40,6 +53,8 @@ namespace DRIVE.Tests.Garage
             Assert.Equal(100, EconomyManager.Get.Money);
             Assert.Equal("$100", GarageStart.Text("TopBar/moneyText"));
             Assert.Equal("button.drive", GarageStart.Text("BottomBar/southButton/label"));
+            ConfirmTheCurrentCarsSelector();
+            Assert.True(QuickRaceWindow.Get.Visible);
             GameStart.Quit();
 
             GarageStart.Run();
@@ -54,8 +69,7 @@ namespace DRIVE.Tests.Garage
         {
             ToCarForSale(499);
 
-            // The gamepad's south button clicks the bar's button (whether or not a pointer may).
-            EngineLoop.Run(() => BottomBar.Get.southButton.button.onClick.Invoke());
+            GameStart.Press("BottomBar/southButton/button");
             Assert.True(GenericPopup.Get.Visible);
             Assert.Equal("Not enough money", GarageStart.Text("GenericPopup/titleText"));
             GameStart.Press("GenericPopup/closeButton");

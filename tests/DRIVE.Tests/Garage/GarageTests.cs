@@ -25,6 +25,8 @@ namespace DRIVE.Tests.Garage
             Assert.Same(CarPresetsManager.Get.SelectedPreset, GarageWindow.Get.currentCarPresetConfig);
             Assert.Equal("4WD", GarageStart.Text("GarageWindow/carStatsPanel/drivetrain/statValueText"));
             Assert.Equal("button.drive", GarageStart.Text("BottomBar/southButton/label"));
+            var preview = Assert.IsType<RenderTexture>(GarageWindow.Get.carPreviewImage.texture);
+            Assert.Same(preview, CarPreviewRenderManager.Get.CanvasCamera.targetTexture);
         }
 
         [Fact]

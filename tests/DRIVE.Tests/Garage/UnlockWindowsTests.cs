@@ -45,6 +45,7 @@ namespace DRIVE.Tests.Garage
             // Not the part its class's car has on.
             var part = CarSetupsManager.Get.resources.RuntimeCarParts.Single(p => p.name == "Rally02-Bonnet-02");
             var flow = default(UniTask);
+            var saves = CarPresetsManager.Get.presets.Select(p => PlayerPrefs.GetString(p.GetLocalSaveKey())).ToArray();
 
             EngineLoop.Run(() => flow = CarPartUnlockWindow.Get.Flow(part));
             EngineLoop.RunFrames(30);
@@ -55,6 +56,9 @@ namespace DRIVE.Tests.Garage
             GameStart.Press("CarPartUnlockWindow/continueButton");
             Assert.False(CarPartUnlockWindow.Get.Visible);
             Assert.Equal(UniTaskStatus.Succeeded, flow.Status);
+            // Shown only: no car's save changes, and customize still previews the selected car.
+            Assert.Equal(saves, CarPresetsManager.Get.presets.Select(p => PlayerPrefs.GetString(p.GetLocalSaveKey())));
+            Assert.Equal("rally01-d", CarPresetsManager.Get.PreviewPreset.GetLocalSaveKey());
         }
     }
 }

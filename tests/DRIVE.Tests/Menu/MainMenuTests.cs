@@ -1,6 +1,10 @@
 using System;
 using System.IO;
+using System.Linq;
 using DRIVE.Start;
+using DRIVE.StoreSDKWrapper.Core;
+using DRIVE.UI.Elements;
+using DRIVE.UI.Popups;
 using DRIVE.UI.Windows;
 using UnityEngine.StandIn;
 using Xunit;
@@ -26,6 +30,26 @@ namespace DRIVE.Tests.Menu
             GameStart.Press("TopBar/eastButton/button");
 
             Assert.False(CreditsWindow.Get.Visible);
+            Assert.True(HomeWindow.Get.Visible);
+
+            GameStart.Press("HomeWindow/creditsButton");
+            GameStart.Press("CreditsWindow/closeButton");
+
+            Assert.False(CreditsWindow.Get.Visible);
+            Assert.True(HomeWindow.Get.Visible);
+        }
+
+        [Fact]
+        public void AchievementsOpenWithEveryAchievementAndBackReturnsToTheMainMenu()
+        {
+            GameStart.Press("HomeWindow/achievementsButton");
+
+            Assert.True(AchievementsPopup.Get.Visible);
+            var achievements = StatsConfigs.Configs().Values.SelectMany(s => s.achievements).Select(a => a.id);
+            Assert.Equal(achievements, Boot.Find("AchievementsPopup").GetComponentsInChildren<AchievementStatusElement>().Select(e => e.name));
+            GameStart.Press("AchievementsPopup/cancelButton");
+
+            Assert.False(AchievementsPopup.Get.Visible);
             Assert.True(HomeWindow.Get.Visible);
         }
 

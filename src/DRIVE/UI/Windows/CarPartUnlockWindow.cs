@@ -146,9 +146,11 @@ namespace DRIVE.UI.Windows
 
 		private async UniTask InitializeCar ()
 		{
-			// Wraps the looked-up preset in a new PresetConfig before equipping the part.
+			// Fits the part on a copy of the looked-up preset for the preview only: Equip would save
+			// the copy under the preset's key and make it the preview preset.
 			var preset = new PresetConfig(MonoBehaviourSingleton<CarPresetsManager>.Get.GetPreset(currentCarPartDefinition.CarSetup, currentCarPartDefinition.classType));
-			preset.Equip(currentCarPartDefinition);
+			preset.equippedParts.RemoveAll(p => p.carPartType == currentCarPartDefinition.carPartType);
+			preset.equippedParts.Add(currentCarPartDefinition);
 			await carPreviewHolder.Load(preset);
 
 			var meshRenderers = carPreviewHolder.GetComponentsInChildren<MeshRenderer>();

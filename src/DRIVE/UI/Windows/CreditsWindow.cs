@@ -17,6 +17,7 @@ namespace DRIVE.UI.Windows
 		private void Awake ()
 		{
 			Metagame.Core.Insta.Init(this);
+			closeButton.onClick.AddListener(() => aox.RaiseEvent(new GoBackEvent()));
 		}
 
 		public async UniTask Flow()

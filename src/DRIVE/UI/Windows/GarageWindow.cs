@@ -404,7 +404,7 @@ namespace DRIVE.UI.Windows {
             if ( !currentCarPresetConfig.Status.isUnlocked ) {
                 actionButtonText.text = actionLocalizedString.GetString("button.locked");
                 BottomBar.southButton.Init(() => {
-                    aox.RaiseEvent(new OpenGenericPopupEvent("popup.title.newCarSoon", "popup.description.newCarSoon"));
+                    aox.EnqueueEvent(new OpenGenericPopupEvent("popup.title.newCarSoon", "popup.description.newCarSoon"));
                 }, "button.locked", true);
                 return;
             }
@@ -416,13 +416,13 @@ namespace DRIVE.UI.Windows {
                     // so earnings made while on the screen count.
                     if (EconomyManager.Get.Money >= currentCarPresetConfig.GetPrice())
                     {
-                        aox.RaiseEvent(new OpenBuyCarPopupEvent(currentCarPresetConfig));
+                        aox.EnqueueEvent(new OpenBuyCarPopupEvent(currentCarPresetConfig));
                     }
                     else
                     {
-                        aox.RaiseEvent(new OpenGenericPopupEvent("popup.title.outOfMoney", "popup.description.outOfMoney"));
+                        aox.EnqueueEvent(new OpenGenericPopupEvent("popup.title.outOfMoney", "popup.description.outOfMoney"));
                     }
-                }, string.Format("${0}", currentCarPresetConfig.GetPrice()), false);
+                }, string.Format("${0}", currentCarPresetConfig.GetPrice()), true);
                 return;
             }
             
@@ -431,7 +431,7 @@ namespace DRIVE.UI.Windows {
                 // actionButton listener opens customization for purchased cars.
                 actionButtonText.text = actionLocalizedString.GetString("button.customize");
                 BottomBar.southButton.Init(() => {
-                    aox.RaiseEvent(new PlayQuickRace());
+                    aox.EnqueueEvent(new PlayQuickRace());
                 }, "button.drive", true);
                 return;
             }

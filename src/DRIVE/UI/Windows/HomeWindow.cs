@@ -134,8 +134,10 @@ using TMPro;
             exitButton.onClick.RemoveAllListeners();
             exitButton.onClick.AddListener(Application.Quit);
 
-            // Cleared but given no new listener, so this button does nothing when pressed.
             achievementsButton.onClick.RemoveAllListeners();
+            achievementsButton.onClick.AddListener(() => {
+                aox.RaiseEvent(new OpenAchievementsEvent());
+            });
         }
 
         private async void ShowWelcomePopup()
@@ -211,6 +213,10 @@ using TMPro;
 
             eventLoop.AddHandler<OpenWishlistNowPopupEvent>(async (OpenWishlistNowPopupEvent _) => {
                 await WishlistNowPopup.Get.Flow();
+            });
+
+            eventLoop.AddHandler<OpenAchievementsEvent>(async (_) => {
+                await Popups.AchievementsPopup.Get.Flow();
             });
 
 
