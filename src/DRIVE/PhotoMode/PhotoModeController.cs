@@ -489,7 +489,7 @@ namespace DRIVE.PhotoMode
         /// toggled off and on. This forces the horizontal group to recalculate once the contents
         /// have settled.
         /// </summary>
-        private async UniTask RebuildLayout(RectTransform rect, Behaviour layout)
+        internal static async UniTask RebuildLayout(RectTransform rect, Behaviour layout)
         {
             LayoutRebuilder.ForceRebuildLayoutImmediate(rect);
             await UniTask.Yield(PlayerLoopTiming.LastPostLateUpdate);

@@ -213,22 +213,8 @@ namespace DRIVE.PhotoMode
 
         public async UniTask RebuildBottomBarLayouts()
         {
-            await RebuildLayout(bottomBarElementJoystick.transform as RectTransform, bottomBarJoystickLayout);
-            await RebuildLayout(bottomBarElementKeyboard.transform as RectTransform, bottomBarKeyboardLayout);
-        }
-
-        /// <summary>
-        /// As in PhotoModeController: rebuilt once, again after the last late update, then the group
-        /// is toggled so it lays out its settled contents.
-        /// </summary>
-        private async UniTask RebuildLayout(RectTransform rect, Behaviour layout)
-        {
-            LayoutRebuilder.ForceRebuildLayoutImmediate(rect);
-            await UniTask.Yield(PlayerLoopTiming.LastPostLateUpdate);
-            LayoutRebuilder.ForceRebuildLayoutImmediate(rect);
-
-            layout.enabled = false;
-            layout.enabled = true;
+            await PhotoModeController.RebuildLayout(bottomBarElementJoystick.transform as RectTransform, bottomBarJoystickLayout);
+            await PhotoModeController.RebuildLayout(bottomBarElementKeyboard.transform as RectTransform, bottomBarKeyboardLayout);
         }
 
         private Image CurrentSticker()
