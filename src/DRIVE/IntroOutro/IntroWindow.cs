@@ -264,7 +264,7 @@ namespace DRIVE.IntroOutro
 				cam.gameObject.SetActive(true);
 				// Each camera stays active for its tween length: the length minus 250 ms, then 250
 				// ms more.
-				await UniTask.Delay(((int) cam.GetTween()
+				await UniTask.Delay((int) (cam.GetTween()
 				                              .Duration()
 				                    * 1000) - 250);
 				await UniTask.Delay(250);

@@ -123,6 +123,21 @@ namespace DRIVE.Tests.RaceScreens
         }
 
         [Fact]
+        public void AMapCameraOfTheIntroStaysOnForItsWholeFlight()
+        {
+            ToQuickRace();
+            Drive();
+            var camera = race.MapCamera(2.5f).gameObject;
+            GameStart.Press("GameLoadingWindow/continueButton");
+            Assert.True(EngineLoop.RunUntil(() => camera.activeSelf, 300));
+            var shown = Time.time;
+            Assert.True(EngineLoop.RunUntil(() => !camera.activeSelf, 300));
+            // Its whole 2.5 s, and up to three frames the loop's two delays add: each starts
+            // counting the frame after it is made, and 1/60 s steps sum just short of 2.25 s.
+            Assert.InRange(Time.time - shown, 2.5f, 2.55f);
+        }
+
+        [Fact]
         public void ASlowRunIsPaidByItsPlaceAndLeavesTheBestTimeAndTheLeaderboardAlone()
         {
             SignIn();
