@@ -1,11 +1,14 @@
 using System;
 using System.IO;
 using System.Linq;
+using DRIVE.CarSetups.Core;
+using DRIVE.Managers;
 using DRIVE.Start;
-using DRIVE.StoreSDKWrapper.Core;
+using DRIVE.Tests.Garage;
 using DRIVE.UI.Elements;
 using DRIVE.UI.Popups;
 using DRIVE.UI.Windows;
+using UnityEngine.EventSystems;
 using UnityEngine.StandIn;
 using Xunit;
 
@@ -39,14 +42,32 @@ namespace DRIVE.Tests.Menu
             Assert.True(HomeWindow.Get.Visible);
         }
 
+        /// <summary>Equipping a bought part unlocks one achievement; the popup marks it alone and
+        /// shows the description of the selected achievement, its key while no table holds it.</summary>
         [Fact]
-        public void AchievementsOpenWithEveryAchievementAndBackReturnsToTheMainMenu()
+        public void AchievementsShowTheUnlockedOneAndTheSelectedDescriptionAndBackReturnsToTheMainMenu()
         {
+            CarPresetsManager.Get.UnlockCar(CarSetupsManager.Get.resources.RuntimeCarSetups.Single(c => c.carName == "Rally02"), ClassType.D);
+            EconomyManager.Get.AddMoney(200);
+            GarageStart.ToGarage();
+            GameStart.Press("GarageWindow/nextCarButton");
+            GameStart.Press("GarageWindow/actionButton");
+            GameStart.Press("CustomizeCarWindow/nextPartButton");
+            GameStart.Press("BottomBar/southButton/button");
+            GameStart.Press("BuyPartPopup/buyPartButton");
+            GameStart.Press("BottomBar/southButton/button");
+            GameStart.Press("TopBar/eastButton/button");
+            GameStart.Press("TopBar/eastButton/button");
+            Assert.True(HomeWindow.Get.Visible);
+
             GameStart.Press("HomeWindow/achievementsButton");
 
             Assert.True(AchievementsPopup.Get.Visible);
-            var achievements = StatsConfigs.Configs().Values.SelectMany(s => s.achievements).Select(a => a.id);
-            Assert.Equal(achievements, Boot.Find("AchievementsPopup").GetComponentsInChildren<AchievementStatusElement>().Select(e => e.name));
+            var elements = Boot.Find("AchievementsPopup").GetComponentsInChildren<AchievementStatusElement>();
+            Assert.Equal(new[] { "ACH_CAR_CUSTOMIZED_FIRST_TIME" }, elements.Where(e => e.transform.Find("achievementCompletedContent").gameObject.activeSelf).Select(e => e.name));
+            Assert.Equal("ACH_PAPARAZZO_DESCRIPTION", GarageStart.Text("AchievementsPopup/achievementDescription"));
+            EventSystem.current.SetSelectedGameObject(elements.Single(e => e.name == "ACH_CAR_CUSTOMIZED_FIRST_TIME").gameObject);
+            Assert.Equal("ACH_CAR_CUSTOMIZED_FIRST_TIME_DESCRIPTION", GarageStart.Text("AchievementsPopup/achievementDescription"));
             GameStart.Press("AchievementsPopup/cancelButton");
 
             Assert.False(AchievementsPopup.Get.Visible);

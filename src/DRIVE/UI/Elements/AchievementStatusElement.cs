@@ -1,6 +1,10 @@
+using System.Linq;
 using DRIVE.Metagame.Core;
 using DRIVE.Metagame.Events;
 using DRIVE.Managers;
+using DRIVE.StoreSDKWrapper;
+using DRIVE.StoreSDKWrapper.Core;
+using DRIVE.UI.Popups;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -26,13 +30,24 @@ namespace DRIVE.UI.Elements
             Insta.Init(this);
         }
 
-        public void UpdateState() {}
+        /// <summary>
+        /// The achievement of StatsConfigs whose id is achievementType.
+        /// </summary>
+        private AchievementDefinition Achievement => StoreManager.Get.Stats.Values.SelectMany(s => s.achievements).First(a => a.id == achievementType);
 
-        public void OnSelect(BaseEventData eventData) {}
+        public void UpdateState()
+        {
+            achievementCompletedContent.SetActive(IsUnlocked());
+        }
+
+        public void OnSelect(BaseEventData eventData)
+        {
+            controller.RaiseEvent(new AchievementsPopup.ShowAchievementDescriptionEvent(Achievement));
+        }
 
         public bool IsUnlocked()
         {
-            return false;
+            return StoreManager.Get.IsAchievementUnlocked(Achievement);
         }
     }
 }

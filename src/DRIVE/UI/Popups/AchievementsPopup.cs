@@ -41,16 +41,17 @@ namespace DRIVE.UI.Popups
         {
             Show(true);
             var eventLoop = new EventLoop("Buy Car Popup", this);
-            // Throws if achievementElements is empty; the first element is selected for controller
-            // navigation.
-            UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(achievementElements[0].gameObject);
             InitializeHandlers(eventLoop);
             // States are refreshed on every opening, so achievements unlocked since the last visit
             // show up.
             UpdateAchievements();
             // Returns when the loop is cancelled, for example by the GoBackEvent that the cancel
             // button raises.
-            await aox.RunLoop(eventLoop);
+            var loop = aox.RunLoop(eventLoop);
+            // Throws if achievementElements is empty; the first element is selected for controller
+            // navigation once the loop waits, so that the description its selection raises shows.
+            UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(achievementElements[0].gameObject);
+            await loop;
             Hide(true);
         }
 
@@ -74,8 +75,7 @@ namespace DRIVE.UI.Popups
         }
         
         /// <summary>
-        /// Raised for the achievement whose description should show, probably by the elements when
-        /// highlighted.
+        /// Raised for the achievement whose description should show, by its element when selected.
         /// </summary>
         public class ShowAchievementDescriptionEvent : IEvent
         {
