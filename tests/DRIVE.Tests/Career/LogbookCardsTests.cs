@@ -57,6 +57,8 @@ namespace DRIVE.Tests.Career
             }
         }
 
+        private static string Text(string path) => Boot.Find(path).GetComponent<TMP_Text>().text;
+
         private static string[] Rows(string popup) => Boot.Find(popup + "/entriesContainer").GetComponentsInChildren<FinalScreenRecordElement>()
             .Select(e => e.transform.Find("positionText").GetComponent<TMP_Text>().text + e.transform.Find("driverNameText").GetComponent<TMP_Text>().text)
             .ToArray();
@@ -121,8 +123,8 @@ namespace DRIVE.Tests.Career
             Assert.True(ViewPhotoPopup.Get.Visible);
         }
 
-        /// <summary>The class's summary page, each time it is drawn: a magazine cover with a title
-        /// and its own subtitle, each pair in turn.</summary>
+        /// <summary>The class's summary page, each time it is drawn: a magazine cover with one of the
+        /// magazine titles, and a title with its own subtitle, each pair in turn.</summary>
         [Fact]
         public void TheClassCoverShowsATitleWithItsSubtitle()
         {
@@ -137,15 +139,17 @@ namespace DRIVE.Tests.Career
             var covers = Enumerable.Range(0, 20).Select(_ =>
             {
                 page.UpdatePage();
-                return (Cover("classSummaryTitle"), Cover("classSummarySubtitle"));
-            });
+                return (Cover("magazineTitle"), (Cover("classSummaryTitle"), Cover("classSummarySubtitle")));
+            }).ToList();
 
+            Assert.Equal(new[] { "Kings of the Gravel", "The Class Is Yours" }, covers.Select(c => c.Item1).Distinct().OrderBy(t => t));
             Assert.Equal(new[] { ("Clean sweep", "Not a second lost on any stage"), ("Down to the wire", "The last stage decided it") },
-                covers.Distinct().OrderBy(c => c.Item1));
+                covers.Select(c => c.Item2).Distinct().OrderBy(c => c.Item1));
         }
 
         /// <summary>The race's summary page places the player on each track by time, as the
-        /// track's page does, whatever order the race stored the entries in.</summary>
+        /// track's page does, whatever order the race stored the entries in. Each track's page
+        /// shows a co-driver note from the table.</summary>
         [Fact]
         public void TheSummaryPagePlacesThePlayerOnEachTrackAsTheTrackPageDoes()
         {
@@ -155,6 +159,9 @@ namespace DRIVE.Tests.Career
 
             Assert.Equal(2, ((RacePageDetails)pages[0]).position);
             Assert.Equal(new[] { 2, 2 }, ((RacePageSummaryDetails)pages[2]).trackPositions);
+            var notes = new[] { "Brake early, the gravel is loose in the bends.", "Keep left over the crests, the road drops right." };
+            Assert.Contains(Text("LeftPage-0/trackCopilotExpressionController/copilotText"), notes);
+            Assert.Contains(Text("RightPage-1/trackCopilotExpressionController/copilotText"), notes);
         }
     }
 }

@@ -49,7 +49,8 @@ namespace DRIVE.Tests.Career
             Assert.True(CareerRacesWindow.Get.Visible);
         }
 
-        /// <summary>Seven pages: an end page makes the last spread whole.</summary>
+        /// <summary>Seven pages: an end page makes the last spread whole. A track's page is titled
+        /// with its region.</summary>
         [Fact]
         public void PagesAreBuiltForEachTrackWithRaceAndClassSummariesAndOpenOnTheFirstUncompletedTrack()
         {
@@ -65,6 +66,7 @@ namespace DRIVE.Tests.Career
             Assert.Equal(new[] { "Race01", "Race01", "Race01", "Race01", "Race02", "Race02", "Race02", "Race02" }, Pages.pageDetails.Select(p => p.race.name));
             Assert.Equal((4, 5), CareerSteps.Spread);
             Assert.True(Boot.Find("LeftPage-4/trackDriveController").activeInHierarchy);
+            Assert.Equal("Holzberg RS Rally 1/1", Boot.Find("LeftPage-4/trackTitleController/raceNameText").GetComponent<TMPro.TMP_Text>().text);
         }
 
         [Fact]

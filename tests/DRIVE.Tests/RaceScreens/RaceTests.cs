@@ -105,10 +105,11 @@ namespace DRIVE.Tests.RaceScreens
             Assert.Equal(("track01", Mathf.FloorToInt(time * 1000)), (upload.TrackId, upload.Score));
             Assert.True(File.Exists(Assert.Single(PlayFabBackend.Uploads).FilePath));
 
-            // The final screen lists the player first among the rivals, then goes back to the
-            // garage; the race was not retired.
+            // The final screen names the region and lists the player first among the rivals, then
+            // goes back to the garage; the race was not retired.
             GameStart.Press("BottomBar/southButton/button");
             Assert.True(FinalScreenWindow.Get.Visible);
+            Assert.Equal(("Holzberg CL Rally", "Holzberg"), (Text("leaderboardsContentController/stageNameText"), Text("leaderboardsContentController/stageLocationNameText")));
             var rows = Boot.Find("leaderboardsContentController/resultsContainer").GetComponentsInChildren<FinalScreenRecordElement>();
             Assert.Equal(12, rows.Length);
             Assert.Equal(("1.", "Driver"), (Row(rows[0], "positionText"), Row(rows[0], "driverNameText")));
