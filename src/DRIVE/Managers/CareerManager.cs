@@ -229,7 +229,9 @@ namespace DRIVE.Managers
 			{
 				return copilotNotes.PickRandom();
 			}
-			return unused.PickRandom();
+			string note = unused.PickRandom();
+			currentCopilotNotes.Add(note);
+			return note;
 		}
 
 		public void AddTrackCheckpointTime(TrackPathCheckpoint checkpoint, float time)

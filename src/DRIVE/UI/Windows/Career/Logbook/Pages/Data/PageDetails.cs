@@ -42,8 +42,8 @@ namespace DRIVE.UI.Windows.Career.Logbook.Pages.Data
 		public virtual void UpdateData()
 		{
 			titleName = GetTitle();
-			// The copilot note comes from the career manager, not from this page, so every page
-			// shows the same current note.
+			// The copilot note comes from the career manager, which draws one that no page shows
+			// yet while any remain.
 			copilotNote = copilotNoteString.GetString(CareerManager.Get.GetCopilotNote());
 			completed = IsCompleted();
 		}
