@@ -23,12 +23,9 @@ namespace UnityEngine.AddressableAssets
             m_AssetGUID = guid;
         }
 
-        public virtual string AssetGUID => m_AssetGUID;
-
         public virtual object RuntimeKey => m_AssetGUID ?? "";
 
-        /// <summary>The loaded asset, once LoadAssetAsync has completed; null before and after
-        /// ReleaseAsset.</summary>
+        /// <summary>The loaded asset, once LoadAssetAsync has completed; null before.</summary>
         public virtual Object Asset => operation != null && !operation.Released ? operation.Result as Object : null;
 
         /// <summary>Loads once; a second call gives the same operation.</summary>
@@ -39,12 +36,6 @@ namespace UnityEngine.AddressableAssets
                 operation = Addressables.LoadAssetAsync<TObject>(this).operation;
             }
             return new AsyncOperationHandle<TObject>(operation);
-        }
-
-        public virtual void ReleaseAsset()
-        {
-            operation?.Release();
-            operation = null;
         }
 
         public override string ToString() => $"[{m_AssetGUID}]";

@@ -83,7 +83,5 @@ namespace UnityEngine.Localization.Tables
         }
 
         public string Value { get; set; }
-
-        public string LocalizedValue => Value;
     }
 }

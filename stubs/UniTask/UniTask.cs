@@ -41,9 +41,6 @@ namespace Cysharp.Threading.Tasks
     public static class UniTaskStatusExtensions
     {
         public static bool IsCompleted(this UniTaskStatus status) => status != UniTaskStatus.Pending;
-        public static bool IsCompletedSuccessfully(this UniTaskStatus status) => status == UniTaskStatus.Succeeded;
-        public static bool IsFaulted(this UniTaskStatus status) => status == UniTaskStatus.Faulted;
-        public static bool IsCanceled(this UniTaskStatus status) => status == UniTaskStatus.Canceled;
     }
 
     [AsyncMethodBuilder(typeof(AsyncUniTaskMethodBuilder))]
@@ -78,9 +75,6 @@ namespace Cysharp.Threading.Tasks
         public static UniTask NextFrame(PlayerLoopTiming timing = PlayerLoopTiming.Update, CancellationToken cancellationToken = default)
             => LoopBridge.WaitFrames(timing, 1, cancellationToken);
 
-        public static UniTask DelayFrame(int delayFrameCount, PlayerLoopTiming delayTiming = PlayerLoopTiming.Update, CancellationToken cancellationToken = default)
-            => LoopBridge.WaitFrames(delayTiming, delayFrameCount, cancellationToken);
-
         public static UniTask Delay(int millisecondsDelay, bool ignoreTimeScale = false, PlayerLoopTiming delayTiming = PlayerLoopTiming.Update, CancellationToken cancellationToken = default)
             => Delay(TimeSpan.FromMilliseconds(millisecondsDelay), ignoreTimeScale ? DelayType.UnscaledDeltaTime : DelayType.DeltaTime, delayTiming, cancellationToken);
 
@@ -96,26 +90,15 @@ namespace Cysharp.Threading.Tasks
         public static UniTask WaitUntil(Func<bool> predicate, PlayerLoopTiming timing = PlayerLoopTiming.Update, CancellationToken cancellationToken = default)
             => LoopBridge.WaitUntil(predicate, timing, cancellationToken);
 
-        public static UniTask WaitWhile(Func<bool> predicate, PlayerLoopTiming timing = PlayerLoopTiming.Update, CancellationToken cancellationToken = default)
-            => LoopBridge.WaitUntil(() => !predicate(), timing, cancellationToken);
-
         public static UniTask WhenAll(params UniTask[] tasks) => new UniTask(Task.WhenAll(tasks.Select(t => t.AsTask())));
         public static UniTask WhenAll(IEnumerable<UniTask> tasks) => WhenAll(tasks.ToArray());
         public static UniTask<T[]> WhenAll<T>(params UniTask<T>[] tasks) => new UniTask<T[]>(Task.WhenAll(tasks.Select(t => t.AsTask())));
         public static UniTask<T[]> WhenAll<T>(IEnumerable<UniTask<T>> tasks) => WhenAll(tasks.ToArray());
 
-        public static UniTask<int> WhenAny(params UniTask[] tasks)
-        {
-            var all = tasks.Select(t => t.AsTask()).ToArray();
-            return new UniTask<int>(Task.WhenAny(all).ContinueWith(t => Array.IndexOf(all, t.Result), TaskContinuationOptions.ExecuteSynchronously));
-        }
-
         /// <summary>Already on the loop's thread here; continues on it.</summary>
         public static SwitchToMainThreadAwaitable SwitchToMainThread(CancellationToken cancellationToken = default) => new SwitchToMainThreadAwaitable();
 
         public static IEnumerator ToCoroutine(Func<UniTask> taskFactory) => taskFactory().ToCoroutine();
-
-        public static UniTask Never(CancellationToken cancellationToken) => LoopBridge.WaitUntil(() => false, PlayerLoopTiming.Update, cancellationToken);
 
         public override string ToString() => $"UniTask({Status})";
 
@@ -214,7 +197,6 @@ namespace Cysharp.Threading.Tasks
         public bool TrySetResult() => source.TrySetResult(true);
         public bool TrySetCanceled(CancellationToken cancellationToken = default) => source.TrySetCanceled(cancellationToken);
         public bool TrySetException(Exception exception) => source.TrySetException(exception);
-        public UniTaskStatus UnsafeGetStatus() => LoopBridge.StatusOf(source.Task);
     }
 
     public class UniTaskCompletionSource<T>
@@ -226,7 +208,6 @@ namespace Cysharp.Threading.Tasks
         public bool TrySetResult(T result) => source.TrySetResult(result);
         public bool TrySetCanceled(CancellationToken cancellationToken = default) => source.TrySetCanceled(cancellationToken);
         public bool TrySetException(Exception exception) => source.TrySetException(exception);
-        public UniTaskStatus UnsafeGetStatus() => LoopBridge.StatusOf(source.Task);
     }
 
     public static class UniTaskExtensions
@@ -238,10 +219,6 @@ namespace Cysharp.Threading.Tasks
         }
 
         public static void Forget<T>(this UniTask<T> task) => ((UniTask)task).Forget();
-
-        public static UniTask AsUniTask(this Task task) => new UniTask(task);
-        public static UniTask<T> AsUniTask<T>(this Task<T> task) => new UniTask<T>(task);
-        public static UniTask AsUniTask<T>(this UniTask<T> task) => task;
 
         /// <summary>A coroutine that waits for the task; its error is thrown in the coroutine, which
         /// logs it, or handed to the handler.</summary>
@@ -276,15 +253,6 @@ namespace Cysharp.Threading.Tasks
             if (cancellationToken.CanBeCanceled) cancellationToken.Register(() => source.TrySetCanceled(cancellationToken));
             return source.Task;
         }
-
-        public static UniTask WithCancellation(this AsyncOperation asyncOperation, CancellationToken cancellationToken)
-            => asyncOperation.ToUniTask(cancellationToken: cancellationToken);
-
-        public static CancellationToken GetCancellationTokenOnDestroy(this Component component)
-            => LoopBridge.TokenOnDestroy(component);
-
-        public static CancellationToken GetCancellationTokenOnDestroy(this GameObject gameObject)
-            => LoopBridge.TokenOnDestroy(gameObject);
     }
 }
 
@@ -394,18 +362,6 @@ namespace Cysharp.Threading.Tasks
         {
             if (predicate()) return UniTask.CompletedTask;
             return Tick(timing, token, predicate);
-        }
-
-        public static CancellationToken TokenOnDestroy(UnityEngine.Object target)
-        {
-            var source = new CancellationTokenSource();
-            EngineLoop.AddTicker(LoopPhase.LastPostLateUpdate, () =>
-            {
-                if (target) return true;
-                source.Cancel();
-                return false;
-            });
-            return source.Token;
         }
     }
 }

@@ -9,7 +9,6 @@ namespace UnityEngine
 
         public bool isDone { get; private set; }
         public float progress => isDone ? 1f : 0f;
-        public bool allowSceneActivation { get; set; } = true;
         public int priority { get; set; }
 
         /// <summary>Runs at once when the operation is already done.</summary>

@@ -1,6 +1,5 @@
 // Stand-in for Unity's coroutine types: Coroutine and the yield instructions, resumed by the
 // frame loop.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -67,19 +66,5 @@ namespace UnityEngine
         }
 
         public override void Reset() { waitUntil = -1f; }
-    }
-
-    public sealed partial class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => !predicate();
-    }
-
-    public sealed partial class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => predicate();
     }
 }

@@ -30,7 +30,6 @@ namespace UnityEngine.SceneManagement
         public bool isLoaded => data != null && data.isLoaded;
         public int buildIndex => data?.buildIndex ?? -1;
         public int handle => data?.handle ?? 0;
-        public int rootCount => data?.roots.Count ?? 0;
         public bool IsValid() => data != null;
 
         /// <summary>Throws ArgumentException for a scene that is not loaded, as Unity does.</summary>

@@ -46,7 +46,6 @@ namespace UnityEngine
 
         public static int width { get; private set; } = displayMode.width;
         public static int height { get; private set; } = displayMode.height;
-        public static float dpi => 96f;
         public static Resolution[] resolutions => (Resolution[])displayModes.Clone();
         public static Resolution currentResolution { get; private set; } = displayMode;
         public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
@@ -90,9 +89,5 @@ namespace UnityEngine
                 return BitConverter.ToString(bytes).Replace("-", "").ToLowerInvariant();
             }
         }
-
-        public static string deviceName => Environment.MachineName;
-        public static string operatingSystem => Environment.OSVersion.ToString();
-        public static int processorCount => Environment.ProcessorCount;
     }
 }

@@ -1,7 +1,7 @@
 // Part of the Unity stand-in for UnityEngine.Events: a UnityEvent's listeners wired in the
 // inspector, as a scene saves them (m_PersistentCalls.m_Calls): the target object, the name of
 // its method, and the argument the inspector gives it. Unity's call mode is the method's
-// parameter: none, or one of the argument cache's types.
+// parameter: none, or one of the argument cache's types (the bool and the int that content uses).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -51,28 +51,16 @@ namespace UnityEngine.Events
     internal class ArgumentCache
     {
         [SerializeField]
-        private Object m_ObjectArgument;
-
-        [SerializeField]
         private int m_IntArgument;
-
-        [SerializeField]
-        private float m_FloatArgument;
-
-        [SerializeField]
-        private string m_StringArgument;
 
         [SerializeField]
         private bool m_BoolArgument;
 
-        /// <summary>The argument for a parameter of this type.</summary>
+        /// <summary>The argument for a parameter of this type: a bool, else the int.</summary>
         public object For(Type type)
         {
             if (type == typeof(bool)) return m_BoolArgument;
-            if (type == typeof(int)) return m_IntArgument;
-            if (type == typeof(float)) return m_FloatArgument;
-            if (type == typeof(string)) return m_StringArgument;
-            return m_ObjectArgument;
+            return m_IntArgument;
         }
     }
 }

@@ -44,8 +44,8 @@
 // in a "$child" or a "$ref", are the other components that the object carries beside the one
 // filled, filled alike. A UnityEvent's listeners wired in the inspector are written in Unity's
 // shape: {"m_PersistentCalls": {"m_Calls": [{"m_Target": {"$ref": "…", "$type": "Class"},
-// "m_MethodName": "Method", "m_Arguments": {"m_BoolArgument": true}}]}} (or m_IntArgument,
-// m_FloatArgument, m_StringArgument, m_ObjectArgument: the one of the method's parameter type).
+// "m_MethodName": "Method", "m_Arguments": {"m_BoolArgument": true}}]}} (or m_IntArgument, for a
+// method that takes an int).
 //
 // WHAT A LOAD GIVES: a new instance of the asked type (or of "$type"), its fields filled in
 // (strings, lists and [Serializable] classes that the file leaves out are "", empty and new, as

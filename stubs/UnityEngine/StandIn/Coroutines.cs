@@ -1,7 +1,7 @@
 // Part of the Unity stand-in: runs coroutines on the frame loop. A routine runs to its first
 // yield when started; then null waits a frame, WaitForSeconds game time, WaitForEndOfFrame the
 // end of the frame, WaitForFixedUpdate the next fixed step, a Coroutine or AsyncOperation until
-// it is done, and a nested IEnumerator (WaitUntil and kin included) runs in place.
+// it is done, and a nested IEnumerator (WaitForSecondsRealtime included) runs in place.
 using System;
 using System.Collections;
 using System.Collections.Generic;

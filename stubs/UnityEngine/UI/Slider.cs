@@ -1,5 +1,5 @@
-// Stand-in for Unity's UnityEngine.UI.Slider: a value kept between minValue and maxValue
-// (rounded when wholeNumbers is on); a change of value invokes onValueChanged. Nothing is drawn.
+// Stand-in for Unity's UnityEngine.UI.Slider: a value kept between minValue and maxValue; a
+// change of value invokes onValueChanged. Nothing is drawn.
 using System;
 using UnityEngine.Events;
 
@@ -12,7 +12,6 @@ namespace UnityEngine.UI
 
         [SerializeField] private float m_MinValue;
         [SerializeField] private float m_MaxValue = 1f;
-        [SerializeField] private bool m_WholeNumbers;
         [SerializeField] protected float m_Value;
         [SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
 
@@ -43,20 +42,9 @@ namespace UnityEngine.UI
             }
         }
 
-        public bool wholeNumbers
-        {
-            get => m_WholeNumbers;
-            set
-            {
-                if (m_WholeNumbers == value) return;
-                m_WholeNumbers = value;
-                Set(m_Value);
-            }
-        }
-
         public virtual float value
         {
-            get => m_WholeNumbers ? Mathf.Round(m_Value) : m_Value;
+            get => m_Value;
             set => Set(value);
         }
 
@@ -68,8 +56,7 @@ namespace UnityEngine.UI
 
         private float ClampValue(float input)
         {
-            var clamped = Mathf.Clamp(input, m_MinValue, m_MaxValue);
-            return m_WholeNumbers ? Mathf.Round(clamped) : clamped;
+            return Mathf.Clamp(input, m_MinValue, m_MaxValue);
         }
 
         /// <summary>Stores the clamped value; onValueChanged is invoked only when it changed.</summary>

@@ -43,7 +43,7 @@ namespace DRIVE.Tests.Garage
             Assert.True(BuyCarPopup.Get.Visible);
             GameStart.Press("BuyCarPopup/cancelButton");
 
-            GameStart.Press("BottomBar/southButton/button");
+            GameStart.Press("GarageWindow/actionButton");
             Assert.True(BuyCarPopup.Get.Visible);
             GameStart.Press("BuyCarPopup/buyCarButton");
 
@@ -69,7 +69,7 @@ namespace DRIVE.Tests.Garage
         {
             ToCarForSale(499);
 
-            GameStart.Press("BottomBar/southButton/button");
+            ConfirmTheCurrentCarsSelector();
             Assert.True(GenericPopup.Get.Visible);
             Assert.Equal("Not enough money", GarageStart.Text("GenericPopup/titleText"));
             GameStart.Press("GenericPopup/closeButton");

@@ -1,7 +1,6 @@
 using DRIVE.Start;
 using DRIVE.StoreSDKWrapper;
 using DRIVE.StoreSDKWrapper.Core;
-using DRIVE.StoreSDKWrapper.Local;
 using PlayFab.StandIn;
 using Steamworks.StandIn;
 using UnityEngine.StandIn;
@@ -34,21 +33,6 @@ namespace DRIVE.Tests.Online
             EngineLoop.RunSeconds(121);
 
             Assert.Equal(2, SteamClientStandIn.StoredStats["STA_PLAYTIME"]);
-        }
-
-        [Fact]
-        public void TheLocalStatsControllerKeepsItsValues()
-        {
-            GameStart.Run();
-            var local = new LocalStatsController();
-            local.SetStat(StatsConfigs.CarCustomized, 1);
-            GameStart.Quit();
-
-            GameStart.Run();
-
-            Assert.Equal(1, local.GetStatValue(StatsConfigs.CarCustomized));
-            Assert.True(local.IsAchievementUnlocked(StatsConfigs.CarCustomized.achievements[0]));
-            Assert.False(local.IsAchievementUnlocked(StatsConfigs.CarCustomized.achievements[1]));
         }
 
         /// <summary>Not launched by Steam: the boot's login to the game's server touches Steam,

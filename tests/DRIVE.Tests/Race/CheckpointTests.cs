@@ -110,17 +110,17 @@ namespace DRIVE.Tests.Race
         [Fact]
         public void TheMoreRidesOfTheTrackTheMorePacenotesAreCalled()
         {
-            // The calls need up to 4 rides; the speed calls none.
+            // The calls need up to 9 rides; the speed calls none.
             var levels = track.pacenotes.Select(p => p.visible ? p.requiredLevel : -1).ToArray();
-            Assert.Contains(levels, l => l > 2);
+            Assert.Contains(levels, l => l > 5);
             Assert.All(track.pacenotes.Where(p => !p.visible), p => Assert.Equal(0, p.requiredLevel));
 
             race.Start(track);
             Assert.Equal(levels.Select(l => l <= 0), Active());
 
-            BiomesManager.Get.SelectedTrack.SetTotalRides(2);
+            BiomesManager.Get.SelectedTrack.SetTotalRides(5);
             race.Start(track);
-            Assert.Equal(levels.Select(l => l <= 2), Active());
+            Assert.Equal(levels.Select(l => l <= 5), Active());
 
             IEnumerable<bool> Active() => race.Markers.Skip(race.Markers.Length - levels.Length).Select(m => m.gameObject.activeSelf);
         }

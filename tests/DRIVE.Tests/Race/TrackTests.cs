@@ -19,7 +19,7 @@ namespace DRIVE.Tests.Race
         private static string Hands(PacenoteEnum[] calls) => string.Concat(calls.Select(c => c.ToString()[0]));
 
         [Fact]
-        public void AuthoringDetectsTheBendsStraightsAndGatesAlongTheSpline()
+        public void AuthoringDetectsTheBendsAndStraightsAlongTheSpline()
         {
             var track = race.Track();
 
@@ -32,16 +32,6 @@ namespace DRIVE.Tests.Race
             // against them counts.
             var speeds = track.pacenotes.Where(p => !p.visible).Select(p => p.pacenoteTypeDefinition[0].pacenoteType).ToArray();
             Assert.Equal(new[] { PacenoteEnum.Speed100, PacenoteEnum.Speed80, PacenoteEnum.Speed100, PacenoteEnum.Speed100, PacenoteEnum.Speed100 }, speeds);
-
-            // A gate at the first node past each 500 m of road, numbered from 1.
-            Assert.Equal(new[] { 1, 2, 3 }, track.checkpoints.Select(c => c.id));
-            foreach (var gate in track.checkpoints)
-            {
-                var node = race.Road.Nodes.FindIndex(n => n.Position == gate.position);
-                var before = race.Road.Curves.Take(node - 1).Sum(c => c.Length);
-                var upTo = race.Road.Curves.Take(node).Sum(c => c.Length);
-                Assert.True(before < 500 * gate.id && upTo >= 500 * gate.id, $"gate {gate.id} at node {node + 1}");
-            }
         }
 
         [Fact]

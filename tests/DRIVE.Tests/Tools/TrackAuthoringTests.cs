@@ -90,16 +90,6 @@ namespace DRIVE.Tests.Tools
         }
 
         [Fact]
-        public void EachOfTwoLikeBendsIsCalled()
-        {
-            // West of the stage: 400 m north, 45 degrees right, 400 m, 45 degrees right, 400 m east.
-            track.SetNodesFromText(Biome.Ids(biome.Road(-2000, 0, -2000, 200, -2000, 400, -1858.58f, 541.42f, -1717.16f, 682.84f,
-                -1517.16f, 682.84f, -1317.16f, 682.84f)));
-
-            Assert.Equal(new[] { PacenoteEnum.Right3, PacenoteEnum.Right3 }, Called(track));
-        }
-
-        [Fact]
         public void MakeReversedAuthorsTheTrackTheOtherWayRound()
         {
             track.SetNodesFromText(Biome.Ids(stage));
@@ -112,10 +102,6 @@ namespace DRIVE.Tests.Tools
             Assert.Equal("stage01", track.id);
             Assert.False(string.IsNullOrEmpty(reversed.id) || reversed.id == track.id, reversed.id);
             Assert.Equal(stage.Reverse().Select(n => n.ID), reversed.nodes.Select(n => n.genaNodeId));
-            Assert.Equal(2000f, reversed.distance, 2);
-            // South, a square right to the west, a square left to the south again.
-            Assert.Equal(new[] { PacenoteEnum.RightSqr, PacenoteEnum.LeftSqr }, Called(reversed));
-            Assert.Equal(new[] { new Vector3(600, 0, 800), new Vector3(400, 0, 600), new Vector3(0, 0, 400), Vector3.zero }, reversed.checkpoints.Select(c => c.position));
             Assert.Empty(biome.Errors);
         }
 

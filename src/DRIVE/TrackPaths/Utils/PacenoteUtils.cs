@@ -133,9 +133,10 @@ namespace DRIVE.TrackPaths.Utils
 
             for (int i = 0; i < pacenotes.Count; i++)
             {
-                // A repeat of the same type within 20 samples is dropped.
-                if (pacenotes[i].pacenoteTypeDefinition[0].pacenoteType == previousValue &&
-                    pacenotes[i].id - previousId < 20)
+                // The first note is always dropped, as is a repeat of the same type within 20
+                // samples.
+                if (i == 0 || (pacenotes[i].pacenoteTypeDefinition[0].pacenoteType == previousValue &&
+                               pacenotes[i].id - previousId < 20))
                 {
                     toRemove.Add(pacenotes[i].id);
                     continue;

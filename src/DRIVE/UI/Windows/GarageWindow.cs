@@ -422,7 +422,7 @@ namespace DRIVE.UI.Windows {
                     {
                         aox.EnqueueEvent(new OpenGenericPopupEvent("popup.title.outOfMoney", "popup.description.outOfMoney"));
                     }
-                }, string.Format("${0}", currentCarPresetConfig.GetPrice()), true);
+                }, string.Format("${0}", currentCarPresetConfig.GetPrice()), false);
                 return;
             }
             
