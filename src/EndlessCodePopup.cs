@@ -178,6 +178,7 @@ public class EndlessCodePopup : ScreenSingleton<EndlessCodePopup, VoidC>
                     tempCode = tempCode.ToUpper();
                     targetPromoCode = tempCode;
                     codeText.text = tempCode;
+                    PlayerPrefs.SetString(endlessSaveCode, tempCode);
                 }
                 else
                 {

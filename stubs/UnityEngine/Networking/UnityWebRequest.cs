@@ -1,11 +1,14 @@
 // Stand-in for Unity's UnityEngine.Networking.UnityWebRequest: file:// addresses are read and
 // written for real (GET reads the file into the download handler; PUT and POST write the upload
-// data to the file); a request to any other address ends in a connection error without leaving
-// the machine (there is no network here). The request runs and its operation completes on a
-// later frame of the frame loop.
+// data to the file); a request to the code server's address is answered by its stand-in
+// (CodeServer.StandIn.CodeServerBackend); a request to any other address ends in a connection
+// error without leaving the machine (there is no network here). The request runs and its
+// operation completes on a later frame of the frame loop.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text;
+using CodeServer.StandIn;
 using UnityEngine.StandIn;
 
 namespace UnityEngine.Networking
@@ -112,6 +115,11 @@ namespace UnityEngine.Networking
             if (!Uri.TryCreate(url ?? "", UriKind.Absolute, out address))
             {
                 Fail(Result.ConnectionError, "Cannot resolve destination host");
+                return;
+            }
+            if (url == CodeServerBackend.Address)
+            {
+                Succeed(Encoding.UTF8.GetBytes(CodeServerBackend.Answer(uploadHandler?.data)));
                 return;
             }
             if (!address.IsFile || !url.StartsWith("file:", StringComparison.OrdinalIgnoreCase))

@@ -1,3 +1,4 @@
+using System.IO;
 using DRIVE.Managers;
 using DRIVE.PlayFab.Core;
 using DRIVE.PlayFab.Services.Authentication;
@@ -50,29 +51,45 @@ namespace DRIVE.Tests.Options
             Assert.True(HomeWindow.Get.Visible);
         }
 
-        [Fact]
-        public void RedeemCodeRequestFailsAndThePopupSaysSo()
+        /// <summary>Opens the redeem popup from the options of a started, signed-in game and
+        /// gives the code it shows.</summary>
+        private static string RedeemCode(string steamUser = "Player One")
         {
-            OptionsScene.OpenFromMainMenu();
+            OptionsScene.OpenFromMainMenu(steamUser);
             SignIn();
-
             GameStart.Press("OptionsWindow/redeemButton");
             EngineLoop.RunFrames(10);
-
             Assert.True(EndlessCodePopup.Get.Visible);
             Assert.True(Boot.Find("EndlessCodePopup/codeText").activeSelf);
             Assert.False(Boot.Find("EndlessCodePopup/loginError").activeSelf);
-            Assert.Equal("Cannot resolve destination host", Text("EndlessCodePopup/codeText"));
-            Assert.False(PlayerPrefs.HasKey("endless-redeem-code-001"));
+            return Text("EndlessCodePopup/codeText");
+        }
 
-            // The first confirm copies the code, the second closes the popup; then the top bar's
-            // back leaves the options.
+        [Fact]
+        public void RedeemShowsThePlayersCodeCopiesItAndKeepsItAndAnotherPlayerGetsAnother()
+        {
+            var code = RedeemCode();
+            Assert.Matches("^[A-Z0-9]{4}-[A-Z0-9]{4}-[A-Z0-9]{4}-[A-Z0-9]{4}$", code);
+            Assert.Equal(code, PlayerPrefs.GetString("endless-redeem-code-001"));
+
+            // The first confirm copies the code, the second closes the popup.
             GameStart.Press("EndlessCodePopup/confirmButton");
+            Assert.Equal(code, GUIUtility.systemCopyBuffer);
             Assert.True(EndlessCodePopup.Get.Visible);
             GameStart.Press("EndlessCodePopup/confirmButton");
             Assert.False(EndlessCodePopup.Get.Visible);
-            GameStart.Press("TopBar/eastButton/button");
-            Assert.True(HomeWindow.Get.Visible);
+
+            GameStart.Press("OptionsWindow/redeemButton");
+            Assert.Equal(code, Text("EndlessCodePopup/codeText"));
+            GameStart.Quit();
+            Assert.Equal(code, RedeemCode());
+
+            // Another player, on a machine of their own.
+            GameStart.Quit();
+            Directory.Delete(Application.persistentDataPath, true);
+            var other = RedeemCode("Player Two");
+            Assert.Matches("^[A-Z0-9]{4}-[A-Z0-9]{4}-[A-Z0-9]{4}-[A-Z0-9]{4}$", other);
+            Assert.NotEqual(code, other);
         }
 
         [Fact]
