@@ -20,6 +20,12 @@ namespace DRIVE.Tests.Garage
         private static void ToCustomize(int money)
         {
             GarageStart.Run();
+            CustomizeRally02(money);
+        }
+
+        /// <summary>ToCustomize from the main menu of a game already started.</summary>
+        internal static void CustomizeRally02(int money)
+        {
             var rally02 = CarSetupsManager.Get.resources.RuntimeCarSetups.Single(c => c.carName == "Rally02");
             // As a career reward gives it.
             CarPresetsManager.Get.UnlockCar(rally02, ClassType.D);

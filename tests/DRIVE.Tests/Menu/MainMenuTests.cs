@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using DRIVE.CarSetups.Core;
-using DRIVE.Managers;
 using DRIVE.Start;
 using DRIVE.Tests.Garage;
 using DRIVE.UI.Elements;
@@ -47,11 +45,7 @@ namespace DRIVE.Tests.Menu
         [Fact]
         public void AchievementsShowTheUnlockedOneAndTheSelectedDescriptionAndBackReturnsToTheMainMenu()
         {
-            CarPresetsManager.Get.UnlockCar(CarSetupsManager.Get.resources.RuntimeCarSetups.Single(c => c.carName == "Rally02"), ClassType.D);
-            EconomyManager.Get.AddMoney(200);
-            GarageStart.ToGarage();
-            GameStart.Press("GarageWindow/nextCarButton");
-            GameStart.Press("GarageWindow/actionButton");
+            CustomizeTests.CustomizeRally02(200);
             GameStart.Press("CustomizeCarWindow/nextPartButton");
             GameStart.Press("BottomBar/southButton/button");
             GameStart.Press("BuyPartPopup/buyPartButton");
