@@ -44,6 +44,15 @@ public class CarChanger : MonoBehaviour
         currentCarText.text = string.Format("{0}/{1}", currentCar + 1, carControllers.Length);
     }
 
+    private void OnDisable()
+    {
+        if (player != null)
+        {
+            player.RemoveInputEventDelegate(QualityChange);
+            player.RemoveInputEventDelegate(CarChange);
+        }
+    }
+
     private void CarChange(InputActionEventData data)
     {
         // The old car is hidden before the index wraps from the last car back to 0.
