@@ -41,7 +41,7 @@ public class CarMoveFromView : MonoBehaviour
         {
             // One push per physics step, scaled by the fixed step, so the total impulse does not
             // depend on frame rate.
-            rb.AddRelativeForce(this.transform.forward * force * Time.fixedDeltaTime);
+            rb.AddRelativeForce(Vector3.forward * force * Time.fixedDeltaTime);
             timer += Time.fixedDeltaTime;
             yield return new WaitForFixedUpdate();
         }
