@@ -35,7 +35,7 @@ public class CollisionExplosion : MonoBehaviour
                 {
                     Rigidbody rb = component.GetComponent<Rigidbody>();
                     RigidbodyObject av = component.GetComponent<RigidbodyObject>();
-                    if (rb != null)
+                    if (rb != null && rb != other.rigidbody)
                     {
                         // Dividing by timeScale keeps the push strong in slow motion: at 0.5 the
                         // force doubles. The 3 lifts the push upward.
