@@ -58,6 +58,7 @@ public class ColorWheel : MonoBehaviour
             return;
         }
 
+        if (screenTexture != null) Destroy(screenTexture);
         Color searchedColor;
 
         // No modifier: left click sets _ColorGreen and right click sets _ColorRed. Ctrl sets
