@@ -35,7 +35,7 @@ namespace DRIVE.Checkpoints {
 
             // Runs on unscaled time because it changes timeScale itself. The setter writes 1 - x
             // clamped to 0.2..1, so the game slows from full speed to 0.2 over one real second.
-            await DOTween.To(() => Time.timeScale, x => { Time.timeScale = Mathf.Clamp(1 - x, 0.2f, 1); }, 1f, 1f)
+            await DOTween.To(() => 1 - Time.timeScale, x => { Time.timeScale = Mathf.Clamp(1 - x, 0.2f, 1); }, 1f, 1f)
                 .SetEase(Ease.OutCubic).SetUpdate(true).AsyncWaitForCompletion();
 
             // This second phase is not awaited; Play returns once slow motion reaches 0.2.
