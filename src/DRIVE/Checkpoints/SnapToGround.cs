@@ -47,7 +47,7 @@ namespace DRIVE.Checkpoints {
                 } else {
                     // On terrain the height is sampled from the heightmap at the hit point instead
                     // of taken from the hit itself.
-                    return terrain.SampleHeight(hitInfo.point);
+                    return terrain.SampleHeight(hitInfo.point) + terrain.transform.position.y;
                 }
             }
 
