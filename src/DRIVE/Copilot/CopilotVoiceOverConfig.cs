@@ -36,8 +36,8 @@ namespace DRIVE.Copilot
             {
                 Dictionary<VoiceOverTypeEnum, VoiceOverClip> nextMood = mood switch
                 {
-                    CopilotMoodEnum.Angry or CopilotMoodEnum.Positive => voiceOvers[mood + 1],
-                    CopilotMoodEnum.Negative or CopilotMoodEnum.Excited => voiceOvers[mood - 1],
+                    CopilotMoodEnum.Angry or CopilotMoodEnum.Positive => voiceOvers.ContainsKey(mood + 1) ? voiceOvers[mood + 1] : null,
+                    CopilotMoodEnum.Negative or CopilotMoodEnum.Excited => voiceOvers.ContainsKey(mood - 1) ? voiceOvers[mood - 1] : null,
                     _ => null
                 };
 
