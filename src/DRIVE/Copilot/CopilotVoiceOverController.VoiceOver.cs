@@ -11,7 +11,7 @@ namespace DRIVE.Copilot
     [Serializable]
     public class VoiceOverClip
     {
-        public readonly List<AudioClip> audioClips;
+        public List<AudioClip> audioClips;
         
         [NonSerialized] private AudioClip lastPlayed;
 
