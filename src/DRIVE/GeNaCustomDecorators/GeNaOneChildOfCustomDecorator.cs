@@ -62,7 +62,7 @@ namespace DRIVE.GeNaCustomDecorators
 			{
 				transform.GetChild(i)
 				         .gameObject
-				         .SetActive(transform.GetChild(i) == selectedChild.transform);
+				         .SetActive(selectedChild != null && transform.GetChild(i) == selectedChild.transform);
 			}
 		}
 
