@@ -59,7 +59,7 @@ namespace DRIVE.GeNaCustomDecorators
 				}
 
 				// On terrain, the sampled height is used rather than the hit point.
-				return terrain.SampleHeight(hit.point);
+				return terrain.SampleHeight(hit.point) + terrain.transform.position.y;
 			}
 
 			return 0;
