@@ -86,8 +86,8 @@ namespace DRIVE.IntroOutro
 		{
 			gameObject.SetActive(true);
 			// Waits the sequence length in whole milliseconds, so a 2.5 s timer waits 2500 ms.
-			await UniTask.Delay((int)GetTween()
-				                    .Duration() * 1000);
+			await UniTask.Delay((int)(GetTween()
+				                    .Duration() * 1000));
 			gameObject.SetActive(false);
 		}
 
