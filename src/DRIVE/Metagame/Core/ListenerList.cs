@@ -21,11 +21,11 @@ namespace DRIVE.Metagame.Core
         }
 
         /// <summary>
-        /// These queues are static, shared by every list with the same T, so changes made while one
-        /// list is locked can end up applied by another list's Unlock.
+        /// These queues belong to this list, so changes made while it is locked are applied only by
+        /// its own Unlock.
         /// </summary>
-        private static readonly List<T> RemovedListeners = new List<T>();
-        private static readonly List<T> AddedListeners = new List<T>();
+        private readonly List<T> RemovedListeners = new List<T>();
+        private readonly List<T> AddedListeners = new List<T>();
 
         public void Add(T l)
         {
@@ -105,15 +105,19 @@ namespace DRIVE.Metagame.Core
 
         public void Process(Action<T> cb)
         {
-            // If cb throws, Unlock is never reached and the list stays locked, so the next Lock
-            // throws.
+            // If cb throws, Unlock still runs, so the list does not stay locked.
             Lock();
-            foreach (var l in list.Where(IsValid))
+            try
             {
-                cb(l);
+                foreach (var l in list.Where(IsValid))
+                {
+                    cb(l);
+                }
             }
-
-            Unlock();
+            finally
+            {
+                Unlock();
+            }
         }
 
         public void Clear()
