@@ -43,6 +43,7 @@ namespace DRIVE.Metagame.Events
             AddListener(async (t) =>
             {
                 completer.TrySetResult();
+                RemoveAll(completer);
             }, group, order, completer);
 
             await completer.Task;
@@ -117,13 +118,18 @@ namespace DRIVE.Metagame.Events
             }
             
             isInvoking = true;
-            await UniTask.WhenAll(listeners.GroupBy(l => l.group).Select((g, k) =>
+            try
             {
-                return g.Where(l => !l.isRemoved).OrderBy(l => l.order).ForEachAsync(l => { return l.func(arg); });
-            }));
-
-            listeners.RemoveAll(l => l.isRemoved);
-            isInvoking = false;
+                await UniTask.WhenAll(listeners.GroupBy(l => l.group).Select((g, k) =>
+                {
+                    return g.Where(l => !l.isRemoved).OrderBy(l => l.order).ForEachAsync(l => { return l.func(arg); });
+                }));
+            }
+            finally
+            {
+                listeners.RemoveAll(l => l.isRemoved);
+                isInvoking = false;
+            }
         }
     }
 }
