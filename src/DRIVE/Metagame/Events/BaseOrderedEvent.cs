@@ -36,6 +36,7 @@ namespace DRIVE.Metagame.Events
             // returns default, which would make GetListener dereference a null func.
             AddListener(MakeCompleterListener(completer), order, completer);
             await completer.Task;
+            RemoveAll(completer);
         }
 
         protected virtual TF MakeCompleterListener(UniTaskCompletionSource completer)
@@ -125,8 +126,8 @@ namespace DRIVE.Metagame.Events
 
         public void Invoke(TA args = default)
         {
-            // Re-entrant Invoke is rejected. A listener that throws out of InvokeInternal skips
-            // the reset below and leaves isInvoking true.
+            // Re-entrant Invoke is rejected. A listener that throws out of InvokeInternal still
+            // reaches the reset below, which clears isInvoking.
             if (isInvoking)
             {
                 throw new Exception("Recursive invoke");
@@ -136,22 +137,26 @@ namespace DRIVE.Metagame.Events
                 Debug.Log($"[OrderedEvent] {displayName} Invoke");
             }
             isInvoking = true;
-
-            // OrderBy snapshots the list, so listeners added during dispatch do not run until the
-            // next Invoke.
-            foreach (var l in listeners.OrderBy(l => l.order))
+            try
             {
-                if (l.isRemoved)
+                // OrderBy snapshots the list, so listeners added during dispatch do not run until the
+                // next Invoke.
+                foreach (var l in listeners.OrderBy(l => l.order))
                 {
-                    continue;
+                    if (l.isRemoved)
+                    {
+                        continue;
+                    }
+                    InvokeInternal(l, args);
                 }
-                InvokeInternal(l, args);
+                // Purging here reclaims listeners flagged during or before this Invoke, including
+                // one-shot completers that removed themselves on cancel.
+                listeners.RemoveAll(l => l.isRemoved);
             }
-            // Purging here reclaims listeners flagged during or before this Invoke, including
-            // one-shot completers that removed themselves on cancel.
-            listeners.RemoveAll(l => l.isRemoved);
-
-            isInvoking = false;
+            finally
+            {
+                isInvoking = false;
+            }
         }
     }
 
@@ -167,7 +172,7 @@ namespace DRIVE.Metagame.Events
             try
             {
                 // Unlike the other overrides, this rethrows. The first failing listener aborts
-                // dispatch for the rest, and Invoke does not clear isInvoking.
+                // dispatch for the rest, and Invoke still clears isInvoking.
                 l.func();
             }
             catch (Exception e)
