@@ -58,6 +58,8 @@ namespace Rewired
         AxisActive = 5,
         /// <summary>Every frame the action's axis is zero.</summary>
         AxisInactive = 6,
+        /// <summary>Every frame the action's axis is not zero, and the frame it comes back to zero.</summary>
+        AxisActiveOrJustInactive = 7,
     }
 
     /// <summary>The keyboard's keys, numbered as Unity numbers them.</summary>

@@ -127,6 +127,7 @@ namespace Rewired
                 case InputActionEventType.ButtonJustReleased: return now == 0f && before != 0f;
                 case InputActionEventType.AxisActive: return now != 0f;
                 case InputActionEventType.AxisInactive: return now == 0f;
+                case InputActionEventType.AxisActiveOrJustInactive: return now != 0f || before != 0f;
                 default: return false;
             }
         }

@@ -75,13 +75,13 @@ namespace DRIVE.PhotoMode
             // Only player 0's actions drive photo mode.
             player = ReInput.players.GetPlayer(0);
 
-            // Add callbacks for look actions. For a continuous data type like Vector2 or float, the action is fired each Update the value does not return zero.
-            player.AddInputEventDelegate(LookHorizontalActionPerformed, UpdateLoopType.Update, InputActionEventType.AxisActive, "PM-Left Stick X");
-            player.AddInputEventDelegate(LookVerticalActionPerformed, UpdateLoopType.Update, InputActionEventType.AxisActive, "PM-Left Stick Y");
+            // Add callbacks for look actions. For a continuous data type like Vector2 or float, the action is fired each Update the value is not zero, and once when it returns to zero.
+            player.AddInputEventDelegate(LookHorizontalActionPerformed, UpdateLoopType.Update, InputActionEventType.AxisActiveOrJustInactive, "PM-Left Stick X");
+            player.AddInputEventDelegate(LookVerticalActionPerformed, UpdateLoopType.Update, InputActionEventType.AxisActiveOrJustInactive, "PM-Left Stick Y");
 
             // Add callbacks for move actions.
-            player.AddInputEventDelegate(MoveHorizontalActionPerformed, UpdateLoopType.Update, InputActionEventType.AxisActive, "PM-Right Stick X");
-            player.AddInputEventDelegate(MoveVerticalActionPerformed, UpdateLoopType.Update, InputActionEventType.AxisActive, "PM-Right Stick Y");
+            player.AddInputEventDelegate(MoveHorizontalActionPerformed, UpdateLoopType.Update, InputActionEventType.AxisActiveOrJustInactive, "PM-Right Stick X");
+            player.AddInputEventDelegate(MoveVerticalActionPerformed, UpdateLoopType.Update, InputActionEventType.AxisActiveOrJustInactive, "PM-Right Stick Y");
 
             // Add callbacks for discrete event such as button began pressed or button ended pressed. These are simmiliar to UnityEvent.
             player.AddInputEventDelegate(WestButtonActionPerformed, UpdateLoopType.Update, InputActionEventType.ButtonJustPressed, "PM-Option 1");
