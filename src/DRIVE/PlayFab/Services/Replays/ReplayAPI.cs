@@ -49,6 +49,10 @@ namespace DRIVE.PlayFab.Services.Replays
         public async UniTask<ReplayFileData> UploadReplay(string filename, string description, string fileId = "")
         {
             var results = await CreateUploadUrl(filename);
+            if (results == null)
+            {
+                return null;
+            }
 
             var uploadUrl = results.UploadUrls[0].Url;
             var uploadId = results.UploadUrls[0].Id;
