@@ -30,22 +30,22 @@ namespace DRIVE.Rally
             // turn.
             diffAngle = prevAngle - currAngle;
 
-            switch (currAngle)
+            switch (diffAngle)
             {
-                // Going across the 90° boundary folds the turn by 360: prev 170 and curr 10 give
-                // 160 first and then -200.
-                case < 90f when prevAngle > 90f:
+                // A difference beyond 180° is folded back by 360: prev 170 and curr -100 give
+                // 270 first and then -90.
+                case > 180f:
                     {
-                        if (currAngle < 90f && prevAngle > 90f)
+                        if (diffAngle > 180f)
                         {
                             diffAngle = -(360f - diffAngle);
                         }
 
                         break;
                     }
-                case > 90f when prevAngle < 90f:
-                    // The reverse crossing adds 360: prev 10 and curr 170 give -160 first and then
-                    // 200.
+                case < -180f:
+                    // The reverse direction adds 360: prev -100 and curr 170 give -270 first and then
+                    // 90.
                     diffAngle = 360f + diffAngle;
                     break;
             }
