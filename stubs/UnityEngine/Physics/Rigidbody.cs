@@ -62,6 +62,7 @@ namespace UnityEngine
 
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) => WakeUp();
         public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) => WakeUp();
+        public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) => WakeUp();
         public void AddRelativeTorque(Vector3 torque, ForceMode mode = ForceMode.Force) => WakeUp();
         public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force) => WakeUp();
         public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier = 0f, ForceMode mode = ForceMode.Force) => WakeUp();

@@ -396,7 +396,7 @@ namespace DRIVE.Rally.Car
                 currentAngularVelocity -= currentAngularVelocity * Time.deltaTime * 2;
             }
 
-            visualController.MeshContainer.Rotate(currentAngularVelocity.x * Time.deltaTime, currentAngularVelocity.y * Time.deltaTime, currentAngularVelocity.z * Time.deltaTime, Space.World);
+            visualController.MeshContainer.localRotation = Quaternion.Euler(currentAngularVelocity * Time.deltaTime) * visualController.MeshContainer.localRotation;
         }
 
         public void HandleWheelSounds(bool mute)
@@ -792,7 +792,7 @@ namespace DRIVE.Rally.Car
 
                     if (Vector3.Angle(rb.angularVelocity, axis) > 45 || angularVelocity < 2)
                     {
-                        rb.AddRelativeTorque(1000 * Mathf.Sign(angle) * rb.mass * (1 - angleOfVehicle) * axis * Time.fixedDeltaTime);
+                        rb.AddTorque(1000 * Mathf.Sign(angle) * rb.mass * (1 - angleOfVehicle) * axis * Time.fixedDeltaTime);
                     }
                 }
 
