@@ -32,6 +32,7 @@ namespace DRIVE.Rally.Car
 
         public void OnDestroy()
         {
+            CleanUp();
             playbackStorage?.Dispose();
             playbackStorage = null;
         }
