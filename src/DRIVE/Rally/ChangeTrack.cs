@@ -25,6 +25,11 @@ namespace DRIVE.Rally
             player.AddInputEventDelegate(ChangeTrackMesh, UpdateLoopType.Update, InputActionEventType.ButtonJustReleased, "Change Track");
         }
 
+        private void OnDestroy()
+        {
+            player.RemoveInputEventDelegate(ChangeTrackMesh);
+        }
+
         private void ChangeTrackMesh(InputActionEventData inputActionEventData)
         {
             // Only track1's state is checked, so if both start inactive the first press shows
