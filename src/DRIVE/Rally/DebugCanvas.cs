@@ -79,6 +79,11 @@ namespace DRIVE.Rally
             player.AddInputEventDelegate(DebugToggle, UpdateLoopType.Update, InputActionEventType.ButtonJustReleased, "Debug");
         }
 
+        private void OnDestroy()
+        {
+            player.RemoveInputEventDelegate(DebugToggle);
+        }
+
         /// <summary>
         /// Labels refresh every frame while the panel is open because timeScale is zero and nothing
         /// else redraws them.
