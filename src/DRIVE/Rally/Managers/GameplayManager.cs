@@ -465,7 +465,7 @@ namespace DRIVE.Rally.Managers
 
         private LocalLeaderboardEntry GenerateLeaderboardEntry()
         {
-            var createdRecord = new LocalLeaderboardEntry(currentTrackPathDefinition, currentCarPresetConfig.classType);
+            var createdRecord = new LocalLeaderboardEntry(currentTrackPathDefinition, currentCarPresetConfig != null ? currentCarPresetConfig.classType : CarPresetsManager.Get.SelectedPreset.classType);
             return createdRecord;
         }
     }
