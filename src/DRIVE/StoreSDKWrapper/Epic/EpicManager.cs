@@ -10,14 +10,15 @@ namespace DRIVE.StoreSDKWrapper.Epic
         {
             get
             {
-                // When no instance is set, a new GameObject gets its own component, but the getter
-                // does not assign the static field.
+                // When no instance is set, a new GameObject gets its own component, which the getter
+                // stores in the static field.
                 if(instance != null)
                 {
                     return instance;
                 }
                 GameObject obj = new GameObject("EpicManager");
-                return obj.AddComponent<EpicManager>();
+                instance = obj.AddComponent<EpicManager>();
+                return instance;
             }
         }
         #endregion
