@@ -10,7 +10,7 @@ namespace DRIVE.StoreSDKWrapper.GOG
             get
             {
                 if (instance != null) return instance;
-                return new GameObject("GOGManager").AddComponent<GOGManager>();
+                return instance = new GameObject("GOGManager").AddComponent<GOGManager>();
             }
         }
         
