@@ -64,8 +64,8 @@ namespace DRIVE.TrackPaths
         {
             // Pins are only moved once Render has stored a definition.
             if (definition == null) return;
-            startPoint3D.position = startPointPivot.position;
-            endPoint3D.position = endPointPivot.position;
+            if (startPoint3D != null) startPoint3D.position = startPointPivot.position;
+            if (endPoint3D != null) endPoint3D.position = endPointPivot.position;
         }
     }
 }
