@@ -81,7 +81,8 @@ namespace DRIVE.UI.Navigation
             if (invokeActions)
             {
                 // Only player 0 is read. GetButtonDown fires on a single frame per press.
-                if (ReInput.players.GetPlayer(0).GetButtonDown(inputActionName))
+                Player player = ReInput.players.GetPlayer(0);
+                if (hasSetValues ? player.GetButtonDown(actionId) : player.GetButtonDown(inputActionName))
                 {
                     button.onClick.Invoke();
                     // Sends a pointer-down as well, so the button plays its pressed visual state.
