@@ -71,7 +71,10 @@ namespace DRIVE.UI.Navigation
 
         private void OnEnable()
         {
-            UpdateGlyph();
+            if (ReInput.isReady)
+            {
+                UpdateGlyph();
+            }
             InputGlyphs.RebuildGlyphs += InputGlyphsOnRebuildGlyphs;
         }
 
@@ -132,8 +135,8 @@ namespace DRIVE.UI.Navigation
         [ContextMenu("Update Glyph")]
         public void UpdateGlyph()
         {
-            // The id is always looked up again from the name here, so a numeric id passed to
-            // SetTarget is replaced by the one for inputActionName.
+            // The id is always looked up again from the name here; SetTarget keeps
+            // inputActionName in step with the id it is given.
             actionId = ReInput.mapping.GetActionId(inputActionName);
 
             Glyph glyph = InputGlyphs.GetCurrentGlyph(actionId, axisRange);
@@ -167,6 +170,11 @@ namespace DRIVE.UI.Navigation
         public void SetTarget(int newActionID, AxisRange newAxisRange)
         {
             actionId = newActionID;
+            InputAction newAction = ReInput.mapping.GetAction(newActionID);
+            if (newAction != null)
+            {
+                inputActionName = newAction.name;
+            }
             axisRange = newAxisRange;
             hasSetValues = true;
 
