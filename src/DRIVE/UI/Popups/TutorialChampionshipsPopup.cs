@@ -78,8 +78,9 @@ namespace DRIVE.UI.Popups
         void Awake()
         {
             Insta.Init(this);
-            // Awake only arms the first unfinished step. Flow decides whether the popup is shown
-            // at all.
+            // Awake only hides finished steps and arms the first unfinished step. Flow decides
+            // whether the popup is shown at all.
+            tutorialSteps.ForEach(s => s.Init());
             InitializeTutorialStepEvents();
         }
 
