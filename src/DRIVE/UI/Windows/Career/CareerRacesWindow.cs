@@ -233,7 +233,9 @@ namespace DRIVE.UI.Windows.Career {
             // Choosing the class that is already selected does nothing.
             eventLoop.AddHandler<ChooseRaceClassEvent>(async e => {
                 if (currentPageClass != e.selector) {
-                    currentPageClass.PlaySelectedAnimation(false);
+                    if (currentPageClass != null) {
+                        currentPageClass.PlaySelectedAnimation(false);
+                    }
                     BottomBar.southButton.Disable();
                     CareerManager.Get.SelectRaceClass(e.selector.raceClassDefinition);
                     currentPageClass = e.selector;
@@ -525,9 +527,11 @@ namespace DRIVE.UI.Windows.Career {
                 carKeysElement.Reset(true);
             }
 
-            if (currentPageClass.raceClassDefinition.classType != pageClassType) {
+            if (currentPageClass == null || currentPageClass.raceClassDefinition.classType != pageClassType) {
                 classBandController.UpdateBand(pageClassType);
-                currentPageClass.PlaySelectedAnimation(false);
+                if (currentPageClass != null) {
+                    currentPageClass.PlaySelectedAnimation(false);
+                }
                 currentPageClass = classSelectors.FirstOrDefault(c => c.raceClassDefinition.classType == rightPage.GetRaceClassType());
                 if (currentPageClass != null) {
                     currentPageClass.PlaySelectedAnimation(true);
