@@ -97,10 +97,10 @@ namespace DRIVE.UI.Windows.Career.Logbook.Controllers
                             records.Add(playerEntry);
                         }
                         
-                        // This indexes the records by recordElements.Count. The records list
-                        // always has four items, or fewer when the leaderboard is short, so the
-                        // serialized list must be no longer than that.
-                        for (int i = 0; i < recordElements.Count; i++)
+                        // This indexes the records up to the shorter of the two lists. The records list
+                        // always has four items, or fewer when the leaderboard is short, so surplus
+                        // serialized rows are left untouched.
+                        for (int i = 0; i < recordElements.Count && i < records.Count; i++)
                         {
                             recordElements[i].UpdateElement(records[i]);
                         }
