@@ -19,6 +19,7 @@ namespace DRIVE.UI.Windows.Career.Logbook
 
         private int textureWidth;
         private bool isMouseActive;
+        private bool wasMouseHeld;
         
         private void Awake()
         {
@@ -86,11 +87,13 @@ namespace DRIVE.UI.Windows.Career.Logbook
 
                 if (button != null)
                 {
-                    // Submits on every physics tick while the button is held, not only on press.
-                    if (ReInput.controllers.Mouse.GetButton(0))
+                    // Submits once when the button is first pressed, not on every tick while held.
+                    bool isMouseHeld = ReInput.controllers.Mouse.GetButton(0);
+                    if (isMouseHeld && !wasMouseHeld)
                     {
                         button.OnSubmit(eventData);
                     }
+                    wasMouseHeld = isMouseHeld;
 
                     EventSystem.current.SetSelectedGameObject(button.gameObject);
                 }
