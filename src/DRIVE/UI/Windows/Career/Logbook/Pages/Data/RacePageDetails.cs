@@ -46,10 +46,11 @@ namespace DRIVE.UI.Windows.Career.Logbook.Pages.Data
 		    leaderboardEntries = GetTrackLeaderboards();
 		    if (leaderboardEntries != null)
 		    {
-				// The player's record is assumed to be present. If no entry is flagged,
-				// FirstOrDefault gives null and reading rank throws.
-				position = leaderboardEntries.FirstOrDefault(e => e.isPlayerRecord).rank;
-				positionOrdinal = leaderboardEntries.FirstOrDefault(e => e.isPlayerRecord).GetRankOrdinal();
+				// If no entry is flagged as the player's record, the position is shown as
+				// unknown (-1 and "?").
+				var playerEntry = leaderboardEntries.FirstOrDefault(e => e.isPlayerRecord);
+				position = playerEntry != null ? playerEntry.rank : -1;
+				positionOrdinal = playerEntry != null ? playerEntry.GetRankOrdinal() : "?";
 		    }
 		    else
 		    {
