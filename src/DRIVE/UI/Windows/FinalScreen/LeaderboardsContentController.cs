@@ -106,14 +106,17 @@ namespace DRIVE.UI.Windows.FinalScreen
         }
 
         /// <summary>
-        /// Runs after every list fill and adds the listeners again each time, so repeated fills
-        /// stack duplicate handlers; the showing and loading flags make the extra calls return
+        /// Runs after every list fill and replaces the listeners each time, so only one handler
+        /// per button is active; the showing and loading flags make unwanted clicks return
         /// early.
         /// </summary>
         private void InitializeButtons()
         {
             localRecordsButton.interactable = !localRecordsShowing;
             globalRecordsButton.interactable = localRecordsShowing;
+
+            localRecordsButton.onClick.RemoveAllListeners();
+            globalRecordsButton.onClick.RemoveAllListeners();
 
             // Ignored while already on local or while online rows are loading.
             localRecordsButton.onClick.AddListener(() =>
