@@ -183,6 +183,7 @@ namespace DRIVE.UI.Windows
 				{
 					playersRecord.isPlayerRecord = true;
 					globalRecord.Update(playersRecord);
+					this.globalRecords = this.globalRecords.OrderBy(r => r.GetScore()).ToList();
 				}
 			}
 

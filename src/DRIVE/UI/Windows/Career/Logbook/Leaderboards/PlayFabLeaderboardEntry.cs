@@ -102,6 +102,7 @@ namespace DRIVE.UI.Windows.Career.Logbook.Leaderboards
             carClass = data.carClass;
             isPlayerRecord = data.isPlayerRecord;
             checkpointTimes = data.checkpointTimes;
+            totalTime = data.totalTime;
         }
 
         private string GenerateRandomName()
