@@ -201,7 +201,7 @@ namespace DRIVE.UI.Windows
 		private async UniTask PressToContinue(Ease ease = Ease.InOutSine, float duration = 1f, float targetScale = 1.1f)
 		{
 			// Kills any pulse tween left from an earlier load before starting a new infinite loop.
-			DOTween.Kill(this.pressToContinueContent);
+			DOTween.Kill(this.pressToContinueContent.transform);
 
 			var canvas = Window.canvasObject;
 			// The canvas is switched to overlay and the follow camera's listener is muted while
@@ -221,7 +221,7 @@ namespace DRIVE.UI.Windows
 			this.pressToContinueContent.transform.DOScale(targetScale, duration).SetEase(ease).SetLoops(-1, LoopType.Yoyo);
 			await UniTask.WaitUntil(() => this.continuePressed);
 
-			DOTween.Kill(this.pressToContinueContent);
+			DOTween.Kill(this.pressToContinueContent.transform);
 
 			canvas.renderMode = RenderMode.ScreenSpaceCamera;
 			audioListener.enabled = true;
