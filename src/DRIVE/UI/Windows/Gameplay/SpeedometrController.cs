@@ -178,9 +178,9 @@ namespace DRIVE.UI.Windows.Gameplay
 
     void UpdateArrow()
     {
-      // RPM is divided by maxRPM only, not by the shown range, so a nonzero minRPM does not shift
-      // the needle.
-      float percent = currentRPM / maxRPM;
+      // RPM is divided by the last label's value only, not by the shown range, so a nonzero minRPM
+      // does not shift the needle.
+      float percent = currentRPM / (Mathf.CeilToInt(maxRPM / 1000.0f) * 1000f);
       
       if (arrowTransform)
       {
@@ -192,7 +192,7 @@ namespace DRIVE.UI.Windows.Gameplay
       {
         for (int i = 0; i < rpmLines.Count; i++)
         {
-          var color = normalZoneColor;
+          var color = i > rpmLines.Count - (dividerCount * 2 + 2) ? redZoneColor : normalZoneColor;
           
           //paint color depending on current RPM
           if (i < (percent * rpmLines.Count))
@@ -206,7 +206,7 @@ namespace DRIVE.UI.Windows.Gameplay
             rpmLines[i].color = color;
           }
           //current RPM zone should be re-painted
-          else if (color == currentRPMZoneColor)
+          else if (color == currentRPMZoneColor || rpmLines[i].color == currentRPMZoneColor)
           {
             rpmLines[i].color = color;
           }
