@@ -152,7 +152,7 @@ namespace DRIVE.UI.Windows.Garage
             {
                 // Slots are matched by the material name "car_common". Only the first matching
                 // slot on each renderer is replaced.
-                var carCommonMaterial = mR.sharedMaterials.FirstOrDefault(m => m.name == "car_common");
+                var carCommonMaterial = mR.sharedMaterials.FirstOrDefault(m => m != null && m.name == "car_common");
                 if (carCommonMaterial == null) continue;
 
                 var mrSharedMaterials = mR.sharedMaterials.ToList();
