@@ -130,6 +130,11 @@ namespace DRIVE.UI.Windows.Options
 
         }
 
+        private void OnDestroy()
+        {
+            LocalizationSettings.SelectedLocaleChanged -= LocaleChanged;
+        }
+
         public void UpdateDisplayName()
         {
 
@@ -161,8 +166,9 @@ namespace DRIVE.UI.Windows.Options
 
         private void InitializeLocales()
         {
-            // This subscribes on every Show and is never removed here, so repeated showings add
-            // more handlers.
+            // Any earlier subscription is removed first, so repeated showings keep a single
+            // handler.
+            LocalizationSettings.SelectedLocaleChanged -= LocaleChanged;
             LocalizationSettings.SelectedLocaleChanged += LocaleChanged;
 
             var locales = LocalizationSettings.AvailableLocales.Locales;
