@@ -212,7 +212,8 @@ namespace DRIVE.UI.Windows.Options.Remapping
         private void OnStopped(InputMapper.StoppedEventData data)
         {
             statusUIText.SetActive(false);
-            StartCoroutine(EnableDelayed());
+            if (isActiveAndEnabled) StartCoroutine(EnableDelayed());
+            else Player.controllers.maps.SetMapsEnabled(true, UICategory);
         }
 
         System.Collections.IEnumerator EnableDelayed()
@@ -226,9 +227,10 @@ namespace DRIVE.UI.Windows.Options.Remapping
         {
             var sliderInputMode = settingsContent.InputModeSlider.slider;
             var resetButton = settingsContent.ResetMappingButton;
+            if (rows.Count == 0) return;
             
             // Up and down navigation wraps between the input-mode slider and the first and last
-            // rows. This needs at least two rows and the settings content set through Init.
+            // rows. This needs at least one row and the settings content set through Init.
             settingsContent.InputModeSlider.slider.navigation = GetNavigation(sliderInputMode, rows[0].Button, rows[rows.Count-1].Button);
             settingsContent.ResetMappingButton.navigation = GetNavigation(resetButton, rows[0].Button, sliderInputMode);
             
@@ -237,7 +239,7 @@ namespace DRIVE.UI.Windows.Options.Remapping
                 rows[i].Button.navigation = GetNavigation(rows[i].Button, rows[i + 1].Button, i == 0 ? sliderInputMode : rows[i - 1].Button);
             }
             // The last row's down goes back to the input-mode slider, which closes the loop.
-            rows[rows.Count - 1].Button.navigation = GetNavigation(rows[rows.Count-1].Button, sliderInputMode, rows[rows.Count-2].Button);
+            rows[rows.Count - 1].Button.navigation = GetNavigation(rows[rows.Count-1].Button, sliderInputMode, rows.Count > 1 ? rows[rows.Count-2].Button : sliderInputMode);
         }
 
         UnityEngine.UI.Navigation GetNavigation(UnityEngine.UI.Selectable currentElement, UnityEngine.UI.Selectable downElement, UnityEngine.UI.Selectable upElement)
