@@ -47,16 +47,15 @@ namespace DRIVE.UI.Windows.QuickRace
         {
             // The selection resets to normal only when the track changes, so a reversed pick
             // survives refreshes of the same track.
-            if (currentTrack == null || currentTrack.Index != trackConfig.Index)
+            if (currentTrack != trackConfig)
             {
                 this.currentTrack = trackConfig;
                 SetSelectionDoodle();
             }
             
             biomeColorLogo.sprite = biomeConfig.biomeLogoColor;
-            reversedTrackContent.SetActive(trackConfig.normalDefinition.reversedPathDefinition != null);
-            // This is null only if both currentTrack and trackConfig were null. In that case the
-            // earlier trackConfig access would already throw.
+            reversedTrackContent.SetActive(trackConfig?.normalDefinition.reversedPathDefinition != null);
+            // This is null only if trackConfig is null, which happens when no track is available.
             if (currentTrack != null)
             {
                 leaderboardButton.gameObject.SetActive(true);
