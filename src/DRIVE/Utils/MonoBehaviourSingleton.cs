@@ -45,7 +45,7 @@ namespace DRIVE.Utils
         protected virtual void OnEnable()
         {
             // Reset to accomodate for disabled domain reload.
-            ResetSingleton();
+            if (!isInitialized) ResetSingleton();
         }
 
         public virtual void Awake()
@@ -131,6 +131,8 @@ namespace DRIVE.Utils
 
                 Debug.LogWarning(
                     $"Missing single instance of {componentType.Name} on the scene. Creating one.");
+                // Its Awake has already initialized it.
+                if (isInitialized) return;
             }
             // Do not create a new instance if we already have one found!
             else
