@@ -50,6 +50,9 @@ namespace DRIVE.Utils.UI {
                 var textures = FindObjectOfType<MbTextures>();
                 textures.TurnOnRT(true);
 
+                GetComponent<Camera>().targetTexture = null;
+                DestroyTextures();
+
                 var size = new Vector2(Screen.width, Screen.height);
 
                 currentRT = new RenderTexture((int)size.x, (int)size.y, 24);
