@@ -90,7 +90,7 @@ public class EndlessCodePopup : ScreenSingleton<EndlessCodePopup, VoidC>
         else
         {
             //request
-            targetPromoCode = "xxx";
+            targetPromoCode = null;
             codeText.text = "Loading...";
             GenerateCode(PFService.Get<ProfileService>().EntityID);
         }
@@ -127,7 +127,7 @@ public class EndlessCodePopup : ScreenSingleton<EndlessCodePopup, VoidC>
         eventLoop.AddHandler<ConfirmEvent>(async e =>
         {
             //copy or close
-            if (GUIUtility.systemCopyBuffer.Equals(targetPromoCode))
+            if (string.IsNullOrEmpty(targetPromoCode) || GUIUtility.systemCopyBuffer.Equals(targetPromoCode))
             {
                 aox.EnqueueEvent(new GoBackEvent());
             }
@@ -195,6 +195,11 @@ public class EndlessCodePopup : ScreenSingleton<EndlessCodePopup, VoidC>
 
     private void CopyCodeToClipboard()
     {
+        if (string.IsNullOrEmpty(targetPromoCode))
+        {
+            return;
+        }
+
         StringBuilder sb = new StringBuilder();
         sb.Append(targetPromoCode ?? "");
 
