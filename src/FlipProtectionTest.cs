@@ -54,7 +54,7 @@ public class FlipProtectionTest : MonoBehaviour
             {
                 // Torque scales with 1 - dot, so at dot 0.5 it is half of the dot-0 amount and at
                 // 0.9 a tenth.
-                rigidbody.AddRelativeTorque(1000 * Mathf.Sign(m_Angle) * rigidbody.mass * (1f - (carDotValue)) * axis * Time.fixedDeltaTime);
+                rigidbody.AddTorque(1000 * Mathf.Sign(m_Angle) * rigidbody.mass * (1f - (carDotValue)) * axis * Time.fixedDeltaTime);
             }
             carFlipping = true;
         }
