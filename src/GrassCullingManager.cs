@@ -117,6 +117,7 @@ public class GrassCullingManager : MonoBehaviour
     /// </summary>
     private void OnDestroy()
     {
+        jobHandle.Complete();
         grassObjectPosArray.Dispose();
         grassObjectStatus.Dispose();
         grassObjectChange.Dispose();
