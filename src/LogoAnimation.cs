@@ -45,7 +45,7 @@ public class LogoAnimation : MonoBehaviour
 
             otherLogos[randomLogo].gameObject.SetActive(true);
             
-            if (index > 0)
+            if (index > 0 && lastLogo != randomLogo)
                 otherLogos[lastLogo].gameObject.SetActive(false);
             
             if (vhsFx)
@@ -71,7 +71,7 @@ public class LogoAnimation : MonoBehaviour
     {
         int index = Random.Range(0, otherLogos.Length);
 
-        while (index == lastLogo)
+        while (index == lastLogo && otherLogos.Length > 1)
         {
             index = Random.Range(0, otherLogos.Length);
         }
