@@ -12,6 +12,9 @@ public class ShaderChanger : MonoBehaviour
     public float blinkDuration = 0.1f;
     public float repeatInterval = 0.5f;
 
+    // Shader each material had before its first blink, shared by overlapping blinks.
+    private readonly Dictionary<Material, Shader> originalShaders = new Dictionary<Material, Shader>();
+
     void Start()
     {
         // Every repeatInterval a new full search starts, so blinks can overlap if six blink
@@ -50,7 +53,11 @@ public class ShaderChanger : MonoBehaviour
 
     IEnumerator BlinkShader(Material material)
     {
-        Shader originalShader = material.shader;
+        if (!originalShaders.TryGetValue(material, out Shader originalShader))
+        {
+            originalShader = material.shader;
+            originalShaders[material] = originalShader;
+        }
 
         for (int i = 0; i < 3; i++) // Blink 3 times
         {
