@@ -45,7 +45,7 @@ public class TerrainGaussianBlur : MonoBehaviour
 
         // Number of passes that use the smaller box. For radius 10 this is round(-120 / -80) = 2,
         // giving box sizes 19, 19 and 21.
-        float adjustedSigma = Mathf.Round((12 * sigma * sigma - n * idealRadius * idealRadius - 4 * n * idealRadius - 3 * n) / (-4 * idealRadius - 4));
+        float adjustedSigma = Mathf.Round((float)(12 * sigma * sigma - n * idealRadius * idealRadius - 4 * n * idealRadius - 3 * n) / (-4 * idealRadius - 4));
         int[] boxSizes = new int[n];
         for (int i = 0; i < n; i++)
         {
