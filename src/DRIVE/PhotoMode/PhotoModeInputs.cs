@@ -100,6 +100,28 @@ namespace DRIVE.PhotoMode
             player.AddInputEventDelegate(RightShoulder2ActionPerformed, UpdateLoopType.Update, InputActionEventType.ButtonPressed, "PM-Right Shoulder 2");
         }
 
+        private void OnDestroy()
+        {
+            if (player != null)
+            {
+                player.RemoveInputEventDelegate(LookHorizontalActionPerformed);
+                player.RemoveInputEventDelegate(LookVerticalActionPerformed);
+                player.RemoveInputEventDelegate(MoveHorizontalActionPerformed);
+                player.RemoveInputEventDelegate(MoveVerticalActionPerformed);
+                player.RemoveInputEventDelegate(WestButtonActionPerformed);
+                player.RemoveInputEventDelegate(EastButtonActionPerformed);
+                player.RemoveInputEventDelegate(NorthButtonActionPerformed);
+                player.RemoveInputEventDelegate(SouthButtonActionPerformed);
+                player.RemoveInputEventDelegate(LeftDButtonActionPerformed);
+                player.RemoveInputEventDelegate(RightDButtonActionPerformed);
+                player.RemoveInputEventDelegate(SelectButtonActionPerformed);
+                player.RemoveInputEventDelegate(LeftShoulder1ActionPerformed);
+                player.RemoveInputEventDelegate(RightShoulder1ActionPerformed);
+                player.RemoveInputEventDelegate(LeftShoulder2ActionPerformed);
+                player.RemoveInputEventDelegate(RightShoulder2ActionPerformed);
+            }
+        }
+
 
 
 
