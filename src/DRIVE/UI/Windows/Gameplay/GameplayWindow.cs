@@ -73,12 +73,19 @@ namespace DRIVE.UI.Windows.Gameplay
 
         private float maxSpeed;
 
+        private System.Action<InputActionEventData> pauseInput;
+
+        private void OnDestroy()
+        {
+            player?.RemoveInputEventDelegate(pauseInput);
+        }
+
         private void InitializeButtons()
         {
             player = ReInput.players.GetPlayer(0);
             
             //button cannot be pressed from controller, using input event
-            player.AddInputEventDelegate(_ =>
+            player.AddInputEventDelegate(pauseInput = _ =>
             {
                 // Notifications are force-stopped even after the race ends, so pressing pause
                 // always clears them.
