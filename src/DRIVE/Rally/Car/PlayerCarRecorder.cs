@@ -30,6 +30,7 @@ namespace DRIVE.Rally.Car
 
         public void OnDestroy()
         {
+            CleanUp();
             recordStorage?.Dispose();
             recordStorage = null;
         }
