@@ -66,7 +66,10 @@ namespace DRIVE.UI.Navigation
         {
             // The glyph is refreshed on every enable because the active controller may have
             // changed while the button was disabled.
-            UpdateGlyph();
+            if (ReInput.isReady)
+            {
+                UpdateGlyph();
+            }
             InputGlyphs.RebuildGlyphs += InputGlyphsOnRebuildGlyphs;
         }
 
