@@ -65,7 +65,7 @@ public class ShowcaseLogoAnimation : MonoBehaviour
             otherLogos[logoToPlay].gameObject.SetActive(true);
             // The first flash has no previous logo to hide. Index 0 is only a starting value for
             // lastLogo.
-            if (index > 0)
+            if (index > 0 && lastLogo != logoToPlay)
             {
                 otherLogos[lastLogo].gameObject.SetActive(false);
             }
@@ -97,12 +97,12 @@ public class ShowcaseLogoAnimation : MonoBehaviour
     }
 
     /// <summary>
-    /// Never returns lastLogo. With fewer than two logos this loop never ends.
+    /// Never returns lastLogo, unless it is the only logo.
     /// </summary>
     private int RandomLogo(int lastLogo)
     {
         int randLogo = Random.Range(0, otherLogos.Length);
-        while (randLogo == lastLogo)
+        while (randLogo == lastLogo && otherLogos.Length > 1)
         {
             randLogo = Random.Range(0, otherLogos.Length);
         }
