@@ -1,3 +1,4 @@
+using System;
 using DRIVE.Metagame.Core;
 using Xunit;
 
@@ -24,6 +25,19 @@ namespace DRIVE.Tests.Core
 
             Assert.Same(second, client.service);
             Assert.Same(first, client.pinned);
+        }
+
+        [Fact]
+        public void AListenerThatThrowsLeavesLaterInstallsWorking()
+        {
+            Action<Service> failing = _ => throw new InvalidOperationException();
+            Insta.AddListener(failing);
+            Assert.ThrowsAny<Exception>(() => Insta.Install(new Service()));
+
+            Insta.RemoveListener(failing);
+            var second = Insta.Install(new Service());
+
+            Assert.Same(second, Insta.Get<Service>());
         }
     }
 }

@@ -19,6 +19,7 @@ namespace DRIVE.Tests.Core
             var inScene = new GameObject("Managers").AddComponent<Manager>();
 
             Assert.Same(inScene, Manager.Get);
+            Assert.Equal(1, inScene.initializations);
         }
 
         [Fact]
@@ -28,6 +29,7 @@ namespace DRIVE.Tests.Core
 
             Assert.NotNull(created);
             Assert.Equal("Manager", created.name);
+            Assert.Equal(1, created.initializations);
             Assert.Single(Object.FindObjectsOfType<Manager>());
         }
 

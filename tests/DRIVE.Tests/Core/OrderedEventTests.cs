@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using DRIVE.Metagame.Events;
 using Xunit;
@@ -18,6 +19,22 @@ namespace DRIVE.Tests.Core
             ev.Invoke();
 
             Assert.Equal(new[] { "early", "middle", "late" }, calls);
+        }
+
+        [Fact]
+        public void AListenerThatThrowsLeavesTheEventInvokable()
+        {
+            var calls = 0;
+            var ev = new OrderedEvent("test");
+            Action failing = () => throw new InvalidOperationException();
+            ev.AddListener(failing, 1);
+            ev.AddListener(() => calls++, 2);
+            Assert.ThrowsAny<Exception>(() => ev.Invoke());
+
+            ev.RemoveListener(failing);
+            ev.Invoke();
+
+            Assert.Equal(1, calls);
         }
     }
 }

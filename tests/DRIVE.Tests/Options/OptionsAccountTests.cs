@@ -126,6 +126,12 @@ namespace DRIVE.Tests.Options
             Assert.True(EndlessCodePopup.Get.Visible);
             Assert.True(Boot.Find("EndlessCodePopup/loginError").activeSelf);
             Assert.False(Boot.Find("EndlessCodePopup/codeText").activeSelf);
+
+            // With no code, confirm copies nothing and closes the popup.
+            var clipboard = GUIUtility.systemCopyBuffer;
+            GameStart.Press("EndlessCodePopup/confirmButton");
+            Assert.Equal(clipboard, GUIUtility.systemCopyBuffer);
+            Assert.False(EndlessCodePopup.Get.Visible);
         }
 
         [Fact]

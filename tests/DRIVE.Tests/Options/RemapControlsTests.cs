@@ -69,6 +69,20 @@ namespace DRIVE.Tests.Options
         }
 
         [Fact]
+        public void ClosingOptionsWhileAKeyIsCapturedGivesTheMenuItsInputBack()
+        {
+            OptionsScene.OpenFromMainMenu();
+            GameStart.Press("OptionsWindow/canvasObject/controlsButton");
+            GameStart.Press("rowsParent/W/button");
+            EngineLoop.RunSeconds(0.2f);
+
+            GameStart.Press("TopBar/eastButton/button");
+
+            var maps = ReInput.players.GetPlayer(0).controllers.maps;
+            Assert.NotEmpty(maps.ElementMapsWithAction(ReInput.controllers.Keyboard, ReInput.mapping.GetActionId("Submit"), true));
+        }
+
+        [Fact]
         public void AKeyAnotherActionUsesIsSwappedWithIt()
         {
             OptionsScene.OpenFromMainMenu();

@@ -83,6 +83,9 @@ namespace DRIVE.Tests.Race
             EngineLoop.RunSeconds(3f);
 
             race.Enter(race.Gates[^1]);
+            EngineLoop.RunFrames(1);
+            // The finish camera eases the game down into slow motion.
+            Assert.InRange(UnityEngine.Time.timeScale, 0.5f, 1f);
 
             var final = race.Checkpoints.Timer;
             Assert.InRange(final, 5f, 5.1f);
