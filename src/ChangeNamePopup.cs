@@ -60,8 +60,8 @@ public class ChangeNamePopup : ScreenSingleton<ChangeNamePopup, VoidC>
     {
         Insta.Init(this);
 
-        backButton.onClick.AddListener(() => aox.RaiseEvent(new GoBackEvent()));
-        confirmButton.onClick.AddListener(() => aox.RaiseEvent(new ConfirmEvent()));
+        backButton.onClick.AddListener(() => controller.RaiseEvent(new GoBackEvent()));
+        confirmButton.onClick.AddListener(() => controller.RaiseEvent(new ConfirmEvent()));
     }
 
     public async UniTask Flow()
@@ -78,7 +78,7 @@ public class ChangeNamePopup : ScreenSingleton<ChangeNamePopup, VoidC>
 
         AnimatePopup();
 
-        await aox.RunLoop(eventLoop);
+        await controller.RunLoop(eventLoop);
 
         Hide();
     }
@@ -97,7 +97,7 @@ public class ChangeNamePopup : ScreenSingleton<ChangeNamePopup, VoidC>
 
             if (inputValue.IsNullOrEmpty() || placeholderText.text.Equals(currentPlayfabDisplayName) || inputValue.Equals(currentPlayfabDisplayName))
             {
-                aox.EnqueueEvent(new GoBackEvent());
+                controller.EnqueueEvent(new GoBackEvent());
                 return;
             }
 

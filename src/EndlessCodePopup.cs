@@ -73,8 +73,8 @@ public class EndlessCodePopup : ScreenSingleton<EndlessCodePopup, VoidC>
     {
         Insta.Init(this);
 
-        backButton.onClick.AddListener(() => aox.RaiseEvent(new GoBackEvent()));
-        confirmButton.onClick.AddListener(() => aox.RaiseEvent(new ConfirmEvent()));
+        backButton.onClick.AddListener(() => controller.RaiseEvent(new GoBackEvent()));
+        confirmButton.onClick.AddListener(() => controller.RaiseEvent(new ConfirmEvent()));
 
         codeButton.onClick.AddListener(CopyCodeToClipboard);
     }
@@ -115,7 +115,7 @@ public class EndlessCodePopup : ScreenSingleton<EndlessCodePopup, VoidC>
 
         AnimatePopup();
 
-        await aox.RunLoop(eventLoop);
+        await controller.RunLoop(eventLoop);
 
         Hide();
     }
@@ -129,7 +129,7 @@ public class EndlessCodePopup : ScreenSingleton<EndlessCodePopup, VoidC>
             //copy or close
             if (string.IsNullOrEmpty(targetPromoCode) || GUIUtility.systemCopyBuffer.Equals(targetPromoCode))
             {
-                aox.EnqueueEvent(new GoBackEvent());
+                controller.EnqueueEvent(new GoBackEvent());
             }
             else
             {

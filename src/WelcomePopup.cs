@@ -56,7 +56,7 @@ public class WelcomePopup : ScreenSingleton<WelcomePopup, VoidC>
     {
         Insta.Init(this);
 
-        backButton.onClick.AddListener(() => aox.RaiseEvent(new ContinueEvent()));
+        backButton.onClick.AddListener(() => controller.RaiseEvent(new ContinueEvent()));
     }
 
     public async UniTask Flow(bool forced = false)
@@ -85,7 +85,7 @@ public class WelcomePopup : ScreenSingleton<WelcomePopup, VoidC>
 
             EventSystem.current.SetSelectedGameObject(languageSlider.gameObject);
 
-            await aox.RunLoop(eventLoop);
+            await controller.RunLoop(eventLoop);
 
             Hide();
 
@@ -99,7 +99,7 @@ public class WelcomePopup : ScreenSingleton<WelcomePopup, VoidC>
 
         eventLoop.AddHandler<ContinueEvent>(async e =>
         {
-            aox.CancelLoop(eventLoop);
+            controller.CancelLoop(eventLoop);
         });
     }
 

@@ -111,7 +111,7 @@ namespace DRIVE.PhotoMode
 
         private void RaiseToggleStickerMode()
         {
-            aox.RaiseEvent(new ToggleStickerModeEvent());
+            controller.RaiseEvent(new ToggleStickerModeEvent());
         }
 
         /// <summary>
@@ -256,7 +256,7 @@ namespace DRIVE.PhotoMode
             });
             
             // Returns when the loop ends; the steps below reverse the setup.
-            await aox.RunLoop(eventLoop);
+            await controller.RunLoop(eventLoop);
             
             RewiredGlyphManager.Get.ChangeGameMode(RewiredGlyphManager.Mode.Menu);
             photoModeController.ResetCameraPriority();
@@ -344,32 +344,32 @@ namespace DRIVE.PhotoMode
 
             inputs.westButtonEvent.AddListener(() =>
             {
-                aox.RaiseEvent(new ToggleUIEvent());
+                controller.RaiseEvent(new ToggleUIEvent());
             });
 
             inputs.eastButtonEvent.AddListener(() =>
             {
-                aox.RaiseEvent(new GoBackEvent());
+                controller.RaiseEvent(new GoBackEvent());
             });
 
             inputs.southButtonEvent.AddListener(() =>
             {
-                aox.RaiseEvent(new ResetPhotoModeEvent());
+                controller.RaiseEvent(new ResetPhotoModeEvent());
             });
 
             inputs.northButtonEvent.AddListener(() =>
             {
-                aox.RaiseEvent(new ToggleStickerModeEvent());
+                controller.RaiseEvent(new ToggleStickerModeEvent());
             });
 
             inputs.rightShoulder1ButtonEvent.AddListener(() =>
             {
-                aox.RaiseEvent(new OpenFolderEvent());
+                controller.RaiseEvent(new OpenFolderEvent());
             });
 
             inputs.selectButtonEvent.AddListener(() =>
             {
-                aox.RaiseEvent(new TakeScreenshotEvent());
+                controller.RaiseEvent(new TakeScreenshotEvent());
             });
             
             SetEventSystemSelectedObj(photoModeController.viewRollSlider.gameObject);
@@ -392,37 +392,37 @@ namespace DRIVE.PhotoMode
             // same scale and rotate methods.
             inputs.westButtonEvent.AddListener(() =>
             {
-                aox.RaiseEvent(new ToggleUIEvent());
+                controller.RaiseEvent(new ToggleUIEvent());
             });
 
             inputs.eastButtonEvent.AddListener(() =>
             {
-                aox.RaiseEvent(new ToggleStickerModeEvent());
+                controller.RaiseEvent(new ToggleStickerModeEvent());
             });
 
             inputs.southButtonEvent.AddListener(() =>
             {
-                aox.RaiseEvent(new StampStickerEvent());
+                controller.RaiseEvent(new StampStickerEvent());
             });
 
             inputs.northButtonEvent.AddListener(() =>
             {
-                aox.RaiseEvent(new DeleteStickerEvent());
+                controller.RaiseEvent(new DeleteStickerEvent());
             });
 
             inputs.leftDButtonEvent.AddListener(() =>
             {
-                aox.RaiseEvent(new ChangeStickerSpriteEvent(-1));
+                controller.RaiseEvent(new ChangeStickerSpriteEvent(-1));
             });
 
             inputs.rightDButtonEvent.AddListener(() =>
             {
-                aox.RaiseEvent(new ChangeStickerSpriteEvent(1));
+                controller.RaiseEvent(new ChangeStickerSpriteEvent(1));
             });
 
             inputs.selectButtonEvent.AddListener(() =>
             {
-                aox.RaiseEvent(new TakeScreenshotEvent());
+                controller.RaiseEvent(new TakeScreenshotEvent());
             });
 
             // Left and right call the same method, and the amount comes from inputs rather than
@@ -451,16 +451,16 @@ namespace DRIVE.PhotoMode
         #endregion
 
         /// <summary>
-        /// Ignored until aox exists. A null frame hides the current one directly without raising an
+        /// Ignored until controller exists. A null frame hides the current one directly without raising an
         /// event, and currentFrame still refers to it.
         /// </summary>
         public void ChangeFrame(GameObject frame)
         {
-            if(aox == null) return;
+            if(controller == null) return;
             
             if (frame != null)
             {
-                aox.RaiseEvent(new ChangeFrameEvent(frame));
+                controller.RaiseEvent(new ChangeFrameEvent(frame));
             }
             else
             {

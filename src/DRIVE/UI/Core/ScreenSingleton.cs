@@ -38,7 +38,7 @@ namespace DRIVE.UI.Core {
 
         [SerializeField] protected bool isBottomBarVisible;
 
-        [InstaBind] protected Controller aox;
+        [InstaBind] protected Controller controller;
 
         protected UIWindow Window => gameObject.GetComponent<UIWindow>();
         public bool Visible       => Window.Visible;
@@ -122,7 +122,7 @@ namespace DRIVE.UI.Core {
         /// By default going back cancels the most recent controller loop.
         /// </summary>
         protected virtual async UniTask OnGoBack() {
-            aox.CancelLatestLoop();
+            controller.CancelLatestLoop();
         }
 
         private void UpdateOrder() {

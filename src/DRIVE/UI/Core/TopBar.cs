@@ -32,7 +32,7 @@ namespace DRIVE.UI.Core {
 
         public void Initialize(bool isBackActive, bool isMoneyVisible) {
             if (isBackActive) {
-                eastButton.Init(() => aox.RaiseEvent(new GoBackEvent()), "button.back");
+                eastButton.Init(() => controller.RaiseEvent(new GoBackEvent()), "button.back");
             } else {
                 eastButton.Disable();
             }

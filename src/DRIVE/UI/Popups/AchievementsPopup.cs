@@ -34,7 +34,7 @@ namespace DRIVE.UI.Popups
 
         private void InitializeButtons()
         {
-            cancelButton.onClick.AddListener(() => { aox.RaiseEvent(new GoBackEvent()); });
+            cancelButton.onClick.AddListener(() => { controller.RaiseEvent(new GoBackEvent()); });
         }
 
         public async UniTask Flow()
@@ -47,7 +47,7 @@ namespace DRIVE.UI.Popups
             UpdateAchievements();
             // Returns when the loop is cancelled, for example by the GoBackEvent that the cancel
             // button raises.
-            var loop = aox.RunLoop(eventLoop);
+            var loop = controller.RunLoop(eventLoop);
             // Throws if achievementElements is empty; the first element is selected for controller
             // navigation once the loop waits, so that the description its selection raises shows.
             UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(achievementElements[0].gameObject);

@@ -52,8 +52,8 @@ namespace DRIVE.UI.Popups
 
         private void InitializeButtons()
         {
-            buyCarButton.onClick.AddListener(() => { aox.RaiseEvent(new BuyCarEvent()); });
-            cancelButton.onClick.AddListener(() => { aox.RaiseEvent(new GoBackEvent()); });
+            buyCarButton.onClick.AddListener(() => { controller.RaiseEvent(new BuyCarEvent()); });
+            cancelButton.onClick.AddListener(() => { controller.RaiseEvent(new GoBackEvent()); });
         }
 
         public async UniTask<bool> Flow(PresetConfig presetConfig)
@@ -65,7 +65,7 @@ namespace DRIVE.UI.Popups
             UpdatePopupContent();
             var eventLoop = new EventLoop("Buy Car Popup", this);
             InitializeHandlers(eventLoop);
-            await aox.RunLoop(eventLoop);
+            await controller.RunLoop(eventLoop);
             Hide(true);
             return isUpdated;
         }
@@ -123,7 +123,7 @@ namespace DRIVE.UI.Popups
                     MonoBehaviourSingleton<EconomyManager>.Get.AddMoney(-currentPresetConfig.GetPrice());
                     isUpdated = true;
                     // Closing the loop returns from Flow with true.
-                    aox.CancelLoop(eventLoop);
+                    controller.CancelLoop(eventLoop);
 
                 }
                 else

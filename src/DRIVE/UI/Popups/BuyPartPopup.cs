@@ -47,8 +47,8 @@ namespace DRIVE.UI.Popups {
 
 
         private void InitializeButtons() {
-            buyPartButton.onClick.AddListener(() => { aox.RaiseEvent(new BuyPartEvent()); });
-            cancelButton.onClick.AddListener(() => aox.RaiseEvent(new GoBackEvent()));
+            buyPartButton.onClick.AddListener(() => { controller.RaiseEvent(new BuyPartEvent()); });
+            cancelButton.onClick.AddListener(() => controller.RaiseEvent(new GoBackEvent()));
         }
 
 
@@ -74,7 +74,7 @@ namespace DRIVE.UI.Popups {
             // START EVENT LOOP
             var eventLoop = new EventLoop("Buy Part Popup", this);
             InitializeHandlers(eventLoop);
-            await aox.RunLoop(eventLoop);
+            await controller.RunLoop(eventLoop);
 
             Hide();
             return isUpdated;
@@ -132,7 +132,7 @@ namespace DRIVE.UI.Popups {
                     EconomyManager.Get.AddMoney(-currentCarPartDefinition.price);
                     isUpdated = true;
                     // Ends the loop so Flow can hide the popup and return.
-                    aox.CancelLoop(eventLoop);
+                    controller.CancelLoop(eventLoop);
                 } else {
                     isUpdated = false;
                 }

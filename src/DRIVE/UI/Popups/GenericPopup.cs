@@ -34,7 +34,7 @@ namespace DRIVE.UI.Popups {
 
 
         private void InitializeButtons() {
-            closeButton.onClick.AddListener(() => aox.RaiseEvent(new GoBackEvent()));
+            closeButton.onClick.AddListener(() => controller.RaiseEvent(new GoBackEvent()));
         }
 
 
@@ -72,7 +72,7 @@ namespace DRIVE.UI.Popups {
             // START EVENT LOOP
             var eventLoop = new EventLoop("Generic Popup", this);
             InitializeHandlers(eventLoop);
-            await aox.RunLoop(eventLoop);
+            await controller.RunLoop(eventLoop);
 
             Hide();
         }

@@ -49,21 +49,21 @@ namespace DRIVE.UI.Popups
 
         private void InitializeButtons()
         {
-            retireButton.onClick.AddListener(() => { aox.RaiseEvent(new OpenEndingScreenWindowEvent()); });
+            retireButton.onClick.AddListener(() => { controller.RaiseEvent(new OpenEndingScreenWindowEvent()); });
             resumeButton.onClick.AddListener(() =>
             {
                 ScreenTransition.Get.Play(TransitionPresetType.Hard);
-                aox.RaiseEvent(new GoBackEvent());
+                controller.RaiseEvent(new GoBackEvent());
                 RewiredGlyphManager.Get.ChangeGameMode(RewiredGlyphManager.Mode.Gameplay);
                 GameplayManager.Get.PauseGame(false);
                 CarPreviewRenderManager.Get.gameObject.SetActive(false);
                 CopilotController.Instance.ToggleSubtitles(true);
                 SetMenuLightning(false);
             });
-            photoModeButton.onClick.AddListener(() => { aox.RaiseEvent(new PhotoModeWindow.OpenPhotoModeEvent()); });
-            restartButton.onClick.AddListener(() => { aox.RaiseEvent(new GameplayRestartEvent()); });
-            optionsButton.onClick.AddListener(() => { aox.RaiseEvent(new OpenSettingsWindowEvent()); });
-            mainMenuButton.onClick.AddListener(() => { aox.RaiseEvent(new OpenHomeWindowEvent()); });
+            photoModeButton.onClick.AddListener(() => { controller.RaiseEvent(new PhotoModeWindow.OpenPhotoModeEvent()); });
+            restartButton.onClick.AddListener(() => { controller.RaiseEvent(new GameplayRestartEvent()); });
+            optionsButton.onClick.AddListener(() => { controller.RaiseEvent(new OpenSettingsWindowEvent()); });
+            mainMenuButton.onClick.AddListener(() => { controller.RaiseEvent(new OpenHomeWindowEvent()); });
         }
 
         public async UniTask Flow()
@@ -87,7 +87,7 @@ namespace DRIVE.UI.Popups
             CarPreviewRenderManager.Get.CustomUpdateLookAt(CarPreviewCameraPositionType.Pause, true);
             // Blocks until the loop is cancelled; the 3D map and pins are hidden afterwards
             // because Hide alone does not hide them.
-            await aox.RunLoop(loop);
+            await controller.RunLoop(loop);
 
             map3DAnimator.Hide();
             pins3DAnimator.Hide();
@@ -138,7 +138,7 @@ namespace DRIVE.UI.Popups
                 {
                     // Only in career play is the latest loop cancelled after the summary;
                     // otherwise this loop keeps running.
-                    aox.CancelLatestLoop();
+                    controller.CancelLatestLoop();
                 }
             });
 
@@ -157,7 +157,7 @@ namespace DRIVE.UI.Popups
                 GameplayManager.Get.ResetPlayerTimes();
                 
                 await IntroWindow.Get.FlowRestart();
-                aox.CancelLoop(eventLoop);
+                controller.CancelLoop(eventLoop);
             });
             
             eventLoop.AddHandler<PhotoModeWindow.OpenPhotoModeEvent>(async eventData =>
@@ -209,7 +209,7 @@ namespace DRIVE.UI.Popups
                 UIManager.Get.CloseUntil<GarageWindow>();
 
                 //Cancel loop 
-                aox.CancelLoopStack(GarageWindow.Get);
+                controller.CancelLoopStack(GarageWindow.Get);
                 GameplayWindow.Get.ShowLoading();
 
                 //Disable 3d Elements

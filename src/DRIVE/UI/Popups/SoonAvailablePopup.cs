@@ -42,7 +42,7 @@ namespace DRIVE.UI.Popups
         {
             cancelButton.onClick.AddListener(() =>
             {
-                aox.RaiseEvent(new GoBackEvent());
+                controller.RaiseEvent(new GoBackEvent());
             });
         }
         
@@ -65,7 +65,7 @@ namespace DRIVE.UI.Popups
 
             // Initializes events
             InitializeHandlers(eventLoop);
-            await aox.RunLoop(eventLoop);
+            await controller.RunLoop(eventLoop);
             
             // Hide the page
             Hide();
@@ -102,8 +102,8 @@ namespace DRIVE.UI.Popups
 
                     // The popup's loop is closed first. The class change event is then queued
                     // rather than raised, so it runs after the popup is gone.
-                    aox.RaiseEvent(new GoBackEvent());
-                    aox.EnqueueEvent(new GarageWindow.ChangeCarClassEvent(0));
+                    controller.RaiseEvent(new GoBackEvent());
+                    controller.EnqueueEvent(new GarageWindow.ChangeCarClassEvent(0));
 
                 });
                 
@@ -115,8 +115,8 @@ namespace DRIVE.UI.Popups
                     else
                         carPartDefinition.Purchase(purchase: true);
 
-                    aox.RaiseEvent(new GoBackEvent());
-                    aox.EnqueueEvent(new GarageWindow.ChangeCarClassEvent(0));
+                    controller.RaiseEvent(new GoBackEvent());
+                    controller.EnqueueEvent(new GarageWindow.ChangeCarClassEvent(0));
                 });
             }
         }

@@ -106,7 +106,7 @@ namespace DRIVE.UI.Popups
             
             EventLoop eventLoop = new EventLoop("Tutorial Championships Popup", this);
             InitializeHandlers(eventLoop);
-            await aox.RunLoop(eventLoop);
+            await controller.RunLoop(eventLoop);
             
             Hide();
         }
@@ -125,7 +125,7 @@ namespace DRIVE.UI.Popups
                 if (tutorialSteps.TrueForAll(t => t.IsCompleted))
                 {
                     Debug.LogError("all steps completed");
-                    aox.CancelLatestLoop();
+                    controller.CancelLatestLoop();
                 }
                 else
                 {
@@ -149,7 +149,7 @@ namespace DRIVE.UI.Popups
                 tutorialStep.nextButton.Button.interactable = true;
                 tutorialStep.nextButton.Button.onClick.AddListener(() =>
                 {
-                    aox.EnqueueEvent(new NextStep(tutorialStep));
+                    controller.EnqueueEvent(new NextStep(tutorialStep));
                 }); 
             }
         }

@@ -31,7 +31,7 @@ namespace DRIVE.UI.Popups
         {
             closeButton.onClick.AddListener(() =>
             {
-                aox.RaiseEvent(new GoBackEvent());
+                controller.RaiseEvent(new GoBackEvent());
             });
         }
 
@@ -48,7 +48,7 @@ namespace DRIVE.UI.Popups
 
             EventLoop eventLoop = new EventLoop("Tutorial Choose Team Popup", this);
             InitializeHandlers(eventLoop);
-            await aox.RunLoop(eventLoop);
+            await controller.RunLoop(eventLoop);
             
             // Hide the page
             Hide();

@@ -71,7 +71,7 @@ namespace DRIVE.UI.Windows
 			Metagame.Core.Insta.Init(this);
 			
 			continueButton.onClick.RemoveAllListeners();
-			continueButton.onClick.AddListener(() => { aox.RaiseEvent(new GoBackEvent()); });
+			continueButton.onClick.AddListener(() => { controller.RaiseEvent(new GoBackEvent()); });
 		}
 
 		public async UniTask Flow(CarPartDefinition carPartDefinition)
@@ -127,7 +127,7 @@ namespace DRIVE.UI.Windows
 			// Also hides the overlay, leaving only the static camera's view of the car.
 			InitializeSelectButton();
 
-			await aox.RunLoop(events);
+			await controller.RunLoop(events);
 
 			overlayImage.DOFade(0f, 0f);
 
@@ -138,7 +138,7 @@ namespace DRIVE.UI.Windows
 		{
 			BottomBar.southButton.Init(() =>
 			{
-				aox.RaiseEvent(new GoBackEvent());
+				controller.RaiseEvent(new GoBackEvent());
 			}, "button.continue", true);
 
 			overlayImage.gameObject.SetActive(false);

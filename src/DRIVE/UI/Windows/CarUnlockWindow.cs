@@ -45,7 +45,7 @@ namespace DRIVE.UI.Windows
 			Metagame.Core.Insta.Init(this);
 			
 			continueButton.onClick.RemoveAllListeners();
-			continueButton.onClick.AddListener(() => { aox.RaiseEvent(new GoBackEvent()); });
+			continueButton.onClick.AddListener(() => { controller.RaiseEvent(new GoBackEvent()); });
 		}
 
 		public async UniTask Flow(CarSetupDefinition carSetupDefinition, ClassType classType)
@@ -89,7 +89,7 @@ namespace DRIVE.UI.Windows
 			BottomBar.IsVisible = true;
 			InitializeSelectButton();
 
-			await aox.RunLoop(events);
+			await controller.RunLoop(events);
 
 			overlayImage.DOFade(0f, 0f);
 
@@ -100,7 +100,7 @@ namespace DRIVE.UI.Windows
 		{
 			BottomBar.southButton.Init(() =>
 			{
-				aox.RaiseEvent(new GoBackEvent());
+				controller.RaiseEvent(new GoBackEvent());
 			}, "button.continue", true);
 
 			overlayImage.gameObject.SetActive(false);

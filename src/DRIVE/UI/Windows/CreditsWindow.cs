@@ -17,7 +17,7 @@ namespace DRIVE.UI.Windows
 		private void Awake ()
 		{
 			Metagame.Core.Insta.Init(this);
-			closeButton.onClick.AddListener(() => aox.RaiseEvent(new GoBackEvent()));
+			closeButton.onClick.AddListener(() => controller.RaiseEvent(new GoBackEvent()));
 		}
 
 		public async UniTask Flow()
@@ -26,7 +26,7 @@ namespace DRIVE.UI.Windows
 			
 			EventLoop events = new EventLoop("Credits Window", this);
 			InitializeHandlers(events);
-			await aox.RunLoop(events);
+			await controller.RunLoop(events);
 
 			Hide(true);
 		}

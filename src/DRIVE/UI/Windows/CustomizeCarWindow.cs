@@ -60,11 +60,11 @@ namespace DRIVE.UI.Windows
 
         private void InitializeButtons()
         {
-            nextPartButton.onClick.AddListener(() => aox.RaiseEvent(new PreviewCarPartEvent(1)));
-            prevPartButton.onClick.AddListener(() => aox.RaiseEvent(new PreviewCarPartEvent(-1)));
+            nextPartButton.onClick.AddListener(() => controller.RaiseEvent(new PreviewCarPartEvent(1)));
+            prevPartButton.onClick.AddListener(() => controller.RaiseEvent(new PreviewCarPartEvent(-1)));
 
-            nextPartTypeButton.onClick.AddListener(() => aox.RaiseEvent(new ChangePartTypeEvent(1)));
-            prevPartTypeButton.onClick.AddListener(() => aox.RaiseEvent(new ChangePartTypeEvent(-1)));
+            nextPartTypeButton.onClick.AddListener(() => controller.RaiseEvent(new ChangePartTypeEvent(1)));
+            prevPartTypeButton.onClick.AddListener(() => controller.RaiseEvent(new ChangePartTypeEvent(-1)));
         }
 
         public async UniTask<bool> Flow()
@@ -82,7 +82,7 @@ namespace DRIVE.UI.Windows
             InitializeCarParts(CarSetupsManager.Get.carPartTypes[0]);
             InitializeHandlers(eventLoop);
             UpdateWindow();
-            await aox.RunLoop(eventLoop);
+            await controller.RunLoop(eventLoop);
 
 
             // On leaving, a previewed part that is not owned, not unlocked, above the car's class
@@ -156,7 +156,7 @@ namespace DRIVE.UI.Windows
             CarPartSelectorElement cpse = partsSelectors.First(p => currentCarPresetConfig.equippedParts.Contains(p.Part));
             // Queued rather than handled here, so selection runs as its own event after this
             // handler returns.
-            aox.EnqueueEvent(new SelectCarPartEvent(currentCarPresetConfig, cpse));
+            controller.EnqueueEvent(new SelectCarPartEvent(currentCarPresetConfig, cpse));
         }
         
         private async UniTask HandleOpenBuyPartPopup(OpenBuyPartPopupEvent e)
@@ -279,12 +279,12 @@ namespace DRIVE.UI.Windows
                     // out-of-money popup opens with the same price label.
                     if (EconomyManager.Get.Money >= selectedPart.price)
                     {
-                        BottomBar.southButton.Init(() => aox.RaiseEvent(new OpenBuyPartPopupEvent(currentCarPresetConfig, selectedPart)), $"${selectedPart.price}");
+                        BottomBar.southButton.Init(() => controller.RaiseEvent(new OpenBuyPartPopupEvent(currentCarPresetConfig, selectedPart)), $"${selectedPart.price}");
                         return;
                     }
 
                     // The popup shows its text as given, so it receives translated text.
-                    BottomBar.southButton.Init(() => aox.RaiseEvent(new OpenGenericPopupEvent(actionLocalizedString.GetString("popup.title.outOfMoney"), actionLocalizedString.GetString("popup.description.outOfMoney"))), $"${selectedPart.price}");
+                    BottomBar.southButton.Init(() => controller.RaiseEvent(new OpenGenericPopupEvent(actionLocalizedString.GetString("popup.title.outOfMoney"), actionLocalizedString.GetString("popup.description.outOfMoney"))), $"${selectedPart.price}");
                     return;
                 }
 
@@ -294,7 +294,7 @@ namespace DRIVE.UI.Windows
                     return;
                 }
 
-                BottomBar.southButton.Init(() => aox.RaiseEvent(new SelectCarPartEvent(currentCarPresetConfig, currentPartSelector)), "button.equip", true);
+                BottomBar.southButton.Init(() => controller.RaiseEvent(new SelectCarPartEvent(currentCarPresetConfig, currentPartSelector)), "button.equip", true);
             }
             else
             {
@@ -307,7 +307,7 @@ namespace DRIVE.UI.Windows
                 // Format arguments are {0} part type, {1} the part's class, {2} the car's class.
                 string description = string.Format(lowClassDescriptionUnformatted, selectedPart.carPartType, lowClassRequiredPartTypeString, lowClassCurrentPartLevelString);
 
-                BottomBar.southButton.Init(() => aox.RaiseEvent(new OpenGenericPopupEvent(lowClassTitleString, description)), "button.high.class", true);
+                BottomBar.southButton.Init(() => controller.RaiseEvent(new OpenGenericPopupEvent(lowClassTitleString, description)), "button.high.class", true);
             }
         }
 

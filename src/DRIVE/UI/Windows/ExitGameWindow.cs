@@ -15,9 +15,6 @@ namespace DRIVE.UI.Windows
     {
         [SerializeField] private Button backButton = default;
         [SerializeField] private Button exitButton = default;
-        
-        [InstaBind]
-        private Controller controller = default;
 
         private void Awake()
         {

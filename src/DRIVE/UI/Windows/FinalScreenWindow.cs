@@ -79,7 +79,7 @@ namespace DRIVE.UI.Windows
 			this.leaderboardsContentController.gameObject.SetActive(true);
 			this.leaderboardsContentController.InitializeLocalElements(records);
 			this.InitializeSelectButton();
-			await this.aox.RunLoop(newEventLoop);
+			await this.controller.RunLoop(newEventLoop);
 
 			CarPreviewRenderManager.Get.CustomUpdateLookAt(CarPreviewCameraPositionType.Front, true);
 			Time.timeScale = 1f;
@@ -140,8 +140,8 @@ namespace DRIVE.UI.Windows
 			if (!this.isPlayingCareer) eventLoop.AddHandler<QuickRaceWindow.PlayDuelEvent>(async e =>
 			{
 				await SceneManager.UnloadSceneAsync(BiomesManager.Get.SelectedBiome.sceneName, UnloadSceneOptions.UnloadAllEmbeddedSceneObjects);
-				this.aox.CancelLoopStack(QuickRaceWindow.Get);
-				this.aox.EnqueueEvent(e);
+				this.controller.CancelLoopStack(QuickRaceWindow.Get);
+				this.controller.EnqueueEvent(e);
 			});
 		}
 
@@ -218,11 +218,11 @@ namespace DRIVE.UI.Windows
 				if (!this.isPlayingCareer)
 				{
 					UIManager.Get.CloseUntil<GarageWindow>();
-					this.aox.CancelLoopStack(GarageWindow.Get);
+					this.controller.CancelLoopStack(GarageWindow.Get);
 					return;
 				}
 
-				this.aox.CancelLatestLoop();
+				this.controller.CancelLatestLoop();
 			}, "button.continue", true);
 		}
 

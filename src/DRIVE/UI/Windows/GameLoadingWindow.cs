@@ -124,17 +124,17 @@ namespace DRIVE.UI.Windows
 
 		private void TestEndRace()
 		{
-			this.aox.EnqueueEvent(new EndRaceEvent(true));
+			this.controller.EnqueueEvent(new EndRaceEvent(true));
 		}
 
 		private void TestBack()
 		{
-			this.aox.CancelLatestLoop();
+			this.controller.CancelLatestLoop();
 		}
 
 		private void TestEventLoop()
 		{
-			Debug.LogError(this.aox.eventLoopStack.ToStringPretty());
+			Debug.LogError(this.controller.eventLoopStack.ToStringPretty());
 		}
 
 		public async UniTask<bool> CareerFlowSingle(RacePageDetails racePageDetails)

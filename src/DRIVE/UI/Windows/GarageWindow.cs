@@ -67,38 +67,38 @@ namespace DRIVE.UI.Windows {
 
         private void InitializeButtons() {
             nextCarButton.onClick.AddListener(() => {
-                aox.RaiseEvent(new ChangeCarEvent(1));
+                controller.RaiseEvent(new ChangeCarEvent(1));
             });
 
             prevCarButton.onClick.AddListener(() => {
-                aox.RaiseEvent(new ChangeCarEvent(-1));
+                controller.RaiseEvent(new ChangeCarEvent(-1));
             });
 
             nextCarClassButton.onClick.AddListener(() => {
-                aox.RaiseEvent(new ChangeCarClassEvent(-1));
+                controller.RaiseEvent(new ChangeCarClassEvent(-1));
             });
             
             prevCarClassButton.onClick.AddListener(() => {
-                aox.RaiseEvent(new ChangeCarClassEvent(+1));
+                controller.RaiseEvent(new ChangeCarClassEvent(+1));
             });
 
             transmissionButton.onClick.AddListener(() => {
-                aox.RaiseEvent(new ChangeTransmissionEvent());
+                controller.RaiseEvent(new ChangeTransmissionEvent());
             });
             actionButton.onClick.AddListener(() => {
                 if ( !currentCarPresetConfig.Status.isUnlocked ) {
-                    aox.RaiseEvent(new OpenGenericPopupEvent("popup.title.newCarSoon", "popup.description.newCarSoon"));
+                    controller.RaiseEvent(new OpenGenericPopupEvent("popup.title.newCarSoon", "popup.description.newCarSoon"));
                     return;
                 }
 
                 if ( currentCarPresetConfig.Status.IsPurchasable )
                 {
-                    aox.RaiseEvent(new OpenBuyCarPopupEvent(currentCarPresetConfig));
+                    controller.RaiseEvent(new OpenBuyCarPopupEvent(currentCarPresetConfig));
                     return;
                 }
                 
                 if ( currentCarPresetConfig.Status.isPurchased ) {
-                    aox.RaiseEvent(new OpenCustomizeCarWindowEvent(currentCarPresetConfig));
+                    controller.RaiseEvent(new OpenCustomizeCarWindowEvent(currentCarPresetConfig));
                     return;
                 }
             });
@@ -120,7 +120,7 @@ namespace DRIVE.UI.Windows {
             InitializeHandlers(eventLoop);
             
             UpdateButtons();
-            await aox.RunLoop(eventLoop);
+            await controller.RunLoop(eventLoop);
 
             elements3DAnimator.Hide();
             
@@ -216,7 +216,7 @@ namespace DRIVE.UI.Windows {
 
                 // Enqueued rather than handled inline, so the selection change goes through the
                 // SelectCarEvent handler and its refresh sequence.
-                aox.EnqueueEvent(new SelectCarEvent(carSelectors[carPresetIndex].PresetConfig));
+                controller.EnqueueEvent(new SelectCarEvent(carSelectors[carPresetIndex].PresetConfig));
             });
             
             eventLoop.AddHandler<ChangeTransmissionEvent>(async e => {
@@ -404,7 +404,7 @@ namespace DRIVE.UI.Windows {
             if ( !currentCarPresetConfig.Status.isUnlocked ) {
                 actionButtonText.text = actionLocalizedString.GetString("button.locked");
                 BottomBar.southButton.Init(() => {
-                    aox.EnqueueEvent(new OpenGenericPopupEvent("popup.title.newCarSoon", "popup.description.newCarSoon"));
+                    controller.EnqueueEvent(new OpenGenericPopupEvent("popup.title.newCarSoon", "popup.description.newCarSoon"));
                 }, "button.locked", true);
                 return;
             }
@@ -416,11 +416,11 @@ namespace DRIVE.UI.Windows {
                     // so earnings made while on the screen count.
                     if (EconomyManager.Get.Money >= currentCarPresetConfig.GetPrice())
                     {
-                        aox.EnqueueEvent(new OpenBuyCarPopupEvent(currentCarPresetConfig));
+                        controller.EnqueueEvent(new OpenBuyCarPopupEvent(currentCarPresetConfig));
                     }
                     else
                     {
-                        aox.EnqueueEvent(new OpenGenericPopupEvent("popup.title.outOfMoney", "popup.description.outOfMoney"));
+                        controller.EnqueueEvent(new OpenGenericPopupEvent("popup.title.outOfMoney", "popup.description.outOfMoney"));
                     }
                 }, string.Format("${0}", currentCarPresetConfig.GetPrice()), false);
                 return;
@@ -431,7 +431,7 @@ namespace DRIVE.UI.Windows {
                 // actionButton listener opens customization for purchased cars.
                 actionButtonText.text = actionLocalizedString.GetString("button.customize");
                 BottomBar.southButton.Init(() => {
-                    aox.EnqueueEvent(new PlayQuickRace());
+                    controller.EnqueueEvent(new PlayQuickRace());
                 }, "button.drive", true);
                 return;
             }

@@ -96,22 +96,22 @@ using TMPro;
                 // Opens the garage on the first preset, so the presets list must hold at least one
                 // entry or the click throws.
                 var m = MonoBehaviourSingleton<CarPresetsManager>.Get.presets[0];
-                aox.RaiseEvent(new OpenGarageWindowEvent(m));
+                controller.RaiseEvent(new OpenGarageWindowEvent(m));
             });
 
             careerButton.onClick.RemoveAllListeners();
             careerButton.onClick.AddListener(() => {
-                aox.RaiseEvent(new OpenTeamChooseWindowEvent());
+                controller.RaiseEvent(new OpenTeamChooseWindowEvent());
             });
             
             settingsButton.onClick.RemoveAllListeners();
             settingsButton.onClick.AddListener(() => {
-                aox.RaiseEvent(new OpenSettingsWindowEvent());
+                controller.RaiseEvent(new OpenSettingsWindowEvent());
             });
 
             discordButton.onClick.RemoveAllListeners();
             discordButton.onClick.AddListener(() => {
-                aox.RaiseEvent(new OpenDiscordEvent());
+                controller.RaiseEvent(new OpenDiscordEvent());
             });
 
             wishlistButton.onClick.RemoveAllListeners();
@@ -127,7 +127,7 @@ using TMPro;
 
             creditsButton.onClick.RemoveAllListeners();
             creditsButton.onClick.AddListener(() => {
-                aox.RaiseEvent(new OpenCreditsWindowEvent());
+                controller.RaiseEvent(new OpenCreditsWindowEvent());
             });
 
 
@@ -136,7 +136,7 @@ using TMPro;
 
             achievementsButton.onClick.RemoveAllListeners();
             achievementsButton.onClick.AddListener(() => {
-                aox.RaiseEvent(new OpenAchievementsEvent());
+                controller.RaiseEvent(new OpenAchievementsEvent());
             });
         }
 
@@ -175,7 +175,7 @@ using TMPro;
             MonoBehaviourSingleton<CarPreviewRenderManager>.Get.SetActiveCar(false);
             
             // Blocks until the event loop ends; only then is the window hidden for good.
-            await aox.RunLoop(eventLoop);
+            await controller.RunLoop(eventLoop);
             Hide(true);
         }
 

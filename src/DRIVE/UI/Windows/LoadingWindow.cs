@@ -11,7 +11,6 @@ namespace DRIVE.UI.Windows {
     /// Startup screen that stays up until the managers finish setting up.
     /// </summary>
     public class LoadingWindow : ScreenSingleton<LoadingWindow, VoidC> {
-        [InstaBind] private Controller controller;
         private float currentTime;
         
         private void Awake() {

@@ -45,7 +45,7 @@ namespace DRIVE.UI.Windows
         private void InitializeButtons()
         {
             redeemButton.onClick.RemoveAllListeners();
-            redeemButton.onClick.AddListener(() => aox.RaiseEvent(new ShowEndlessCodePopupEvent()));
+            redeemButton.onClick.AddListener(() => controller.RaiseEvent(new ShowEndlessCodePopupEvent()));
 
         }
 
@@ -127,7 +127,7 @@ namespace DRIVE.UI.Windows
             
             UpdateSectionNavigation();
 
-            await aox.RunLoop(eventLoop);
+            await controller.RunLoop(eventLoop);
             // The loop has ended, so a held direction no longer auto-repeats once the window
             // closes; the 0.3 second delay applies only while this window runs its loop.
             RewiredGlyphManager.Get.InputModule.repeatDelay = 9999f;
@@ -224,7 +224,7 @@ namespace DRIVE.UI.Windows
                     
                     // Cancelling the latest loop ends the options loop after the default maps are
                     // restored, so the window closes.
-                    aox.CancelLatestLoop();
+                    controller.CancelLatestLoop();
                 }, true);
                 EventSystem.current.SetSelectedGameObject(selectedElement);
             });
@@ -270,7 +270,7 @@ namespace DRIVE.UI.Windows
         {
             foreach (var section in sections)
             {
-                section.Init(aox);
+                section.Init(controller);
             }
         }
         

@@ -68,7 +68,7 @@ namespace DRIVE.UI.Windows
 					return;
 				}
 				BiomesManager.TrackConfig newTrack = BiomesManager.Get.SelectedBiome.GetTrack(1);
-				aox.RaiseEvent(new SelectTrackEvent(newTrack, false));
+				controller.RaiseEvent(new SelectTrackEvent(newTrack, false));
 			});
 			prevTrackButton.onClick.AddListener(() =>
 			{
@@ -77,10 +77,10 @@ namespace DRIVE.UI.Windows
 					return;
 				}
 				BiomesManager.TrackConfig newTrack = BiomesManager.Get.SelectedBiome.GetTrack(-1);
-				aox.RaiseEvent(new SelectTrackEvent(newTrack, false));
+				controller.RaiseEvent(new SelectTrackEvent(newTrack, false));
 			});
-			nextBiomeButton.onClick.AddListener(() => { aox.RaiseEvent(new SelectBiomeEvent(1)); });
-			prevBiomeButton.onClick.AddListener(() => { aox.RaiseEvent(new SelectBiomeEvent(-1)); });
+			nextBiomeButton.onClick.AddListener(() => { controller.RaiseEvent(new SelectBiomeEvent(1)); });
+			prevBiomeButton.onClick.AddListener(() => { controller.RaiseEvent(new SelectBiomeEvent(-1)); });
 		}
 
 		public async UniTask Flow()
@@ -102,7 +102,7 @@ namespace DRIVE.UI.Windows
 			InitializeHandlers(el);
 			InitializeDriveButton();
 
-			await aox.RunLoop(el);
+			await controller.RunLoop(el);
 			{
 				CarPreviewRenderManager.Get.SetActiveCar(false);
 				// On exit, a locked biome is swapped for the first unlocked one, so later screens
@@ -244,11 +244,11 @@ namespace DRIVE.UI.Windows
 			{
 				// Both branches raise the same event. Only the label differs, and the lock check
 				// happens in the PlayQuickRace handler.
-				BottomBar.southButton.Init(() => { aox.RaiseEvent(new PlayQuickRace()); }, "button.locked", interactable: true);
+				BottomBar.southButton.Init(() => { controller.RaiseEvent(new PlayQuickRace()); }, "button.locked", interactable: true);
 			}
 			else
 			{
-				BottomBar.southButton.Init(() => { aox.RaiseEvent(new PlayQuickRace()); }, "button.drive", interactable: true);
+				BottomBar.southButton.Init(() => { controller.RaiseEvent(new PlayQuickRace()); }, "button.drive", interactable: true);
 			}
 		}
 

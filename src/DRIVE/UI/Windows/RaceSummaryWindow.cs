@@ -129,7 +129,7 @@ namespace DRIVE.UI.Windows
             await UniTask.Yield(PlayerLoopTiming.LastPostLateUpdate);
             InitializeSelectButton();
 
-            await aox.RunLoop(eventLoop);
+            await controller.RunLoop(eventLoop);
             
             CarPreviewRenderManager.Get.CustomUpdateLookAt(CarPreviewCameraPositionType.Front, true);
 
@@ -166,11 +166,11 @@ namespace DRIVE.UI.Windows
                     if (!this.isPlayingCareer)
                     {
                         UIManager.Get.CloseUntil<GarageWindow>();
-                        aox.CancelLoopStack(ScreenSingleton<GarageWindow, VoidC>.Get);
+                        controller.CancelLoopStack(ScreenSingleton<GarageWindow, VoidC>.Get);
                     }
                     else
                     {
-                        aox.CancelLatestLoop();
+                        controller.CancelLatestLoop();
                     }
                 }
                 else
@@ -179,7 +179,7 @@ namespace DRIVE.UI.Windows
                 }
 
                 if (isPlayingCareer)
-                    aox.CancelLatestLoop();
+                    controller.CancelLatestLoop();
             });
         }
 
@@ -211,7 +211,7 @@ namespace DRIVE.UI.Windows
 
         private void InitializeSelectButton()
         {
-            this.BottomBar.southButton.Init(() => { aox.RaiseEvent(new ShowFinalScreen()); }, "button.continue");
+            this.BottomBar.southButton.Init(() => { controller.RaiseEvent(new ShowFinalScreen()); }, "button.continue");
         }
 
         public override async void OnShow(bool playTransition)

@@ -171,7 +171,7 @@ namespace DRIVE.UI.Windows.Career {
 
             // The code below runs once the loop ends. It relies on playableRacePageDetails having
             // been set by RefreshUI.
-            UniTask eventLoopTask = aox.RunLoop(eventLoop);
+            UniTask eventLoopTask = controller.RunLoop(eventLoop);
             await eventLoopTask;
             
             carKeysElement.Reset(true);
@@ -406,7 +406,7 @@ namespace DRIVE.UI.Windows.Career {
             BottomBar.southButton.Init(() => {
                 if (leftPage.pageIndex == detailsPage.pageIndex || rightPage.pageIndex == detailsPage.pageIndex) {
                     if (!detailsPage.completed && detailsPage.available) {
-                        aox.RaiseEvent(new ChooseRaceEvent(playableRacePageDetails));
+                        controller.RaiseEvent(new ChooseRaceEvent(playableRacePageDetails));
                     }
                 }
                 else {
@@ -589,7 +589,7 @@ namespace DRIVE.UI.Windows.Career {
                 numberOfPagesRequired = playablePageDetails.pageIndex - 1;
             }
             
-            aox.RaiseEvent(new FlipToPageEvent(numberOfPagesRequired));
+            controller.RaiseEvent(new FlipToPageEvent(numberOfPagesRequired));
         }
 
         /// <summary>
@@ -609,7 +609,7 @@ namespace DRIVE.UI.Windows.Career {
             else {
                 numberOfPagesRequired = playablePageDetails.pageIndex - 1;
             }
-            aox.EnqueueEvent(new FlipToPageEvent(numberOfPagesRequired));
+            controller.EnqueueEvent(new FlipToPageEvent(numberOfPagesRequired));
         }
     }
 }

@@ -74,7 +74,7 @@ namespace DRIVE.UI.Windows.Career
             Insta.Init(this);
             // The back button only raises GoBackEvent; the event loop started in Flow decides how
             // the popup closes.
-            backButton.onClick.AddListener(() => aox.RaiseEvent(new GoBackEvent()));
+            backButton.onClick.AddListener(() => controller.RaiseEvent(new GoBackEvent()));
         }
 
         /// <summary>
@@ -93,7 +93,7 @@ namespace DRIVE.UI.Windows.Career
             AnimatePopup();
             UpdateClassDoodle(classType);
             InitializeEntries(records);
-            await aox.RunLoop(eventLoop);
+            await controller.RunLoop(eventLoop);
             Hide(true);
         }
 
@@ -111,7 +111,7 @@ namespace DRIVE.UI.Windows.Career
             AnimatePopup();
             UpdateClassDoodle(classType);
             InitializeEntries(records);
-            await aox.RunLoop(eventLoop);
+            await controller.RunLoop(eventLoop);
             Hide(true);
         }
 
@@ -123,7 +123,7 @@ namespace DRIVE.UI.Windows.Career
             eventLoop.AddHandler(async delegate(QuickRaceWindow.PlayDuelEvent e)
             {
                 await OnGoBack();
-                aox.EnqueueEvent(e);
+                controller.EnqueueEvent(e);
             });
         }
 

@@ -61,11 +61,11 @@ namespace DRIVE.UI.Windows.Career
         {
             nextTeamButton.onClick.AddListener(delegate
             {
-                aox.RaiseEvent(new TeamChooseWindow.ChangeTeamEvent(1));
+                controller.RaiseEvent(new TeamChooseWindow.ChangeTeamEvent(1));
             });
             prevTeamButton.onClick.AddListener(delegate
             {
-                aox.RaiseEvent(new TeamChooseWindow.ChangeTeamEvent(-1));
+                controller.RaiseEvent(new TeamChooseWindow.ChangeTeamEvent(-1));
             });
         }
 
@@ -83,7 +83,7 @@ namespace DRIVE.UI.Windows.Career
             EventLoop eventLoop = new EventLoop("Team Choose Window", this);
             // The loop starts before the tutorial popup and its handlers are added afterwards, so
             // team events are only handled once the tutorial finishes.
-            UniTask loopTask = aox.RunLoop(eventLoop);
+            UniTask loopTask = controller.RunLoop(eventLoop);
             await ScreenSingleton<TutorialChooseTeamPopup, VoidC>.Get.Flow();
             InitializeHandlers(eventLoop);
             UpdateButtons();
@@ -124,7 +124,7 @@ namespace DRIVE.UI.Windows.Career
                     % teamSelectors.Count;
                 // Re-queued as a normal choose event, so stepping and clicking go through the same
                 // path.
-                aox.EnqueueEvent(new TeamChooseWindow.TeamChooseEvent(teamSelectors[num]));
+                controller.EnqueueEvent(new TeamChooseWindow.TeamChooseEvent(teamSelectors[num]));
             });
             eventLoop.AddHandler(async delegate(TeamChooseWindow.ShowCareerWindowEvent e)
             {
@@ -232,7 +232,7 @@ namespace DRIVE.UI.Windows.Career
                     BottomBar.southButton.Init(
                         delegate
                         {
-                            aox.RaiseEvent(new TeamChooseWindow.ShowCareerWindowEvent());
+                            controller.RaiseEvent(new TeamChooseWindow.ShowCareerWindowEvent());
                         },
                         "button.drive",
                         true);
@@ -241,7 +241,7 @@ namespace DRIVE.UI.Windows.Career
                     BottomBar.southButton.Init(
                         delegate
                         {
-                            aox.RaiseEvent(
+                            controller.RaiseEvent(
                                 new TeamChooseWindow.TeamChooseEvent(currentTeamSelectorElement));
                         },
                         "button.equip",
@@ -251,7 +251,7 @@ namespace DRIVE.UI.Windows.Career
                     BottomBar.southButton.Init(
                         delegate
                         {
-                            aox.RaiseEvent(
+                            controller.RaiseEvent(
                                 new OpenGenericPopupEvent(
                                     "popup.title.newTeamSoon",
                                     "popup.description.newTeamSoon"));

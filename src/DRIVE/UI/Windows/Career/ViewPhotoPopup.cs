@@ -49,7 +49,7 @@ namespace DRIVE.UI.Windows.Career
             Insta.Init(this);
             backButton.onClick.AddListener(delegate
             {
-                aox.RaiseEvent(new GoBackEvent());
+                controller.RaiseEvent(new GoBackEvent());
             });
         }
 
@@ -64,7 +64,7 @@ namespace DRIVE.UI.Windows.Career
             EventLoop eventLoop = new EventLoop("View Photo Popup", this);
             InitializeHandlers(eventLoop);
             AnimatePopup();
-            await aox.RunLoop(eventLoop);
+            await controller.RunLoop(eventLoop);
             Hide(true);
         }
 

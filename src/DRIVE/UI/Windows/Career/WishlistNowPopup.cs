@@ -58,7 +58,7 @@ namespace DRIVE.UI.Windows.Career
                 int month = now.Month;
                 Application.OpenURL("https://store.steampowered.com/app/2494780?utm_source=build&utm_campaign=ea" + day + month);
                 // Opening the store also ends this popup's loop.
-                aox.CancelLatestLoop();
+                controller.CancelLatestLoop();
             });
         }
 
@@ -79,7 +79,7 @@ namespace DRIVE.UI.Windows.Career
             InitializeHandlers(eventLoop);
             AnimatePopup();
             ShowBackButtonDelayed();
-            await aox.RunLoop(eventLoop);
+            await controller.RunLoop(eventLoop);
             Hide(true);
         }
 
@@ -106,7 +106,7 @@ namespace DRIVE.UI.Windows.Career
             backButton.onClick.RemoveAllListeners();
             backButton.onClick.AddListener(delegate
             {
-                aox.RaiseEvent(new GoBackEvent());
+                controller.RaiseEvent(new GoBackEvent());
             });
             backButton.gameObject.SetActive(true);
             RebuildLayout(

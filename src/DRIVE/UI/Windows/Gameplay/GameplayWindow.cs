@@ -96,7 +96,7 @@ namespace DRIVE.UI.Windows.Gameplay
 
                 if (MonoBehaviourSingleton<GameplayManager>.Get.RaceEnded) return;
 
-                aox.RaiseEvent(new OpenPauseMenuPopupEvent());
+                controller.RaiseEvent(new OpenPauseMenuPopupEvent());
             }, UpdateLoopType.Update, InputActionEventType.ButtonJustPressed, "Pause");
             
             pauseButton.onClick.AddListener(() =>
@@ -108,7 +108,7 @@ namespace DRIVE.UI.Windows.Gameplay
 
                 if (MonoBehaviourSingleton<GameplayManager>.Get.RaceEnded) return;
 
-                aox.RaiseEvent(new OpenPauseMenuPopupEvent());
+                controller.RaiseEvent(new OpenPauseMenuPopupEvent());
             });
         }
 
@@ -274,7 +274,7 @@ namespace DRIVE.UI.Windows.Gameplay
                 // The loop ends on a forced end or in career; a finish outside career keeps it
                 // running after the summary.
                 if(e.forced || isPlayingCareer)
-                    aox.CancelLatestLoop();
+                    controller.CancelLatestLoop();
 
                 // Set after the summary so Flow returns true only for a forced end.
                 isRetired = e.forced;
@@ -299,7 +299,7 @@ namespace DRIVE.UI.Windows.Gameplay
                 }
             });
 
-            var loop = aox.RunLoop(eventLoop);
+            var loop = controller.RunLoop(eventLoop);
             await loop;
 
             return isRetired;
@@ -335,7 +335,7 @@ namespace DRIVE.UI.Windows.Gameplay
                 await PausePopup.Get.Flow();
                 // The pause popup can retire the player; in career that ends the race loop.
                 if(isRetired && isPlayingCareer)
-                    aox.CancelLatestLoop();
+                    controller.CancelLatestLoop();
             });
         }
 
