@@ -11,19 +11,19 @@ public class PlayerController : MonoBehaviour
     /// Hashes are computed once. "SwaggerWalk" and "EnteringCar" must match the Animator parameter
     /// names.
     /// </summary>
-    private int StaggerWalkHash;
+    private int SwaggerWalkHash;
     private int EnteringCarHash;
 
     void Start()
     {
         animator = GetComponent<Animator>();
-        StaggerWalkHash = Animator.StringToHash("SwaggerWalk");
+        SwaggerWalkHash = Animator.StringToHash("SwaggerWalk");
         EnteringCarHash = Animator.StringToHash("EnteringCar");
     }
 
     void Update()
     {
-        bool boolValue = animator.GetBool(StaggerWalkHash);
+        bool boolValue = animator.GetBool(SwaggerWalkHash);
 
         bool keyW = Input.GetKey("w");
         bool keyS = Input.GetKey("s");
@@ -35,20 +35,20 @@ public class PlayerController : MonoBehaviour
         // W wins over S. Moving needs ground contact, but turning with A and D works in the air.
         if (keyW && isGrounded)
         {
-            animator.SetBool(StaggerWalkHash, true);
+            animator.SetBool(SwaggerWalkHash, true);
 
             transform.Translate(Vector3.forward * moveSpeed * Time.deltaTime);
         }
         else
         if (keyS && isGrounded)
         {
-            animator.SetBool(StaggerWalkHash, true);
+            animator.SetBool(SwaggerWalkHash, true);
 
             transform.Translate(Vector3.back * moveSpeed * Time.deltaTime);
         }
         else
         {
-            animator.SetBool(StaggerWalkHash, false);
+            animator.SetBool(SwaggerWalkHash, false);
         }
 
         if (keyA)

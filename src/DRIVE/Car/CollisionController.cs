@@ -122,8 +122,8 @@ namespace DRIVE.Car
                     }
                     
                     // Reaches 1 at sqrMagnitude 200; Lerp clamps, so harder hits stay at 1.
-                    var fovInfluence = Mathf.Lerp(0, 1, other.relativeVelocity.sqrMagnitude / 200);
-                    ForceFeedbackManager.Get.FrontCollision(fovInfluence);
+                    var impactInfluence = Mathf.Lerp(0, 1, other.relativeVelocity.sqrMagnitude / 200);
+                    ForceFeedbackManager.Get.FrontCollision(impactInfluence);
                     // Returning here skips the hit sound, the effect and the lastCollision update,
                     // so ragdoll hits do not start the cooldown.
                     return;

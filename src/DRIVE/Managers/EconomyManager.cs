@@ -64,8 +64,8 @@ namespace DRIVE.Managers
             int money;
             try
             {
-                var lrs = new SaveLoadService();
-                money = lrs.LoadCompressed<int>("economy-data", 0);
+                var service = new SaveLoadService();
+                money = service.LoadCompressed<int>("economy-data", 0);
             }
             catch
             {
@@ -100,8 +100,8 @@ namespace DRIVE.Managers
 
         void SaveLocalData()
         {
-            var lrs = new SaveLoadService();
-            lrs.SaveCompressed(Money, "economy-data");
+            var service = new SaveLoadService();
+            service.SaveCompressed(Money, "economy-data");
         }
 
         void SaveRemoteData(int amount)

@@ -29,12 +29,12 @@ namespace DRIVE.TrackPaths
 
             lineRenderer.positionCount = points.Count;
 
-            Vector3[] liews = definition.nodes.Select(n => new Vector3(n.position.x, 30, n.position.z)).ToArray();
-            lineRenderer.SetPositions(liews);
+            Vector3[] linePositions = definition.nodes.Select(n => new Vector3(n.position.x, 30, n.position.z)).ToArray();
+            lineRenderer.SetPositions(linePositions);
 
-            // liews[0] and liews[^1] throw if the definition has no nodes.
-            startPointPivot.localPosition = liews[0];
-            endPointPivot.localPosition = liews[^1];
+            // linePositions[0] and linePositions[^1] throw if the definition has no nodes.
+            startPointPivot.localPosition = linePositions[0];
+            endPointPivot.localPosition = linePositions[^1];
 
             // The pins are copied after the late update so the pivots' world positions include any
             // parent movement applied this frame.
@@ -53,10 +53,10 @@ namespace DRIVE.TrackPaths
 
             lineRenderer.positionCount = points.Count;
 
-            Vector3[] liews = definition.nodes.Select(n => new Vector3(n.position.x, 40, n.position.z)).ToArray();
+            Vector3[] linePositions = definition.nodes.Select(n => new Vector3(n.position.x, 40, n.position.z)).ToArray();
             // All nodes are passed here, so with positionCount lowered only the first points.Count
             // of them are drawn.
-            lineRenderer.SetPositions(liews);
+            lineRenderer.SetPositions(linePositions);
             lineRenderer.sortingOrder = 1;
         }
 

@@ -512,8 +512,8 @@ namespace DRIVE.Rally.Car
             rb.centerOfMass = centerOfMass.localPosition;
             
             float velocity = rb.velocity.magnitude;
-            float torque = 0;
-            float axlesMinRadius = float.PositiveInfinity;
+            float averageWheelRPM = 0;
+            float axlesMinCircumference = float.PositiveInfinity;
 
             float newInputAcceleration = inputAcceleration;
 
@@ -532,16 +532,15 @@ namespace DRIVE.Rally.Car
                     var leftWheelRPM = wheelAxle.GetLeftWheelRPM();
                     var rightWheelRPM = wheelAxle.GetRightWheelRPM();
                 
-                    // The sum of wheel RPMs is collected here and scaled into an average below;
-                    // the variable name says torque but it holds RPM.
-                    torque += leftWheelRPM;
-                    torque += rightWheelRPM;
+                    // The sum of wheel RPMs is collected here and scaled into an average below.
+                    averageWheelRPM += leftWheelRPM;
+                    averageWheelRPM += rightWheelRPM;
                 
                     // The smallest circumference among the driven axles is kept; with no driven
                     // axle it stays infinite and the speed-based RPM becomes 0.
-                    if (wheelAxleCircumference < axlesMinRadius)
+                    if (wheelAxleCircumference < axlesMinCircumference)
                     {
-                        axlesMinRadius = wheelAxleCircumference;
+                        axlesMinCircumference = wheelAxleCircumference;
                     }
                 
                     wheelAxle.AxleSetup.differentialValue = currentDifferential;
@@ -550,16 +549,16 @@ namespace DRIVE.Rally.Car
             
             // Average wheel RPM: with two driven axles this is sum × 0.5 / 2, which is the mean of
             // the four wheels.
-            torque *= axlesDifferential / 2;
+            averageWheelRPM *= axlesDifferential / 2;
             
             // Engine RPM implied by road speed: m/s ÷ circumference gives wheel turns per second,
             // × 60 gives RPM, times the gear and final ratios. For example 20 m/s on a 2 m wheel
             // with ratios 3 and 4 gives 7200.
-            var velocityToRpmBasedOnCurrentGear = velocity / axlesMinRadius * 60 * gearboxSetup.driveRatios[currentGear] * gearboxSetup.finalDriveRatio;
+            var velocityToRpmBasedOnCurrentGear = velocity / axlesMinCircumference * 60 * gearboxSetup.driveRatios[currentGear] * gearboxSetup.finalDriveRatio;
             
-            var velocityToRpmBasedOnNextGear = (currentGear + 1) >= gearboxSetup.driveRatios.Length ? 0 : velocity / axlesMinRadius * 60 * gearboxSetup.driveRatios[currentGear + 1] * gearboxSetup.finalDriveRatio;
+            var velocityToRpmBasedOnNextGear = (currentGear + 1) >= gearboxSetup.driveRatios.Length ? 0 : velocity / axlesMinCircumference * 60 * gearboxSetup.driveRatios[currentGear + 1] * gearboxSetup.finalDriveRatio;
             
-            var torqueToRpm = torque * gearboxSetup.driveRatios[currentGear] * gearboxSetup.finalDriveRatio;
+            var torqueToRpm = averageWheelRPM * gearboxSetup.driveRatios[currentGear] * gearboxSetup.finalDriveRatio;
 
             if (automaticGearbox)
             {
@@ -608,7 +607,7 @@ namespace DRIVE.Rally.Car
                     currentGear++;
                     // Recomputed with the new ratio so that the sound and the torque curve drop at
                     // once.
-                    engineRPM = torque * gearboxSetup.driveRatios[currentGear] * gearboxSetup.finalDriveRatio;
+                    engineRPM = averageWheelRPM * gearboxSetup.driveRatios[currentGear] * gearboxSetup.finalDriveRatio;
                     currentCarSounds.isShifting = true;
                     shiftingThreshold = 0;
                     lastGearUp = true;
@@ -616,7 +615,7 @@ namespace DRIVE.Rally.Car
                 else if (velocityToRpmBasedOnCurrentGear < gearboxSetup.gearDownRPM && currentGear > 0 && shiftingThreshold > .1f)
                 {
                     currentGear--;
-                    engineRPM = torque * gearboxSetup.driveRatios[currentGear] * gearboxSetup.finalDriveRatio;
+                    engineRPM = averageWheelRPM * gearboxSetup.driveRatios[currentGear] * gearboxSetup.finalDriveRatio;
                     currentCarSounds.isShifting = true;
                     shiftingThreshold = 0;
                     lastGearUp = false;

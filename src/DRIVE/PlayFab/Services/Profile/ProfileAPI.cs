@@ -14,7 +14,7 @@ namespace DRIVE.PlayFab.Services.Profile
     {
         public async UniTask<GetAccountInfoResult> GetUserAccountInfo(string playerID)
         {
-            var uniTask = new UniTaskCompletionSource<GetAccountInfoResult>();
+            var taskCompletionSource = new UniTaskCompletionSource<GetAccountInfoResult>();
             PlayFabClientAPI.GetAccountInfo(
                                             new GetAccountInfoRequest()
                                             {
@@ -22,29 +22,29 @@ namespace DRIVE.PlayFab.Services.Profile
                                             },
                                             result =>
                                             {
-                                                uniTask.TrySetResult(result);
+                                                taskCompletionSource.TrySetResult(result);
                                             },
                                             error =>
                                             {
                                                 // Swallows the error details, so callers can't tell
                                                 // a network failure from a bad id.
-                                                uniTask.TrySetResult(null);
+                                                taskCompletionSource.TrySetResult(null);
                                             });
-            return await uniTask.Task;
+            return await taskCompletionSource.Task;
         }
 
         public async UniTask<ListUsersCharactersResult> GetUserStatIds(string playerId)
         {
-            var uniTask = new UniTaskCompletionSource<ListUsersCharactersResult>();
+            var taskCompletionSource = new UniTaskCompletionSource<ListUsersCharactersResult>();
             PlayFabClientAPI.GetAllUsersCharacters(new ListUsersCharactersRequest()
                                                    {
                                                        PlayFabId = playerId
                                                    }, result =>
                                                    {
-                                                       uniTask.TrySetResult(result);
+                                                       taskCompletionSource.TrySetResult(result);
                                                    },
-                                                   error => { uniTask.TrySetResult(null); });
-            return await uniTask.Task;
+                                                   error => { taskCompletionSource.TrySetResult(null); });
+            return await taskCompletionSource.Task;
         }
         /// <summary>
         /// Writes the given key-value pairs to the signed-in player's user data. Returns null if
@@ -52,32 +52,32 @@ namespace DRIVE.PlayFab.Services.Profile
         /// </summary>
         public async UniTask<UpdateUserDataResult> UpdateUserData(Dictionary<string, string> targetData)
         {
-            var uniTask = new UniTaskCompletionSource<UpdateUserDataResult>();
+            var taskCompletionSource = new UniTaskCompletionSource<UpdateUserDataResult>();
             PlayFabClientAPI.UpdateUserData(new UpdateUserDataRequest()
                                             {
                                                 Data = targetData
                                             }, result =>
                                             {
-                                                uniTask.TrySetResult(result);
+                                                taskCompletionSource.TrySetResult(result);
                                             },
-                                            error => { uniTask.TrySetResult(null); });
+                                            error => { taskCompletionSource.TrySetResult(null); });
 
-            return await uniTask.Task;
+            return await taskCompletionSource.Task;
         }
 
         public async UniTask<GetUserDataResult> GetUserData()
         {
-            var uniTask = new UniTaskCompletionSource<GetUserDataResult>();
+            var taskCompletionSource = new UniTaskCompletionSource<GetUserDataResult>();
             PlayFabClientAPI.GetUserData(new GetUserDataRequest()
                                          {
                                              
                                          }, result =>
                                          {
-                                             uniTask.TrySetResult(result);
+                                             taskCompletionSource.TrySetResult(result);
                                          },
-                                         error => { uniTask.TrySetResult(null); });
+                                         error => { taskCompletionSource.TrySetResult(null); });
 
-            return await uniTask.Task;
+            return await taskCompletionSource.Task;
         }
     }
 }

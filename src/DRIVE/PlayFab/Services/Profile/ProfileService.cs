@@ -57,7 +57,7 @@ namespace DRIVE.PlayFab.Services.Profile
 
         private static async UniTask<string> GetTitleUserId(string playFabId)
         {
-            var uniTask = new UniTaskCompletionSource<string>();
+            var taskCompletionSource = new UniTaskCompletionSource<string>();
             PlayFabClientAPI.GetAccountInfo(
                                             new GetAccountInfoRequest
                                             {
@@ -67,11 +67,11 @@ namespace DRIVE.PlayFab.Services.Profile
                                             {
                                                 // Assumes the account has title info, as
                                                 // ReplaysService.DownloadReplay also does.
-                                                uniTask.TrySetResult(result.AccountInfo.TitleInfo.TitlePlayerAccount
+                                                taskCompletionSource.TrySetResult(result.AccountInfo.TitleInfo.TitlePlayerAccount
                                                                            .Id);
                                             },
-                                            error => { uniTask.TrySetResult(null); });
-            return await uniTask.Task;
+                                            error => { taskCompletionSource.TrySetResult(null); });
+            return await taskCompletionSource.Task;
         }
 
         /// <summary>
@@ -109,7 +109,7 @@ namespace DRIVE.PlayFab.Services.Profile
 
         private async UniTask<(bool, PlayFabError)> UpdateDisplayNameInternal(string targetDisplayName)
         {
-            var uniTask = new UniTaskCompletionSource<(bool, PlayFabError)>();
+            var taskCompletionSource = new UniTaskCompletionSource<(bool, PlayFabError)>();
 
             PlayFabClientAPI.UpdateUserTitleDisplayName(new UpdateUserTitleDisplayNameRequest
                                                         {
@@ -119,16 +119,16 @@ namespace DRIVE.PlayFab.Services.Profile
                                                         {
                                                             Debug.Log("[PF-AuthApi] DisplayName Set.");
                                                             PlayFabDisplayName = targetDisplayName;
-                                                            uniTask.TrySetResult((true, null));
+                                                            taskCompletionSource.TrySetResult((true, null));
                                                         },
                                                         error =>
                                                         {
                                                             Debug.LogError("[PF-AuthAPI] Couldn't set DisplayName. " +
                                                                 error.GenerateErrorReport());
-                                                            uniTask.TrySetResult((false, error));
+                                                            taskCompletionSource.TrySetResult((false, error));
                                                         });
 
-            return await uniTask.Task;
+            return await taskCompletionSource.Task;
         }
 
         void ParseUserData(Dictionary<string, UserDataRecord> data)

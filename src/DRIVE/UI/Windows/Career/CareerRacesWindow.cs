@@ -446,8 +446,8 @@ namespace DRIVE.UI.Windows.Career {
                     _                                   => null
                 };
 
-                int asd = StoreManager.Get.GetStatValue(statToIncrement);
-                if (asd == 1) {
+                int currentValue = StoreManager.Get.GetStatValue(statToIncrement);
+                if (currentValue == 1) {
                     return;
                 }
                 StoreManager.Get.IncrementStatValue(statToIncrement, 1);
@@ -496,16 +496,16 @@ namespace DRIVE.UI.Windows.Career {
         /// </summary>
         void InitializeStartingPages() {
             PageDetails firstNotCompletedPage = pagesController.pageDetails.FirstOrDefault(d => d.completed == false) ?? pagesController.pageDetails.Last();
-            int numberOfPagesRequired;
+            int leftPageIndex;
             if (firstNotCompletedPage.pageIndex % 2 == 0) {
-                numberOfPagesRequired = firstNotCompletedPage.pageIndex;
+                leftPageIndex = firstNotCompletedPage.pageIndex;
             }
             else {
-                numberOfPagesRequired = firstNotCompletedPage.pageIndex - 1;
+                leftPageIndex = firstNotCompletedPage.pageIndex - 1;
             }
 
-            leftPage = pagesController.GetPage(numberOfPagesRequired);
-            rightPage = pagesController.GetPage(numberOfPagesRequired + 1);
+            leftPage = pagesController.GetPage(leftPageIndex);
+            rightPage = pagesController.GetPage(leftPageIndex + 1);
         }
 
         void SetSelectableElement() {
@@ -581,15 +581,15 @@ namespace DRIVE.UI.Windows.Career {
         /// </summary>
         async void SkipToPage() {
             RacePageDetails playablePageDetails = pagesController.GetPlayableRaceDetails();
-            int numberOfPagesRequired;
+            int leftPageIndex;
             if (playablePageDetails.pageIndex % 2 == 0) {
-                numberOfPagesRequired = playablePageDetails.pageIndex;
+                leftPageIndex = playablePageDetails.pageIndex;
             }
             else {
-                numberOfPagesRequired = playablePageDetails.pageIndex - 1;
+                leftPageIndex = playablePageDetails.pageIndex - 1;
             }
             
-            controller.RaiseEvent(new FlipToPageEvent(numberOfPagesRequired));
+            controller.RaiseEvent(new FlipToPageEvent(leftPageIndex));
         }
 
         /// <summary>
@@ -602,14 +602,14 @@ namespace DRIVE.UI.Windows.Career {
                 playablePageDetails = pagesController.GetFirstClassTypePage(classType);
             }
 
-            int numberOfPagesRequired;
+            int leftPageIndex;
             if (playablePageDetails.pageIndex % 2 == 0) {
-                numberOfPagesRequired = playablePageDetails.pageIndex;
+                leftPageIndex = playablePageDetails.pageIndex;
             }
             else {
-                numberOfPagesRequired = playablePageDetails.pageIndex - 1;
+                leftPageIndex = playablePageDetails.pageIndex - 1;
             }
-            controller.EnqueueEvent(new FlipToPageEvent(numberOfPagesRequired));
+            controller.EnqueueEvent(new FlipToPageEvent(leftPageIndex));
         }
     }
 }

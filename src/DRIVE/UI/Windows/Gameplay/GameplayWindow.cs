@@ -145,8 +145,8 @@ namespace DRIVE.UI.Windows.Gameplay
             ToggleSubtitles(subtitlesActive);
 
             // The flag is inverted: cinematic mode 0 means the HUD content is shown.
-            var cinematicActive = PlayerPrefs.GetInt("settings:cinematicMode", 0) == 0;
-            uiContent.SetActive(cinematicActive);
+            var hudVisible = PlayerPrefs.GetInt("settings:cinematicMode", 0) == 0;
+            uiContent.SetActive(hudVisible);
 
             // A failed Init is only logged, so the steps below still run and may wait on a camera
             // that never appears.
