@@ -13,7 +13,7 @@ public class MotionBlurController : MonoBehaviour
     void Start()
     {
         // Builds the key "settings:motionBlur". Motion blur counts as on when the key is missing.
-        var motionblurActive = PlayerPrefs.GetInt($"{"settings"}:{"motionBlur"}", 1) == 1;
+        var motionblurActive = PlayerPrefs.GetInt("settings:motionBlur", 1) == 1;
 
         // Motion blur is also off at the lowest quality level, whatever the saved setting.
         if (!motionblurActive ||

@@ -23,7 +23,7 @@ public class VolumetricController : MonoBehaviour
             onlydesktop = true;
         }
         // Key "settings:volumetricLight". The saved value overrides the device default.
-        var volumeActive = PlayerPrefs.GetInt($"{"settings"}:{"volumetricLight"}", onlydesktop == false ? 0 : 1) == 1;
+        var volumeActive = PlayerPrefs.GetInt("settings:volumetricLight", onlydesktop == false ? 0 : 1) == 1;
 
         // Volumetric light needs quality level 2 exactly, even if enabled in settings.
         if (!volumeActive || 

@@ -75,7 +75,7 @@ namespace DRIVE.Managers
 				return;
 			}
 			LatestSelectedTeam = team;
-			PlayerPrefs.SetInt("selectedTeam", team.index);
+			PlayerPrefs.SetInt(SelectedTeamSaveKey, team.index);
 			MonoBehaviourSingleton<BiomesManager>.Get.SelectBiome(team.biomeType);
 			// Reloads the class and race against the new team. A stored id that belongs to another
 			// team is not found, so the new team's first class and race are used instead.
@@ -85,37 +85,37 @@ namespace DRIVE.Managers
 		public void SelectRaceClass(RaceClassDefinition raceClass)
 		{
 			LatestSelectedRaceClass = raceClass;
-			PlayerPrefs.SetString("selectedRaceClass", raceClass.id);
+			PlayerPrefs.SetString(SelectedRaceClassSaveKey, raceClass.id);
 		}
 
 		public void SelectRace(RaceDefinition raceDefinition)
 		{
 			LatestSelectedRace = raceDefinition;
-			PlayerPrefs.SetString("selectedRace", raceDefinition.id);
+			PlayerPrefs.SetString(SelectedRaceSaveKey, raceDefinition.id);
 		}
 
 		private void LoadLatestSelections()
 		{
-			int selectedTeamRaw = PlayerPrefs.GetInt("selectedTeam", 0);
+			int selectedTeamRaw = PlayerPrefs.GetInt(SelectedTeamSaveKey, 0);
 			LatestSelectedTeam = RuntimeTeams.FirstOrDefault((TeamDefinition t) => t.index == selectedTeamRaw);
-			if ((UnityEngine.Object)LatestSelectedTeam == (UnityEngine.Object)null)
+			if (LatestSelectedTeam == null)
 			{
 				// Throws if no teams were loaded. Otherwise an unknown stored index falls back to
 				// the first team after sorting.
 				LatestSelectedTeam = RuntimeTeams[0];
 			}
-			string selectedRaceClassRaw = PlayerPrefs.GetString("selectedRaceClass", LatestSelectedTeam.raceClasses[0].id);
+			string selectedRaceClassRaw = PlayerPrefs.GetString(SelectedRaceClassSaveKey, LatestSelectedTeam.raceClasses[0].id);
 			LatestSelectedRaceClass = LatestSelectedTeam.raceClasses.FirstOrDefault((RaceClassDefinition t) => t.id == selectedRaceClassRaw);
-			if ((UnityEngine.Object)LatestSelectedRaceClass == (UnityEngine.Object)null)
+			if (LatestSelectedRaceClass == null)
 			{
 				LatestSelectedRaceClass = LatestSelectedTeam.raceClasses[0];
 			}
 			// The default id comes from the team's first class, but the lookup searches the
 			// selected class. If that id is not in the selected class, the next step picks that
 			// class's first race.
-			string selectedRace = PlayerPrefs.GetString("selectedRace", LatestSelectedTeam.raceClasses[0].races[0].id);
+			string selectedRace = PlayerPrefs.GetString(SelectedRaceSaveKey, LatestSelectedTeam.raceClasses[0].races[0].id);
 			LatestSelectedRace = LatestSelectedRaceClass.races.Find((RaceDefinition t) => t.id == selectedRace);
-			if ((UnityEngine.Object)LatestSelectedRace == (UnityEngine.Object)null)
+			if (LatestSelectedRace == null)
 			{
 				LatestSelectedRace = LatestSelectedRaceClass.races[0];
 			}
@@ -179,8 +179,6 @@ namespace DRIVE.Managers
 			{
 				name = Steamworks.SteamFriends.GetPersonaName();
 			}
-			bool initialized = EpicManager.Initialized;
-			bool initialized2 = GOGManager.Initialized;
 			if (!string.IsNullOrEmpty(name))
 			{
 				return name;
@@ -210,13 +208,12 @@ namespace DRIVE.Managers
 		{
 			// Probes prefix1 to prefix20 and keeps only the keys present in the table. For
 			// example, if only entries 1 to 3 exist, the result holds three keys.
-			return (from key in (from key in Enumerable.Range(1, 20).Select((int i) => prefix + i.ToString()).Select(delegate(string key)
+			return (from key in Enumerable.Range(1, 20).Select((int i) => prefix + i.ToString()).Select(delegate(string key)
 				{
 					TableEntry entry = table.GetEntry(key);
 					return entry?.Key;
 				})
 				where key != null
-				select key).ToList()
 				select key).ToList();
 		}
 

@@ -258,7 +258,7 @@ namespace DRIVE.CarSetups.Presets
 
         public void Load()
         {
-            var key = $"{GetLocalSaveKey()}";
+            var key = GetLocalSaveKey();
             if (!PlayerPrefs.HasKey(key))
             {
                 // With no save, the status falls back to the definition's initial status.

@@ -153,7 +153,7 @@ namespace DRIVE.Metagame.Core
 
             // Returns null after cancellation. Flow checks for cancellation before using the
             // result.
-            return nextEventAwaiter.Task.Status == UniTaskStatus.Succeeded ? (IEvent)(nextEventAwaiter.Task.GetAwaiter()).GetResult()  : null;
+            return nextEventAwaiter.Task.Status == UniTaskStatus.Succeeded ? nextEventAwaiter.Task.GetAwaiter().GetResult() : null;
         }
 
         public bool HasEnqueuedEvent<T>() where T : IEvent

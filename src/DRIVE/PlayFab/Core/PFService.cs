@@ -22,7 +22,7 @@ namespace DRIVE.PlayFab.Core
             // GetOrAdd creates the service on first use, but Init is not called here; callers must
             // await Init before use.
             return (T) Services.GetOrAdd(typeof(T),
-                                _ => (PFService) new T());
+                                _ => new T());
         }
 
         /// <summary>

@@ -205,7 +205,7 @@ namespace DRIVE.TrackPaths.Configs
            {
                // Every class value must have final line times; the count found there is what each
                // checkpoint must match.
-               if (finalLineTimeClassDictionary.TryGetValue((ClassType)classType, out TrackPathCheckpoint.CheckpointTime value) == false || value.times == null || value.times.Count == 0)
+               if (finalLineTimeClassDictionary.TryGetValue(classType, out TrackPathCheckpoint.CheckpointTime value) == false || value.times == null || value.times.Count == 0)
                {
                    Debug.LogError($"No final line times of class [{classType}]!!!");
                    continue;

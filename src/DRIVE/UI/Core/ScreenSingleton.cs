@@ -60,7 +60,7 @@ namespace DRIVE.UI.Core {
                 // The first lookup searches the scene; a missing object still caches null and is
                 // added to the list.
                 instance = FindObjectOfType(typeof(T)) as T;
-                AllScreenSingletons.Singletons.Add((IDisposable)instance);
+                AllScreenSingletons.Singletons.Add(instance);
                 return instance;
             }
         }

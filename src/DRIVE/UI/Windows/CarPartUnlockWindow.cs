@@ -101,7 +101,7 @@ namespace DRIVE.UI.Windows
 			carRendererStaticCamera.targetTexture = renderTexture;
 
 			//Set car part logo
-			CarPartTypeDefinition carPartTypeDef = MonoBehaviourSingleton<CarSetupsManager>.Get.carPartTypes.FirstOrDefault<CarPartTypeDefinition>((Func<CarPartTypeDefinition, bool>)(t => t.carPartType == this.currentCarPartDefinition.carPartType));
+			CarPartTypeDefinition carPartTypeDef = MonoBehaviourSingleton<CarSetupsManager>.Get.carPartTypes.FirstOrDefault(t => t.carPartType == this.currentCarPartDefinition.carPartType);
 			// With no matching type definition the logo keeps whatever sprite it last had.
 			if (carPartTypeDef != null)
 			{
@@ -216,7 +216,7 @@ namespace DRIVE.UI.Windows
 			}
 
 			//Instantiate new doodle
-			var def = MonoBehaviourSingleton<CarSetupsManager>.Get.resources.classDefinitions.FirstOrDefault<CarClassDefinition>((Func<CarClassDefinition, bool>)(c => c.classType == classType));
+			var def = MonoBehaviourSingleton<CarSetupsManager>.Get.resources.classDefinitions.FirstOrDefault(c => c.classType == classType);
 			if (def != null && def.doodlePrefab != null)
 			{
 				ClassDoodleElement classDoodleElement = Instantiate(def.doodlePrefab, classDoodleContainer);

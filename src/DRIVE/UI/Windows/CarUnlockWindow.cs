@@ -149,7 +149,7 @@ namespace DRIVE.UI.Windows
 			}
 
 			//Instantiate new doodle
-			var def = MonoBehaviourSingleton<CarSetupsManager>.Get.resources.classDefinitions.FirstOrDefault<CarClassDefinition>((Func<CarClassDefinition, bool>)(c => c.classType == classType));
+			var def = MonoBehaviourSingleton<CarSetupsManager>.Get.resources.classDefinitions.FirstOrDefault(c => c.classType == classType);
 			if (def != null && def.doodlePrefab != null)
 			{
 				ClassDoodleElement classDoodleElement = Instantiate(def.doodlePrefab, classDoodleContainer);

@@ -146,7 +146,7 @@ namespace DRIVE.UI.Windows
             {
                 // During play the follower camera may not exist yet, so this waits for it before
                 // the canvas is bound to its camera.
-                await UniTask.WaitUntil(() => (bool) GameplayManager.Get.CurrentCameraFollower);
+                await UniTask.WaitUntil(() => GameplayManager.Get.CurrentCameraFollower);
                 canvas.worldCamera = GameplayManager.Get.CurrentCameraFollower.Camera;
             }
             else

@@ -120,7 +120,7 @@ namespace DRIVE.PlayFab.Services.Replays
             var selfLeaderboardEntry = new PFLeaderboardEntryData()
             {
                 ClassType = selectedCarClassType.ToString().ToLower(),
-                Score = Mathf.FloorToInt(9999000f),
+                Score = 9999000,
                 Data = new PFEntryDetailsData(MonoBehaviourSingleton<CarPresetsManager>.Get.SelectedPreset),
                 PlayerId = PlayFabSettings.staticPlayer.PlayFabId,
                 PlayerName = "local",
@@ -134,7 +134,6 @@ namespace DRIVE.PlayFab.Services.Replays
                 // The lookup returns the player's own row and a nearby better one. The player's
                 // row replaces the placeholder when present, and the first row from anyone else
                 // becomes the opponent.
-                selfLeaderboardEntry =
                 selfLeaderboardEntry = pfLeaderboardEntries.FirstOrDefault(e=>e.PlayerId==PlayFabSettings.staticPlayer.PlayFabId) ?? selfLeaderboardEntry;
                 opponentLeaderboardEntry = pfLeaderboardEntries.FirstOrDefault(e=>e.PlayerId!=PlayFabSettings.staticPlayer.PlayFabId);
             }

@@ -308,7 +308,7 @@ namespace DRIVE.UI.Windows.Gameplay
         private async UniTask FixCanvasRenderMode()
         {
             // Waits per frame until the camera follower exists, since the canvas needs its camera.
-            await UniTask.WaitUntil(() => (bool)MonoBehaviourSingleton<GameplayManager>.Get.CurrentCameraFollower, PlayerLoopTiming.Update);
+            await UniTask.WaitUntil(() => MonoBehaviourSingleton<GameplayManager>.Get.CurrentCameraFollower, PlayerLoopTiming.Update);
             
             var canvas = Window.canvasObject;
 

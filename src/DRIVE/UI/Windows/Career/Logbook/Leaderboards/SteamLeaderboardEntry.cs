@@ -9,9 +9,9 @@ public class SteamLeaderboardEntry : LeaderboardEntry
   {
     this.playerName = SteamFriends.GetFriendPersonaName(steamEntry.m_steamIDUser);
     this.rank = steamEntry.m_nGlobalRank;
-    float num = (float)steamEntry.m_nScore / 1000f;
+    float num = steamEntry.m_nScore / 1000f;
     // Raw scores under 5000 stay unscaled: 4200 gives 4200, while 65000 gives 65 seconds.
-    if ((double) num < 5.0)
+    if (num < 5f)
       num *= 1000f;
     this.checkpointTimes = new List<float>() { num };
   }
