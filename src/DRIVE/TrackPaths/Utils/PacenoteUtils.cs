@@ -146,15 +146,15 @@ namespace DRIVE.TrackPaths.Utils
                 // table, the sharper, is kept.
                 if (previousId >= 0 && pacenotes[i].id - previousId < 20)
                 {
-                    int lastIndex1 = System.Array.IndexOf(leftTurns, pacenotes[i].pacenoteTypeDefinition[0].pacenoteType);
-                    int lastIndex2 = System.Array.IndexOf(rightTurns, pacenotes[i].pacenoteTypeDefinition[0].pacenoteType);
+                    int currentLeftIndex = System.Array.IndexOf(leftTurns, pacenotes[i].pacenoteTypeDefinition[0].pacenoteType);
+                    int currentRightIndex = System.Array.IndexOf(rightTurns, pacenotes[i].pacenoteTypeDefinition[0].pacenoteType);
 
-                    int currentIndex1 = System.Array.IndexOf(leftTurns, previousValue);
-                    int currentIndex2 = System.Array.IndexOf(rightTurns, previousValue);
+                    int previousLeftIndex = System.Array.IndexOf(leftTurns, previousValue);
+                    int previousRightIndex = System.Array.IndexOf(rightTurns, previousValue);
 
-                    if (lastIndex1 > -1 && currentIndex1 > -1)
+                    if (currentLeftIndex > -1 && previousLeftIndex > -1)
                     {
-                        if (currentIndex1 >= lastIndex1)
+                        if (previousLeftIndex >= currentLeftIndex)
                         {
                             toRemove.Add(pacenotes[i].id);
                         }
@@ -165,9 +165,9 @@ namespace DRIVE.TrackPaths.Utils
                             previousId = pacenotes[i].id;
                         }
                     }
-                    else if (lastIndex2 > -1 && currentIndex2 > -1)
+                    else if (currentRightIndex > -1 && previousRightIndex > -1)
                     {
-                        if (currentIndex2 >= lastIndex2)
+                        if (previousRightIndex >= currentRightIndex)
                         {
                             toRemove.Add(pacenotes[i].id);
                         }
