@@ -73,8 +73,8 @@ public class EndlessCodePopup : ScreenSingleton<EndlessCodePopup, VoidC>
     {
         Insta.Init(this);
 
-        backButton.onClick.AddListener(() => aox.RaiseEvent(new GoBackEvent()));
-        confirmButton.onClick.AddListener(() => aox.RaiseEvent(new ConfirmEvent()));
+        backButton.onClick.AddListener(() => controller.RaiseEvent(new GoBackEvent()));
+        confirmButton.onClick.AddListener(() => controller.RaiseEvent(new ConfirmEvent()));
 
         codeButton.onClick.AddListener(CopyCodeToClipboard);
     }
@@ -90,7 +90,7 @@ public class EndlessCodePopup : ScreenSingleton<EndlessCodePopup, VoidC>
         else
         {
             //request
-            targetPromoCode = "xxx";
+            targetPromoCode = null;
             codeText.text = "Loading...";
             GenerateCode(PFService.Get<ProfileService>().EntityID);
         }
@@ -115,7 +115,7 @@ public class EndlessCodePopup : ScreenSingleton<EndlessCodePopup, VoidC>
 
         AnimatePopup();
 
-        await aox.RunLoop(eventLoop);
+        await controller.RunLoop(eventLoop);
 
         Hide();
     }
@@ -127,9 +127,9 @@ public class EndlessCodePopup : ScreenSingleton<EndlessCodePopup, VoidC>
         eventLoop.AddHandler<ConfirmEvent>(async e =>
         {
             //copy or close
-            if (GUIUtility.systemCopyBuffer.Equals(targetPromoCode))
+            if (string.IsNullOrEmpty(targetPromoCode) || GUIUtility.systemCopyBuffer.Equals(targetPromoCode))
             {
-                aox.EnqueueEvent(new GoBackEvent());
+                controller.EnqueueEvent(new GoBackEvent());
             }
             else
             {
@@ -195,6 +195,11 @@ public class EndlessCodePopup : ScreenSingleton<EndlessCodePopup, VoidC>
 
     private void CopyCodeToClipboard()
     {
+        if (string.IsNullOrEmpty(targetPromoCode))
+        {
+            return;
+        }
+
         StringBuilder sb = new StringBuilder();
         sb.Append(targetPromoCode ?? "");
 

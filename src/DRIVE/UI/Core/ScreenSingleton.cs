@@ -38,7 +38,7 @@ namespace DRIVE.UI.Core {
 
         [SerializeField] protected bool isBottomBarVisible;
 
-        [InstaBind] protected Controller aox;
+        [InstaBind] protected Controller controller;
 
         protected UIWindow Window => gameObject.GetComponent<UIWindow>();
         public bool Visible       => Window.Visible;
@@ -60,7 +60,7 @@ namespace DRIVE.UI.Core {
                 // The first lookup searches the scene; a missing object still caches null and is
                 // added to the list.
                 instance = FindObjectOfType(typeof(T)) as T;
-                AllScreenSingletons.Singletons.Add((IDisposable)instance);
+                AllScreenSingletons.Singletons.Add(instance);
                 return instance;
             }
         }
@@ -122,7 +122,7 @@ namespace DRIVE.UI.Core {
         /// By default going back cancels the most recent controller loop.
         /// </summary>
         protected virtual async UniTask OnGoBack() {
-            aox.CancelLatestLoop();
+            controller.CancelLatestLoop();
         }
 
         private void UpdateOrder() {

@@ -66,7 +66,10 @@ namespace DRIVE.UI.Navigation
         {
             // The glyph is refreshed on every enable because the active controller may have
             // changed while the button was disabled.
-            UpdateGlyph();
+            if (ReInput.isReady)
+            {
+                UpdateGlyph();
+            }
             InputGlyphs.RebuildGlyphs += InputGlyphsOnRebuildGlyphs;
         }
 
@@ -81,7 +84,8 @@ namespace DRIVE.UI.Navigation
             if (invokeActions)
             {
                 // Only player 0 is read. GetButtonDown fires on a single frame per press.
-                if (ReInput.players.GetPlayer(0).GetButtonDown(inputActionName))
+                Player player = ReInput.players.GetPlayer(0);
+                if (hasSetValues ? player.GetButtonDown(actionId) : player.GetButtonDown(inputActionName))
                 {
                     button.onClick.Invoke();
                     // Sends a pointer-down as well, so the button plays its pressed visual state.

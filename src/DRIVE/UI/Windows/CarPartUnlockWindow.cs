@@ -71,7 +71,7 @@ namespace DRIVE.UI.Windows
 			Metagame.Core.Insta.Init(this);
 			
 			continueButton.onClick.RemoveAllListeners();
-			continueButton.onClick.AddListener(() => { aox.RaiseEvent(new GoBackEvent()); });
+			continueButton.onClick.AddListener(() => { controller.RaiseEvent(new GoBackEvent()); });
 		}
 
 		public async UniTask Flow(CarPartDefinition carPartDefinition)
@@ -101,7 +101,7 @@ namespace DRIVE.UI.Windows
 			carRendererStaticCamera.targetTexture = renderTexture;
 
 			//Set car part logo
-			CarPartTypeDefinition carPartTypeDef = MonoBehaviourSingleton<CarSetupsManager>.Get.carPartTypes.FirstOrDefault<CarPartTypeDefinition>((Func<CarPartTypeDefinition, bool>)(t => t.carPartType == this.currentCarPartDefinition.carPartType));
+			CarPartTypeDefinition carPartTypeDef = MonoBehaviourSingleton<CarSetupsManager>.Get.carPartTypes.FirstOrDefault(t => t.carPartType == this.currentCarPartDefinition.carPartType);
 			// With no matching type definition the logo keeps whatever sprite it last had.
 			if (carPartTypeDef != null)
 			{
@@ -127,7 +127,7 @@ namespace DRIVE.UI.Windows
 			// Also hides the overlay, leaving only the static camera's view of the car.
 			InitializeSelectButton();
 
-			await aox.RunLoop(events);
+			await controller.RunLoop(events);
 
 			overlayImage.DOFade(0f, 0f);
 
@@ -138,7 +138,7 @@ namespace DRIVE.UI.Windows
 		{
 			BottomBar.southButton.Init(() =>
 			{
-				aox.RaiseEvent(new GoBackEvent());
+				controller.RaiseEvent(new GoBackEvent());
 			}, "button.continue", true);
 
 			overlayImage.gameObject.SetActive(false);
@@ -216,7 +216,7 @@ namespace DRIVE.UI.Windows
 			}
 
 			//Instantiate new doodle
-			var def = MonoBehaviourSingleton<CarSetupsManager>.Get.resources.classDefinitions.FirstOrDefault<CarClassDefinition>((Func<CarClassDefinition, bool>)(c => c.classType == classType));
+			var def = MonoBehaviourSingleton<CarSetupsManager>.Get.resources.classDefinitions.FirstOrDefault(c => c.classType == classType);
 			if (def != null && def.doodlePrefab != null)
 			{
 				ClassDoodleElement classDoodleElement = Instantiate(def.doodlePrefab, classDoodleContainer);

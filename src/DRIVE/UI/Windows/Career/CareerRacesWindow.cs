@@ -171,7 +171,7 @@ namespace DRIVE.UI.Windows.Career {
 
             // The code below runs once the loop ends. It relies on playableRacePageDetails having
             // been set by RefreshUI.
-            UniTask eventLoopTask = aox.RunLoop(eventLoop);
+            UniTask eventLoopTask = controller.RunLoop(eventLoop);
             await eventLoopTask;
             
             carKeysElement.Reset(true);
@@ -233,7 +233,9 @@ namespace DRIVE.UI.Windows.Career {
             // Choosing the class that is already selected does nothing.
             eventLoop.AddHandler<ChooseRaceClassEvent>(async e => {
                 if (currentPageClass != e.selector) {
-                    currentPageClass.PlaySelectedAnimation(false);
+                    if (currentPageClass != null) {
+                        currentPageClass.PlaySelectedAnimation(false);
+                    }
                     BottomBar.southButton.Disable();
                     CareerManager.Get.SelectRaceClass(e.selector.raceClassDefinition);
                     currentPageClass = e.selector;
@@ -404,7 +406,7 @@ namespace DRIVE.UI.Windows.Career {
             BottomBar.southButton.Init(() => {
                 if (leftPage.pageIndex == detailsPage.pageIndex || rightPage.pageIndex == detailsPage.pageIndex) {
                     if (!detailsPage.completed && detailsPage.available) {
-                        aox.RaiseEvent(new ChooseRaceEvent(playableRacePageDetails));
+                        controller.RaiseEvent(new ChooseRaceEvent(playableRacePageDetails));
                     }
                 }
                 else {
@@ -444,8 +446,8 @@ namespace DRIVE.UI.Windows.Career {
                     _                                   => null
                 };
 
-                int asd = StoreManager.Get.GetStatValue(statToIncrement);
-                if (asd == 1) {
+                int currentValue = StoreManager.Get.GetStatValue(statToIncrement);
+                if (currentValue == 1) {
                     return;
                 }
                 StoreManager.Get.IncrementStatValue(statToIncrement, 1);
@@ -494,16 +496,16 @@ namespace DRIVE.UI.Windows.Career {
         /// </summary>
         void InitializeStartingPages() {
             PageDetails firstNotCompletedPage = pagesController.pageDetails.FirstOrDefault(d => d.completed == false) ?? pagesController.pageDetails.Last();
-            int numberOfPagesRequired;
+            int leftPageIndex;
             if (firstNotCompletedPage.pageIndex % 2 == 0) {
-                numberOfPagesRequired = firstNotCompletedPage.pageIndex;
+                leftPageIndex = firstNotCompletedPage.pageIndex;
             }
             else {
-                numberOfPagesRequired = firstNotCompletedPage.pageIndex - 1;
+                leftPageIndex = firstNotCompletedPage.pageIndex - 1;
             }
 
-            leftPage = pagesController.GetPage(numberOfPagesRequired);
-            rightPage = pagesController.GetPage(numberOfPagesRequired + 1);
+            leftPage = pagesController.GetPage(leftPageIndex);
+            rightPage = pagesController.GetPage(leftPageIndex + 1);
         }
 
         void SetSelectableElement() {
@@ -525,9 +527,11 @@ namespace DRIVE.UI.Windows.Career {
                 carKeysElement.Reset(true);
             }
 
-            if (currentPageClass.raceClassDefinition.classType != pageClassType) {
+            if (currentPageClass == null || currentPageClass.raceClassDefinition.classType != pageClassType) {
                 classBandController.UpdateBand(pageClassType);
-                currentPageClass.PlaySelectedAnimation(false);
+                if (currentPageClass != null) {
+                    currentPageClass.PlaySelectedAnimation(false);
+                }
                 currentPageClass = classSelectors.FirstOrDefault(c => c.raceClassDefinition.classType == rightPage.GetRaceClassType());
                 if (currentPageClass != null) {
                     currentPageClass.PlaySelectedAnimation(true);
@@ -577,15 +581,15 @@ namespace DRIVE.UI.Windows.Career {
         /// </summary>
         async void SkipToPage() {
             RacePageDetails playablePageDetails = pagesController.GetPlayableRaceDetails();
-            int numberOfPagesRequired;
+            int leftPageIndex;
             if (playablePageDetails.pageIndex % 2 == 0) {
-                numberOfPagesRequired = playablePageDetails.pageIndex;
+                leftPageIndex = playablePageDetails.pageIndex;
             }
             else {
-                numberOfPagesRequired = playablePageDetails.pageIndex - 1;
+                leftPageIndex = playablePageDetails.pageIndex - 1;
             }
             
-            aox.RaiseEvent(new FlipToPageEvent(numberOfPagesRequired));
+            controller.RaiseEvent(new FlipToPageEvent(leftPageIndex));
         }
 
         /// <summary>
@@ -598,14 +602,14 @@ namespace DRIVE.UI.Windows.Career {
                 playablePageDetails = pagesController.GetFirstClassTypePage(classType);
             }
 
-            int numberOfPagesRequired;
+            int leftPageIndex;
             if (playablePageDetails.pageIndex % 2 == 0) {
-                numberOfPagesRequired = playablePageDetails.pageIndex;
+                leftPageIndex = playablePageDetails.pageIndex;
             }
             else {
-                numberOfPagesRequired = playablePageDetails.pageIndex - 1;
+                leftPageIndex = playablePageDetails.pageIndex - 1;
             }
-            aox.EnqueueEvent(new FlipToPageEvent(numberOfPagesRequired));
+            controller.EnqueueEvent(new FlipToPageEvent(leftPageIndex));
         }
     }
 }

@@ -73,12 +73,19 @@ namespace DRIVE.UI.Windows.Gameplay
 
         private float maxSpeed;
 
+        private System.Action<InputActionEventData> pauseInput;
+
+        private void OnDestroy()
+        {
+            player?.RemoveInputEventDelegate(pauseInput);
+        }
+
         private void InitializeButtons()
         {
             player = ReInput.players.GetPlayer(0);
             
             //button cannot be pressed from controller, using input event
-            player.AddInputEventDelegate(_ =>
+            player.AddInputEventDelegate(pauseInput = _ =>
             {
                 // Notifications are force-stopped even after the race ends, so pressing pause
                 // always clears them.
@@ -89,7 +96,7 @@ namespace DRIVE.UI.Windows.Gameplay
 
                 if (MonoBehaviourSingleton<GameplayManager>.Get.RaceEnded) return;
 
-                aox.RaiseEvent(new OpenPauseMenuPopupEvent());
+                controller.RaiseEvent(new OpenPauseMenuPopupEvent());
             }, UpdateLoopType.Update, InputActionEventType.ButtonJustPressed, "Pause");
             
             pauseButton.onClick.AddListener(() =>
@@ -101,7 +108,7 @@ namespace DRIVE.UI.Windows.Gameplay
 
                 if (MonoBehaviourSingleton<GameplayManager>.Get.RaceEnded) return;
 
-                aox.RaiseEvent(new OpenPauseMenuPopupEvent());
+                controller.RaiseEvent(new OpenPauseMenuPopupEvent());
             });
         }
 
@@ -138,8 +145,8 @@ namespace DRIVE.UI.Windows.Gameplay
             ToggleSubtitles(subtitlesActive);
 
             // The flag is inverted: cinematic mode 0 means the HUD content is shown.
-            var cinematicActive = PlayerPrefs.GetInt("settings:cinematicMode", 0) == 0;
-            uiContent.SetActive(cinematicActive);
+            var hudVisible = PlayerPrefs.GetInt("settings:cinematicMode", 0) == 0;
+            uiContent.SetActive(hudVisible);
 
             // A failed Init is only logged, so the steps below still run and may wait on a camera
             // that never appears.
@@ -267,7 +274,7 @@ namespace DRIVE.UI.Windows.Gameplay
                 // The loop ends on a forced end or in career; a finish outside career keeps it
                 // running after the summary.
                 if(e.forced || isPlayingCareer)
-                    aox.CancelLatestLoop();
+                    controller.CancelLatestLoop();
 
                 // Set after the summary so Flow returns true only for a forced end.
                 isRetired = e.forced;
@@ -292,7 +299,7 @@ namespace DRIVE.UI.Windows.Gameplay
                 }
             });
 
-            var loop = aox.RunLoop(eventLoop);
+            var loop = controller.RunLoop(eventLoop);
             await loop;
 
             return isRetired;
@@ -301,7 +308,7 @@ namespace DRIVE.UI.Windows.Gameplay
         private async UniTask FixCanvasRenderMode()
         {
             // Waits per frame until the camera follower exists, since the canvas needs its camera.
-            await UniTask.WaitUntil(() => (bool)MonoBehaviourSingleton<GameplayManager>.Get.CurrentCameraFollower, PlayerLoopTiming.Update);
+            await UniTask.WaitUntil(() => MonoBehaviourSingleton<GameplayManager>.Get.CurrentCameraFollower, PlayerLoopTiming.Update);
             
             var canvas = Window.canvasObject;
 
@@ -328,7 +335,7 @@ namespace DRIVE.UI.Windows.Gameplay
                 await PausePopup.Get.Flow();
                 // The pause popup can retire the player; in career that ends the race loop.
                 if(isRetired && isPlayingCareer)
-                    aox.CancelLatestLoop();
+                    controller.CancelLatestLoop();
             });
         }
 
