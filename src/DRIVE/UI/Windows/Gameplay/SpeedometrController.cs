@@ -79,9 +79,7 @@ namespace DRIVE.UI.Windows.Gameplay
 
         var radAngle = angle * Mathf.Deg2Rad;
 
-        // The last dividerCount*2+1 ticks are red; with 17 ticks and a divider of 2 that is ticks
-        // 12 to 16.
-        var color = i > dividerCount - (this.dividerCount * 2 + 2) ? redZoneColor : normalZoneColor;
+        var color = ZoneColor(i, dividerCount);
         
         if (i % this.dividerCount == 0)
         {
@@ -164,6 +162,15 @@ namespace DRIVE.UI.Windows.Gameplay
       rpmLines.Add(rpmNumber);
     }
 
+    /// <summary>
+    /// The colour a tick has when the current RPM does not light it: the last dividerCount*2+1
+    /// ticks are red; with 17 ticks and a divider of 2 that is ticks 12 to 16.
+    /// </summary>
+    Color ZoneColor(int tick, int tickCount)
+    {
+      return tick > tickCount - (dividerCount * 2 + 2) ? redZoneColor : normalZoneColor;
+    }
+
     void GenerateRedZone(float maxRpm, float angleRange)
     {
       if (redZoneImage)
@@ -192,7 +199,7 @@ namespace DRIVE.UI.Windows.Gameplay
       {
         for (int i = 0; i < rpmLines.Count; i++)
         {
-          var color = i > rpmLines.Count - (dividerCount * 2 + 2) ? redZoneColor : normalZoneColor;
+          var color = ZoneColor(i, rpmLines.Count);
           
           //paint color depending on current RPM
           if (i < (percent * rpmLines.Count))
