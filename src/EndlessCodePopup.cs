@@ -200,10 +200,7 @@ public class EndlessCodePopup : ScreenSingleton<EndlessCodePopup, VoidC>
             return;
         }
 
-        StringBuilder sb = new StringBuilder();
-        sb.Append(targetPromoCode ?? "");
-
-        GUIUtility.systemCopyBuffer = sb.ToString();
+        GUIUtility.systemCopyBuffer = targetPromoCode;
         outputMessageContent.DOSizeDelta(new Vector2(outputMessageContent.sizeDelta.x, 80f), 0.25f).SetEase(Ease.OutBack);
     }
 
