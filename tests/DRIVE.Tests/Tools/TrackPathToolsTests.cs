@@ -57,6 +57,22 @@ namespace DRIVE.Tests.Tools
         }
 
         [Fact]
+        public void APathCrossesAJunctionAgainButDrivesNoRoadTwice()
+        {
+            biome = new Biome();
+            biome.Road(0, 0, 0, 1000, 0, 3000);
+            // A loop of junctions 4 and 5 back to junction 2, each with a dead end.
+            biome.Road(0, 1000, -500, 1500, 500, 1500, 0, 1000);
+            biome.Road(-500, 1500, -1000, 1500);
+            biome.Road(500, 1500, 1000, 1500);
+            var finder = new GameObject("TrackPathsFinder").AddComponent<TrackPathsFinder>();
+
+            finder.FindAllPathsForNodes(1, 3, 1000);
+
+            Assert.Equal(new[] { "1,2,3", "1,2,4,5,2,3", "1,2,5,4,2,3" }, finder.allBiomeTrackPaths.SelectMany(Routes).OrderBy(r => r));
+        }
+
+        [Fact]
         public void AnAdditiveSearchAddsToTheGroupsOfItsLength()
         {
             var finder = TwoJunctions();

@@ -60,8 +60,9 @@ namespace DRIVE.TrackPaths.Utils
                 {
                     var hasMoreROads = spline.GetConnectedCurves(nextNode).Count > 2;
                     // A node already on the path can be revisited only if more than two curves
-                    // meet there.
-                    if (!(currentPath.Contains(nextNode) && !hasMoreROads)) 
+                    // meet there, and no road is driven twice.
+                    var roadDriven = currentPath.Zip(currentPath.Skip(1), (a, b) => a == currentNode && b == nextNode || a == nextNode && b == currentNode).Contains(true);
+                    if (!(currentPath.Contains(nextNode) && !hasMoreROads) && !roadDriven) 
                     {
                         List<GeNaNode> newPath = new List<GeNaNode>(currentPath);
                         if(paths.Count < maxTracks)
